@@ -187,6 +187,7 @@ namespace Jaltetor.TechWriter
 			mLicense = license;
 	
 			mTrialLabel.Text = TechWriterLicenseProvider.EnforceTrialPeriod(license);
+			mExpired = license.Expired;
 
 			Version v = asm.GetName().Version;
 			mReleaseLabel.Text = String.Format( "Release {0}.{1} Build {2}", v.Minor, v.Revision, v.Build );

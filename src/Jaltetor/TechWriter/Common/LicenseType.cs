@@ -1,0 +1,9 @@
+namespace Jaltetor.TechWriter.Common
+{
+	public enum LicenseType
+	{
+		Trial,
+		Beta,
+		Full
+	}
+}
