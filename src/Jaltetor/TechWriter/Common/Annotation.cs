@@ -461,10 +461,10 @@ public class Annotation {
 		} catch (ArgumentException) {
 			throw new InvalidDataException(string.Format("Invalid AnnotationType value: {0}", values[5]));
 		}
-		// Remarks text is given a dummy first line so that FromPlainText treats the real text as
+		// Remarks text is given a dummy first paragraph so that FromPlainText treats the real text as
 		// remarks instead of summary.
 		if (this.AnnotationType == AnnotationType.Remarks) {
-			CommentBlock remarksComment = CommentBlock.FromPlainText("placeholder\r\n" + values[6]);
+			CommentBlock remarksComment = CommentBlock.FromPlainText("placeholder\r\n\r\n" + values[6]);
 			Xml = remarksComment.Remarks;
 		} else {
 			CommentBlock summaryComment = CommentBlock.FromPlainText(values[6]);

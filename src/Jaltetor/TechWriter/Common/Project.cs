@@ -372,7 +372,7 @@ namespace Jaltetor.TechWriter.Common
 				if (ZipFile.IsZipFile(path))
 				{
 					zipFile = new ZipFile(path);
-					reader = new StreamReader(zipFile.Entries[0].OpenReader());
+					reader = new StreamReader(zipFile[0].OpenReader());
 				}
 				else
 					reader = new StreamReader(path);
@@ -886,7 +886,7 @@ namespace Jaltetor.TechWriter.Common
 				// The wrapper element lets a fragment with several top-level nodes load as one
 				// document. PreserveWhitespace keeps the authored spacing when the fragment is
 				// rebuilt.
-				dom.LoadXml("<xml>" + annotation.Xml + "</xml>");
+				dom.LoadXml("<xml>" + annotation.Xml.InnerXml + "</xml>");
 				// local-name() matches imagedata and link whatever namespace prefix the fragment
 				// uses.
 				XmlNodeList images = dom.SelectNodes("//*[local-name() = 'imagedata']");

@@ -19,7 +19,7 @@ namespace Jaltetor.TechWriter.Common
   using iTextSharp.text.rtf.headerfooter;
   using iTextSharp.text.rtf.style;
   using iTextSharp.text.rtf.table;
-  using Color = iTextSharp.text.Color;
+  using Color = iTextSharp.text.BaseColor;
   using Font = iTextSharp.text.Font;
   using Image = iTextSharp.text.Image;
   using Rectangle = iTextSharp.text.Rectangle;
@@ -78,9 +78,9 @@ namespace Jaltetor.TechWriter.Common
     private
     RtfParagraphStyle[] mHeadingStyles = new RtfParagraphStyle[5]
     {
-      RtfParagraphStyle.STYLE_HEADING_1,
-      RtfParagraphStyle.STYLE_HEADING_2,
-      RtfParagraphStyle.STYLE_HEADING_3,
+      RtfParagraphStyle.StyleHeading1,
+      RtfParagraphStyle.StyleHeading2,
+      RtfParagraphStyle.StyleHeading3,
       null,
       null
     };
@@ -118,48 +118,48 @@ namespace Jaltetor.TechWriter.Common
       mNsMgr.AddNamespace("d", "http://docbook.org/ns/docbook");
       mNsMgr.AddNamespace("xsl", "http://www.w3.org/1999/XSL/Transform");
 
-      mNormalStyle = RtfParagraphStyle.STYLE_NORMAL;
+      mNormalStyle = RtfParagraphStyle.StyleNormal;
       mNormalStyle.SetIndentLeft(18);
       mNormalStyle.SetSpacingBefore(5);
       mNormalStyle.SetSpacingAfter(4);
       mNormalStyle.SetFontName("Arial");
       mNormalStyle.Size = 9;
 
-      mListStyle = new RtfParagraphStyle("List", "Arial", 9, 0, Color.BLACK);
+      mListStyle = new RtfParagraphStyle("List", "Arial", 9, 0, Color.Black);
       mListStyle.SetIndentLeft(18);
       mListStyle.SetSpacingBefore(0);
       mListStyle.SetSpacingAfter(0);
 
-      mExampleStyle = new RtfParagraphStyle("Example", "Arial", 9, 0, Color.BLACK);
+      mExampleStyle = new RtfParagraphStyle("Example", "Arial", 9, 0, Color.Black);
       mExampleStyle.SetIndentLeft(18);
 
-      mTitleStyle = new RtfParagraphStyle("Title", "Arial", 20, Font.BOLD, Color.BLACK);
+      mTitleStyle = new RtfParagraphStyle("Title", "Arial", 20, Font.BOLD, Color.Black);
 
-      mTocTitleStyle = new RtfParagraphStyle("TocTitle", "Arial", 14, Font.BOLD, Color.BLACK);
+      mTocTitleStyle = new RtfParagraphStyle("TocTitle", "Arial", 14, Font.BOLD, Color.Black);
       mTocTitleStyle.SetAlignment(Element.ALIGN_RIGHT);
       mTocTitleStyle.SetSpacingAfter(9);
 
-      mTableCellStyle = new RtfParagraphStyle("Table Cell", "Arial", 9, 0, Color.BLACK);
+      mTableCellStyle = new RtfParagraphStyle("Table Cell", "Arial", 9, 0, Color.Black);
       mTableCellStyle.SetIndentLeft(2);
       mTableCellStyle.SetIndentRight(2);
       mTableCellStyle.SetSpacingAfter(2);
       mTableCellStyle.SetSpacingBefore(2);
 
-      mTableHeaderStyle = new RtfParagraphStyle("Table Header", "Arial", 9, 0, Color.BLACK);
+      mTableHeaderStyle = new RtfParagraphStyle("Table Header", "Arial", 9, 0, Color.Black);
       mTableHeaderStyle.SetIndentLeft(2);
       mTableHeaderStyle.SetIndentRight(2);
       mTableHeaderStyle.SetSpacingAfter(2);
       mTableHeaderStyle.SetSpacingBefore(2);
 
-      mFooterStyle = new RtfParagraphStyle("Footer", "Arial", 9, 0, Color.BLACK);
-      mHeaderStyle = new RtfParagraphStyle("Header", "Arial", 9, 0, Color.BLACK);
+      mFooterStyle = new RtfParagraphStyle("Footer", "Arial", 9, 0, Color.Black);
+      mHeaderStyle = new RtfParagraphStyle("Header", "Arial", 9, 0, Color.Black);
 
       mSubheadingStyle = new RtfParagraphStyle("Subheading", "Arial", 10, Font.BOLD,
-        Color.BLACK);
+        Color.Black);
       mSubheadingStyle.SetSpacingBefore(9);
       mSubheadingStyle.SetSpacingAfter(3);
 
-      mHeadingStyles[3] = new RtfParagraphStyle("Heading 4", "Arial", 11, Font.BOLD, Color.BLACK);
+      mHeadingStyles[3] = new RtfParagraphStyle("Heading 4", "Arial", 11, Font.BOLD, Color.Black);
       mHeadingStyles[4] = mSubheadingStyle;
 
       // Every heading except the subheading is set to no left indent and 9 points of space before;
@@ -176,7 +176,7 @@ namespace Jaltetor.TechWriter.Common
       // TOC levels indent by 9 points per level, so levels 1 to 4 sit at 0, 9, 18 and 27.
       for (int ndx = 0; ndx < mTocStyles.Length; ++ndx)
       {
-        mTocStyles[ndx] = new RtfParagraphStyle("TOC " + (ndx + 1), "Arial", 9, 0, Color.BLACK);
+        mTocStyles[ndx] = new RtfParagraphStyle("TOC " + (ndx + 1), "Arial", 9, 0, Color.Black);
         mTocStyles[ndx].SetIndentLeft(ndx*9);
       }
     }
@@ -305,7 +305,7 @@ namespace Jaltetor.TechWriter.Common
 
           RenderNodes(docCell, para, cell.ChildNodes);
 
-          docCell.BackgroundColor = Color.LIGHT_GRAY;
+          docCell.BackgroundColor = Color.LightGray;
           docCell.VerticalAlignment = Element.ALIGN_TOP;
 
           if (cell.Attributes["align"] != null)
@@ -333,15 +333,15 @@ namespace Jaltetor.TechWriter.Common
             // With cell borders turned off, only the outer frame is drawn: the left edge of the
             // first column, the right edge of the last, and the top of the header.
             if (mIncludeTableCellBorders || (colNdx == 0))
-              borders.AddBorder(Rectangle.LEFT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.LEFT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
             if (mIncludeTableCellBorders || (colNdx == numCols - 1))
-              borders.AddBorder(Rectangle.RIGHT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.RIGHT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
             if (mIncludeTableCellBorders)
-              borders.AddBorder(Rectangle.BOTTOM_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.BOTTOM_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
-            borders.AddBorder(Rectangle.TOP_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+            borders.AddBorder(Rectangle.TOP_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
             docCell.SetBorders(borders);
           }
 
@@ -352,13 +352,6 @@ namespace Jaltetor.TechWriter.Common
       table.Alignment = Element.ALIGN_LEFT;
       table.Width = 93;
       table.SetWidths(widths);
-
-      // A layout table sitting inside the cover gets three rows of fixed height 32.
-      if (tableClass == "layout" && tableNode.SelectSingleNode("../../d:cover", mNsMgr)
-        != null)
-      {
-        table.SetHeights(new int[] { 32, 32, 32 });
-      }
 
       // This scan finds the last body row before the trailing run of "endGroup" rows. For 5 body
       // rows where the last two are endGroup rows, firstDeletableRow is 2. With borders off, that
@@ -401,7 +394,8 @@ namespace Jaltetor.TechWriter.Common
 
             // The class carries the indent depth after its prefix: "startGroup3" gives 3 (after 10
             // characters), and "group2" gives 2 (after 5 characters). Group rows also get a fixed
-            // cell indent of 200.
+            // cell indent of 200 twips (10 points); the package has no cell indent, so that is two
+            // more levels, four spaces of the 9-point cell font.
             if (rowClass.StartsWith("startGroup"))
               indent = Convert.ToInt32(rowClass.Substring(10));
 
@@ -409,7 +403,7 @@ namespace Jaltetor.TechWriter.Common
             {
               indent = Convert.ToInt32(rowClass.Substring(5));
 
-              docCell.LeftIndent = 200;
+              indent = Math.Max(indent, 0) + 2;
             }
           }
 
@@ -418,18 +412,18 @@ namespace Jaltetor.TechWriter.Common
             RtfBorderGroup borders = new RtfBorderGroup();
 
             if (mIncludeTableCellBorders || (colNdx == 0))
-              borders.AddBorder(Rectangle.LEFT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.LEFT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
             if (mIncludeTableCellBorders || (colNdx == cells.Count - 1))
-              borders.AddBorder(Rectangle.RIGHT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.RIGHT_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
             // The bottom border closes the table on the last row that survives the endGroup
             // deletion.
             if (mIncludeTableCellBorders || (rowNdx == firstDeletableRow))
-              borders.AddBorder(Rectangle.BOTTOM_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.BOTTOM_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
             if (mIncludeTableCellBorders)
-              borders.AddBorder(Rectangle.TOP_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.BLACK);
+              borders.AddBorder(Rectangle.TOP_BORDER, RtfBorder.BORDER_SINGLE, 1, Color.Black);
 
             docCell.SetBorders(borders);
           }
@@ -447,6 +441,27 @@ namespace Jaltetor.TechWriter.Common
 
         if ((row.Attributes["class"] != null) && row.Attributes["class"].Value.StartsWith("endGroup"))
           table.DeleteRow(endNdx);
+      }
+
+      // A layout table sitting inside the cover gets three rows of fixed height 32. The package has
+      // no row height, so a narrow extra column holds a line at least 32 points tall in each row.
+      if (tableClass == "layout" && tableNode.SelectSingleNode("../../d:cover", mNsMgr)
+        != null)
+      {
+        table.AddColumns(1);
+        Array.Resize(ref widths, numCols + 1);
+        widths[numCols] = 1;
+        table.SetWidths(widths);
+
+        for (int rowNdx = 0; rowNdx < bodyRows.Count; ++rowNdx)
+        {
+          // The line holds a non-breaking space written directly: a cell with only white space is
+          // dropped.
+          Paragraph spacer = new Paragraph(32);
+
+          spacer.Add(new RtfDirectContent("\\~"));
+          table.AddCell(new RtfCell(spacer), rowNdx, numCols);
+        }
       }
 
       // Rows are kept whole on a page only for tables with more than one body row.
@@ -767,7 +782,7 @@ namespace Jaltetor.TechWriter.Common
 
       para.Clear();
       // A code listing always starts with a soft line break inside its paragraph.
-      para.Add(RtfDirectContent.DIRECT_SOFT_LINEBREAK);
+      para.Add(RtfDirectContent.DirectSoftLinebreak);
 
       // A listing that wraps a single para is unwrapped, so its text is not nested in a second
       // paragraph.
@@ -1144,7 +1159,7 @@ namespace Jaltetor.TechWriter.Common
               FontFactory.GetFont(mNormalStyle.Familyname, mNormalStyle.Size, Font.NORMAL)));
 
           else
-            para.Add(NormalizeText(node.Value));
+            para.Add(new Chunk(NormalizeText(node.Value)));
         }
 
         else if (node.NodeType == XmlNodeType.ProcessingInstruction)
@@ -1157,7 +1172,7 @@ namespace Jaltetor.TechWriter.Common
             case "term":
               para.Add(new Chunk(NormalizeText(node.InnerText),
                 FontFactory.GetFont(mNormalStyle.Familyname, mNormalStyle.Size, Font.BOLD)));
-              para.Add(RtfDirectContent.DIRECT_SOFT_LINEBREAK);
+              para.Add(RtfDirectContent.DirectSoftLinebreak);
               break;
 
             // A variable list definition follows its bold term on the next line, in italics and
@@ -1297,7 +1312,7 @@ namespace Jaltetor.TechWriter.Common
     {
       // Handle fields.
       if (node.Name == "lb")
-        para.Add(RtfDirectContent.DIRECT_SOFT_LINEBREAK);
+        para.Add(RtfDirectContent.DirectSoftLinebreak);
 
       else if (node.Name == "twfield")
       {
@@ -1311,19 +1326,19 @@ namespace Jaltetor.TechWriter.Common
           // Date and time fields are fixed at publish time, while page number and page count are
           // fields that the word processor evaluates.
           case "short-date":
-            para.Add(DateTime.Now.ToShortDateString());
+            para.Add(new Chunk(DateTime.Now.ToShortDateString()));
             break;
 
           case "long-date":
-            para.Add(DateTime.Now.ToLongDateString());
+            para.Add(new Chunk(DateTime.Now.ToLongDateString()));
             break;
 
           case "short-time":
-            para.Add(DateTime.Now.ToShortTimeString());
+            para.Add(new Chunk(DateTime.Now.ToShortTimeString()));
             break;
 
           case "long-time":
-            para.Add(DateTime.Now.ToLongTimeString());
+            para.Add(new Chunk(DateTime.Now.ToLongTimeString()));
             break;
 
           case "page-number":
@@ -1335,7 +1350,7 @@ namespace Jaltetor.TechWriter.Common
             break;
 
           case "document-title":
-            para.Add(mTitleText);
+            para.Add(new Chunk(mTitleText));
             break;
         }
       }
@@ -1653,7 +1668,7 @@ namespace Jaltetor.TechWriter.Common
         docWriter.GetDocumentSettings().RegisterParagraphStyle(mTitleStyle);
         docWriter.GetDocumentSettings().RegisterParagraphStyle(mTocTitleStyle);
         docWriter.GetDocumentSettings().RegisterParagraphStyle(mHeadingStyles[3]);
-        docWriter.GetDocumentSettings().SetImagePDFConformance(false);
+        docWriter.GetDocumentSettings().SetImagePdfConformance(false);
         docWriter.GetDocumentSettings().SetWriteImageScalingInformation(true);
         docWriter.GetDocumentSettings().SetImageWrittenAsBinary(false);
         docWriter.GetDocumentSettings().SetDataCacheStyle(RtfDataCache.CACHE_DISK);
@@ -1671,15 +1686,15 @@ namespace Jaltetor.TechWriter.Common
           switch (mPageSize)
           {
             case "Letter":
-              doc.SetPageSize(iTextSharp.text.PageSize.LETTER);
+              doc.SetPageSize(iTextSharp.text.PageSize.Letter);
               break;
 
             case "Legal":
-              doc.SetPageSize(iTextSharp.text.PageSize.LEGAL);
+              doc.SetPageSize(iTextSharp.text.PageSize.Legal);
               break;
 
             case "Executive":
-              doc.SetPageSize(iTextSharp.text.PageSize.EXECUTIVE);
+              doc.SetPageSize(iTextSharp.text.PageSize.Executive);
               break;
 
             case "A3":
@@ -1695,7 +1710,7 @@ namespace Jaltetor.TechWriter.Common
               break;
 
             default:
-              doc.SetPageSize(iTextSharp.text.PageSize.LETTER);
+              doc.SetPageSize(iTextSharp.text.PageSize.Letter);
               break;
           }
         }
@@ -1705,15 +1720,15 @@ namespace Jaltetor.TechWriter.Common
           switch (mPageSize)
           {
             case "Letter":
-              doc.SetPageSize(iTextSharp.text.PageSize.LETTER.Rotate());
+              doc.SetPageSize(iTextSharp.text.PageSize.Letter.Rotate());
               break;
 
             case "Legal":
-              doc.SetPageSize(iTextSharp.text.PageSize.LEGAL.Rotate());
+              doc.SetPageSize(iTextSharp.text.PageSize.Legal.Rotate());
               break;
 
             case "Executive":
-              doc.SetPageSize(iTextSharp.text.PageSize.EXECUTIVE.Rotate());
+              doc.SetPageSize(iTextSharp.text.PageSize.Executive.Rotate());
               break;
 
             case "A3":
@@ -1729,7 +1744,7 @@ namespace Jaltetor.TechWriter.Common
               break;
 
             default:
-              doc.SetPageSize(iTextSharp.text.PageSize.LETTER.Rotate());
+              doc.SetPageSize(iTextSharp.text.PageSize.Letter.Rotate());
               break;
           }
         }

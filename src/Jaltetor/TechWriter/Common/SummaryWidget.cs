@@ -134,5 +134,42 @@ namespace Jaltetor.TechWriter.Common
             writer.WriteEndElement();
 
         }
+
+        /// <summary>
+        /// Writes the table with its columns and headings only, for showing the widget without
+        /// its objects.
+        /// </summary>
+        public override void Preview(XmlWriter writer)
+        {
+            writer.WriteStartElement("informaltable");
+            writer.WriteAttributeString("xmlns", "http://docbook.org/ns/docbook");
+            foreach (WidgetParameter parameter in mParameters)
+            {
+                if (parameter.Name == "column")
+                {
+                    writer.WriteStartElement("col");
+                    writer.WriteAttributeString("width", parameter.Width);
+                    writer.WriteEndElement();
+                }
+            }
+            writer.WriteStartElement("thead");
+            writer.WriteStartElement("tr");
+            foreach (WidgetParameter parameter in mParameters)
+            {
+                if (parameter.Name == "column")
+                {
+                    writer.WriteElementString("th", mContext.Navigator.Evaluate(parameter.Label) as string);
+                }
+            }
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+        }
+
+        public override void Unbind()
+        {
+            mContext = null;
+            mParameters = null;
+        }
     }
 }

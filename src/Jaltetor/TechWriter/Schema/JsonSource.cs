@@ -205,7 +205,7 @@ namespace Jaltetor.TechWriter.Schema
 				StringReader stringReader = new StringReader(source);
 				MemoryStream stringStream = new MemoryStream();
 
-				jr = new JsonReader(stringReader);
+				jr = new JsonTextReader(stringReader);
 				// Moves the reader onto the first token, where XmlNodeConverter expects to start.
 				jr.Read();
 
@@ -218,18 +218,18 @@ namespace Jaltetor.TechWriter.Schema
 
 				try
 				{
-					document = converter.ReadJson(jr, typeof (XmlDocument)) as XmlDocument;
+					document = converter.ReadJson(jr, typeof (XmlDocument), null, new JsonSerializer()) as XmlDocument;
 				}
-				catch (System.InvalidOperationException)
+				catch (JsonSerializationException)
 				{
 					// A document that XmlNodeConverter cannot turn into XmlDocument is wrapped as
 					// a single "json" property, giving it one root. For example, [1,2] becomes
 					// {"json": [1,2]}.
 					stringReader = new StringReader("{\"json\": " + source + "}");
-					jr = new JsonReader(stringReader);
+					jr = new JsonTextReader(stringReader);
 					jr.Read();
 					converter = new XmlNodeConverter();
-					document = converter.ReadJson(jr, typeof (XmlDocument)) as XmlDocument;
+					document = converter.ReadJson(jr, typeof (XmlDocument), null, new JsonSerializer()) as XmlDocument;
 					// Records the wrapper so that the "json" element and its path segment can be
 					// stripped after inference.
 					skipFirst = true;

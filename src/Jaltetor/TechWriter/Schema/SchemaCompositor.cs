@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
+using Jaltetor.TechWriter.Common;
 
 namespace Jaltetor.TechWriter.Schema
 {

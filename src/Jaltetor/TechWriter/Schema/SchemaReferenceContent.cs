@@ -1262,7 +1262,7 @@ namespace Jaltetor.TechWriter.Schema {
 									Dictionary<string, string> referenceList = mTypesReferencedByAttributes[name];
 									foreach (string key in referenceList.Keys) {
 										SchemaAttribute attribute = mAttributeMap[key];
-										if (attribute.Exclude == false) {
+										if (attribute.Exclude == false && mProject.OmitAttributeTopics == false) {
 											writer.WriteStartElement("listitem");
 											string attributeLink = FormatLinkElement(FormatAttributeName(attribute, false), GenerateIdRef(mSource.Requalify(attribute.QualifiedName), "Attributes"));
 											writer.WriteRaw(string.Format(XmlEncode(mTextMap["SimpleTypeReferencedByAttribute"]), attributeLink));

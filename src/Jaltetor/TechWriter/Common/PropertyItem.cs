@@ -3,25 +3,25 @@ using System;
 namespace Jaltetor.TechWriter.Common {
   
   /// <summary>
-  /// A simple name/value pair. The parameterless constructor leaves both values null, which the
+  /// A simple key/value pair, the Property entries of a PropertyGroup. The parameterless constructor leaves both values null, which the
   /// two-argument constructor never allows.
   /// </summary>
-  public class NameValue {
+  public class PropertyItem {
 
 		// **************************************************
 		// Member variables
 		// **************************************************
 
-		string mName;
+		string mKey;
 		string mValue;
 
 		// **************************************************
 		// Properties
 		// **************************************************
 		
-		public string Name {
-			get { return mName; }
-			set { mName = value; }
+		public string Key {
+			get { return mKey; }
+			set { mKey = value; }
 		}
 		
 		public string Value {
@@ -33,20 +33,20 @@ namespace Jaltetor.TechWriter.Common {
 		// Constructors
 		// **************************************************
 		
-		public NameValue() {
+		public PropertyItem() {
     }
     
 		/// <summary>
 		/// Both arguments are required. An empty string is accepted, but null is rejected.
 		/// </summary>
-		public NameValue(string name, string value) {
-			if (name == null) {
-				throw new ArgumentNullException("name");
+		public PropertyItem(string key, string value) {
+			if (key == null) {
+				throw new ArgumentNullException("key");
 			}
 			if (value == null) {
 				throw new ArgumentNullException("value");
 			}
-			mName = name;
+			mKey = key;
 			mValue = value;
 		}
 	}

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Jaltetor.TechWriter.Common;
+using Jaltetor.TechWriter.Schema;
+
+namespace Jaltetor.TechWriter.Tests
+{
+	/// <summary>
+	/// The test data, a scratch folder, and a project holding the sources a user adds.
+	/// </summary>
+	static class Fixtures
+	{
+		public static string Data(string file)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", file);
+		}
+
+		public static string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		public static TechWriterLicense Trial()
+		{
+			return new TechWriterLicense("", "", LicenseType.Trial, 1);
+		}
+
+		/// <summary>
+		/// Creates the source the way the add-source wizard does, and loads it.
+		/// </summary>
+		public static SchemaSource AddSource(SchemaProject project, Type sourceType, string file)
+		{
+			SchemaSource source = (SchemaSource)SourceFactory.CreateSourceProvider(SchemaSourceFactory.GetSourceTypes()[sourceType.Name]);
+			source.SchemaPath = Data(file);
+			source.Name = source.SuggestName();
+			source.Verify(project);
+			project.Sources.Add(source);
+			return source;
+		}
+
+		/// <summary>
+		/// A project saved in a scratch folder with the shop schema.
+		/// </summary>
+		public static SchemaProject ShopProject(out string folder)
+		{
+			folder = NewFolder();
+			SchemaProject project = new SchemaProject();
+			project.Path = Path.Combine(folder, "shop.twp");
+			AddSource(project, typeof(XsdSource), "shop.xsd");
+			return project;
+		}
+	}
+}
