@@ -109,7 +109,7 @@ static char *option(const char *text, const char *key)
 static int is_problem(const char *line)
 {
 	return strncmp(line, "Error", 5) == 0 || strncmp(line, "Warning", 7) == 0
-		|| strstr(line, "exception") != NULL || strstr(line, "Error:") != NULL;
+		|| strstr(line, "Error:") != NULL || strstr(line, "exception") != NULL;
 }
 
 int HHA_CompileHHP(const char *projectFile, compile_callback errorCallback,
@@ -148,7 +148,7 @@ int HHA_CompileHHP(const char *projectFile, compile_callback errorCallback,
 	index = option(text, "\nIndex file=");
 
 	/* The converted copy: <project>-chmcmd.hhp */
-	converted = malloc(strlen(name) + 8);
+	converted = malloc(strlen(name) + 12);
 	strcpy(converted, name);
 	if (strrchr(converted, '.') != NULL)
 		*strrchr(converted, '.') = '\0';

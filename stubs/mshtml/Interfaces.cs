@@ -150,7 +150,7 @@ namespace mshtml
 
 	public interface DispHTMLDocument
 	{
-		string designMode { get; set; }
+		string designMode { set; }
 		string readyState { get; }
 		IHTMLElement body { get; }
 		IHTMLSelectionObject selection { get; }

@@ -266,7 +266,7 @@ namespace Jaltetor.TechWriter {
             // 
             // mImageList
             // 
-            this.mImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("mImageList.ImageStream")));
+            this.mImageList.Images.AddStrip(new System.Drawing.Bitmap(typeof(AnnotateTab), "Icons.AnnotateTab.png"));
             this.mImageList.TransparentColor = System.Drawing.Color.Transparent;
             this.mImageList.Images.SetKeyName(0, "");
             this.mImageList.Images.SetKeyName(1, "");

@@ -69,6 +69,9 @@ namespace Jaltetor.TechWriter
 
 			// Set up the designer controls.
 			InitializeComponent();
+			// The designed sizes are recorded now: the first Layout event comes only once the host
+			// has docked the tab, at whatever size its container had then.
+			AnnotateTab_Layout(this, null);
 
 			// Initialize the annotation grid.
 			mListingGrid = new AnnotationGrid();

@@ -224,13 +224,6 @@
 
 	<xsl:template match="d:section" mode="page">
 		<xsl:param name="number"/>
-		<xsl:variable name="depth" select="count(ancestor-or-self::d:section[@role = 'topic'])"/>
-		<xsl:variable name="level">
-			<xsl:choose>
-				<xsl:when test="$depth &gt; 4">4</xsl:when>
-				<xsl:otherwise><xsl:value-of select="$depth"/></xsl:otherwise>
-			</xsl:choose>
-		</xsl:variable>
 		<html>
 			<head>
 				<title><xsl:value-of select="d:title"/></title>
@@ -240,11 +233,10 @@
 			<xsl:call-template name="body">
 				<xsl:with-param name="number" select="$number"/>
 				<xsl:with-param name="content">
-					<xsl:element name="h{$level}">
-						<xsl:attribute name="class">heading<xsl:value-of select="$level"/></xsl:attribute>
+					<h1 class="heading1">
 						<xsl:apply-templates select="@xml:id" mode="id"/>
 						<xsl:apply-templates select="d:title/node()"/>
-					</xsl:element>
+					</h1>
 					<xsl:apply-templates select="node()[not(self::d:title or self::d:titleabbrev or self::d:info or self::d:section[@role = 'topic'])]"/>
 				</xsl:with-param>
 			</xsl:call-template>

@@ -107,7 +107,7 @@
 	<xsl:template match="comment()" mode="kind">w</xsl:template>
 
 	<!-- The parts of a section other than its body end a run. -->
-	<xsl:template match="d:section/d:title | d:section/d:titleabbrev | d:section/d:info | d:section/d:section" mode="kind">s</xsl:template>
+	<xsl:template match="d:section/d:title | d:section/d:titleabbrev | d:section/d:info | d:section/d:section[@role = 'inline' or @role = 'topic']" mode="kind">s</xsl:template>
 
 	<!--
 	  Content where RtfOutput reads blocks only: each run of inline content becomes a para. A
@@ -171,11 +171,11 @@
 				<xsl:if test="$previous = 'i' and $next = 'i'">&#160;</xsl:if>
 			</xsl:when>
 			<xsl:otherwise>
-				<xsl:if test="$previous != '' and not(normalize-space(substring(., 1, 1)))">
+				<xsl:if test="($previous = 'i' or $previous = 'w') and not(normalize-space(substring(., 1, 1)))">
 					<xsl:text> </xsl:text>
 				</xsl:if>
 				<xsl:value-of select="normalize-space(.)"/>
-				<xsl:if test="$next != '' and not(normalize-space(substring(., string-length(.))))">
+				<xsl:if test="($next = 'i' or $next = 'w') and not(normalize-space(substring(., string-length(.))))">
 					<xsl:text> </xsl:text>
 				</xsl:if>
 			</xsl:otherwise>
@@ -298,7 +298,7 @@
 		<xsl:apply-templates select="d:title" mode="caption"/>
 		<xsl:element name="{local-name()}">
 			<xsl:copy-of select="@numeration"/>
-			<xsl:if test="floor(@startingnumber) = @startingnumber">
+			<xsl:if test="floor(@startingnumber) = @startingnumber and @startingnumber &gt;= 1">
 				<xsl:copy-of select="@startingnumber"/>
 			</xsl:if>
 			<xsl:for-each select="d:listitem">

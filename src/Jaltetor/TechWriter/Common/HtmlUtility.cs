@@ -479,6 +479,11 @@ namespace Jaltetor.TechWriter.Common
         /// </summary>
         /// <param name="node">The node to write, usually the body element.</param>
         /// <param name="writer">The writer where the XML goes.</param>
+        public static void WriteHtml(mshtml.IHTMLDOMNode node, XmlTextWriter writer)
+        {
+            WriteHtml((XmlNode)node, writer);
+        }
+
         public static void WriteHtml(XmlNode node, XmlTextWriter writer)
         {
             switch (node.NodeType)

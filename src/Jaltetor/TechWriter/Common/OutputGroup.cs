@@ -46,4 +46,9 @@ namespace Jaltetor.TechWriter.Common
     {
         public DocBookGroup(DocBookOutput output) : base(output) { }
     }
+
+    public class RtfGroup : OutputGroup
+    {
+        public RtfGroup(RtfOutput output) : base(output) { }
+    }
 }

@@ -1390,13 +1390,13 @@ namespace Jaltetor.TechWriter.Common
         }
       }
 
-      // startingnumber is stored minus one, so a list starting at 5 sets First to 4; without the
-      // attribute, First is 0.
+      // First is the number of the first item, 1 without the attribute. The package's lettered
+      // list throws when an item's number is below 1; the RTF list numbers from 1 either way.
       if (node.Attributes["startingnumber"] != null)
-        list.First = Convert.ToInt32(node.Attributes["startingnumber"].Value) - 1;
+        list.First = Convert.ToInt32(node.Attributes["startingnumber"].Value);
 
       else
-        list.First = 0;
+        list.First = 1;
 
       list.SymbolIndent = 10;
       list.IndentationLeft = 28;
@@ -1652,8 +1652,9 @@ namespace Jaltetor.TechWriter.Common
         mImagePath = imageFolder;
         mLicense = license;
         Document doc = new Document();
-        RtfWriter2 docWriter = RtfWriter2.GetInstance(doc,
-          new FileStream(OutputFolder + "\\" + FileName, FileMode.Create, FileAccess.Write));
+        // The port's writer leaves its stream open when the document closes, so it is closed here.
+        FileStream docStream = new FileStream(OutputFolder + "\\" + FileName, FileMode.Create, FileAccess.Write);
+        RtfWriter2 docWriter = RtfWriter2.GetInstance(doc, docStream);
 
         // We must define our styles here if we want to use them because iText-RTF seems to have
         // an efficiency problem with font mapping/looking up if styles aren't registered...
@@ -1819,6 +1820,7 @@ namespace Jaltetor.TechWriter.Common
         }
 
         doc.Close();
+        docStream.Close();
       }
 
       catch (FileNotFoundException)

@@ -185,7 +185,7 @@ namespace Jaltetor.TechWriter.Schema
 		/// The declarations do not make a valid schema.
 		/// </exception>
 
-		public static XmlSchema ConvertToSchema(string path)
+		private static XmlSchema ConvertToSchema(string path)
 		{
 			DtdParser parser = new DtdParser();
 			parser.ParseFile(path);

@@ -363,7 +363,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     protected override void OnParentChanged(System.EventArgs e) 
 		{
-      if (site == null)
+      if (site == null && !Disposing) // Mono's Dispose closes the site before leaving the parent
       {
         initMshtml();
       }

@@ -1,0 +1,134 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Text.RegularExpressions;
+using Jaltetor.TechWriter.Common;
+using Jaltetor.TechWriter.Schema;
+using Xunit;
+
+namespace Jaltetor.TechWriter.Tests
+{
+	public class OutputTests
+	{
+		private static string Build(Output output, out string folder)
+		{
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			project.OutputPath = folder;
+			project.Outputs.Add(output);
+			project.Build(Fixtures.Trial(), false);
+			return Path.Combine(folder, output.FileName);
+		}
+
+		private static string Run(string program, string arguments)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(program, arguments);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			using (Process process = Process.Start(info))
+			{
+				string text = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				return text;
+			}
+		}
+
+		[Fact]
+		public void HtmlOutputWritesLinkedPagesOfTheTopics()
+		{
+			string folder;
+			string start = Build(new HtmlOutput("HTML", "shop"), out folder);
+			string html = File.ReadAllText(start);
+			Assert.Contains("shop Reference", html);
+			Assert.DoesNotContain("${tw_", html);
+			string[] pages = Directory.GetFiles(folder, "*.html");
+			Assert.True(pages.Length > 5);
+			foreach (string page in pages)
+			{
+				foreach (Match link in Regex.Matches(File.ReadAllText(page), "href=\"([^\"#:]+\\.html)"))
+				{
+					Assert.True(File.Exists(Path.Combine(folder, link.Groups[1].Value)), page + " links to " + link.Groups[1].Value);
+				}
+			}
+			Assert.Contains(pages, p => File.ReadAllText(p).Contains("order Element"));
+		}
+
+		[Fact]
+		public void WebOutputWritesTheSite()
+		{
+			string folder;
+			string start = Build(new WebOutput("Web", "site"), out folder);
+			Assert.True(File.Exists(start));
+			Assert.True(Directory.Exists(Path.Combine(folder, "site_files")));
+		}
+
+		[Fact]
+		public void Help1OutputCompilesHelpWithContentsAndIndex()
+		{
+			string folder;
+			string chm = Build(new Help1Output("Help", "shop"), out folder);
+			string listing = Run("chmls", "list \"" + chm + "\"");
+			Assert.Contains("techwriter.hhc", listing);
+			Assert.Contains("techwriter.hhk", listing);
+			Assert.Contains(".html", listing);
+		}
+
+		[Fact]
+		public void OutputFileNameWithInvalidCharactersIsRefused()
+		{
+			string folder;
+			HtmlOutput output = new HtmlOutput("HTML", "shop");
+			output.FileName = "sh/op.html";
+			ApplicationException error = Assert.Throws<ApplicationException>(() => Build(output, out folder));
+			Assert.Equal("The output file name contains invalid characters.", error.Message);
+		}
+
+		[Fact]
+		public void RtfOutputWritesTheDocument()
+		{
+			string folder;
+			string rtf = Build(new RtfOutput("RTF", "shop"), out folder);
+			string text = File.ReadAllText(rtf);
+			Assert.StartsWith("{\\rtf1", text);
+			Assert.Contains("order Element", text);
+			Assert.Contains("Arial", text);
+		}
+
+		[Fact]
+		public void PdfOutputFollowsPageSetup()
+		{
+			string folder;
+			PdfOutput output = new PdfOutput("PDF", "shop");
+			string pdf = Build(output, out folder);
+			Assert.Contains("order Element", Run("pdftotext", "\"" + pdf + "\" -"));
+			Assert.Contains("612 x 792", Run("pdfinfo", "\"" + pdf + "\""));
+
+			output.PageSize = "A4";
+			output.Orientation = "Landscape";
+			pdf = Build(output, out folder);
+			Assert.Contains("842 x 595", Run("pdfinfo", "\"" + pdf + "\""));
+		}
+
+		[Fact]
+		public void XpsOutputWritesAFixedDocumentPackage()
+		{
+			string folder;
+			string xps = Build(new XpsOutput("XPS", "shop"), out folder);
+			using (ZipArchive package = ZipFile.OpenRead(xps))
+			{
+				Assert.NotNull(package.GetEntry("[Content_Types].xml"));
+				Assert.NotNull(package.GetEntry("_rels/.rels"));
+				StringBuilder pages = new StringBuilder();
+				foreach (ZipArchiveEntry entry in package.Entries)
+				{
+					if (entry.FullName.EndsWith(".fpage"))
+					{
+						pages.Append(new StreamReader(entry.Open()).ReadToEnd());
+					}
+				}
+				Assert.Contains("UnicodeString=\"order Element\"", pages.ToString());
+			}
+		}
+	}
+}
