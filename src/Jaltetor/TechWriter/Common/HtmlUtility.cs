@@ -44,8 +44,7 @@ namespace Jaltetor.TechWriter.Common
         /// </summary>
         /// <param name="html">The HTML text, usually wrapped in a body element.</param>
         /// <returns>The XML text of a d:section with the role "comments" holding the DocBook.
-        /// Text and inline elements directly in the body are gathered into para elements when the
-        /// body also holds blocks. Elements whose class is a section role (see mSectionRoles)
+        /// Text and inline elements directly in the body are gathered into para elements. Elements whose class is a section role (see mSectionRoles)
         /// become sections with that role, and their class="title" child the title.</returns>
         public static string ConvertHtmlToDocBookFragment(string html)
         {
@@ -68,9 +67,8 @@ namespace Jaltetor.TechWriter.Common
         /// <summary>
         /// Appends the DocBook for a list of HTML nodes. When wrap is true (for the body, sections
         /// and list items) and the nodes hold block elements, each run of text and inline elements
-        /// between them is gathered into a para. Content with no block element stays as it is,
-        /// so that a one-line comment or parameter text is the same inline text in every comment
-        /// model.
+        /// between them is gathered into a para. Below the body, content with no block element
+        /// stays as it is, so that parameter text is the same inline text in every comment model.
         /// </summary>
         private static void AppendNodes(IEnumerable<HtmlNode> nodes, XmlElement target, bool wrap)
         {
@@ -98,7 +96,7 @@ namespace Jaltetor.TechWriter.Common
                     AppendNode(node, target, wrap);
                 }
             }
-            AppendPara(para, target, hasBlocks);
+            AppendPara(para, target, hasBlocks || target == target.OwnerDocument.DocumentElement);
         }
 
         /// <summary>

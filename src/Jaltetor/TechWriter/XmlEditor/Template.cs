@@ -458,9 +458,9 @@ namespace Jaltetor.TechWriter.XmlEditor
             Annotation annotation = new Annotation(itemType, GetItemName(item), parentType, GetItemName(parent),
                 annotationType);
 
-            // Text equal to the default, or a reset, leaves no annotation behind, so the default
-            // shows again on the next bind.
-            if (newContent.InnerXml == defaultContent.InnerXml || bindType == "reset")
+            // Text equal to the default, a reset, or a region left unedited ("default") leaves no
+            // annotation behind, so the default shows again on the next bind.
+            if (newContent.InnerXml == defaultContent.InnerXml || bindType == "reset" || bindType == "default")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
@@ -494,7 +494,7 @@ namespace Jaltetor.TechWriter.XmlEditor
             // With no default, empty content counts as unchanged, so blank fields create no
             // annotation.
             if ((defaultContent == null && newContent.InnerXml.Length == 0) ||
-                (defaultContent != null && newContent.InnerXml == defaultContent.InnerXml) || bindType == "reset")
+                (defaultContent != null && newContent.InnerXml == defaultContent.InnerXml) || bindType == "reset" || bindType == "default")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
@@ -526,7 +526,7 @@ namespace Jaltetor.TechWriter.XmlEditor
         {
             Annotation annotation = new Annotation(itemType, GetItemName(item), annotationType);
 
-            if (newContent == defaultContent || bindType == "reset")
+            if (newContent == defaultContent || bindType == "reset" || bindType == "default")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
