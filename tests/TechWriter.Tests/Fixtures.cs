@@ -12,7 +12,7 @@ namespace Jaltetor.TechWriter.Tests
 	{
 		public static string Data(string file)
 		{
-			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", file);
+			return Path.Combine(Path.GetDirectoryName(typeof(Fixtures).Assembly.Location), "Data", file);
 		}
 
 		public static string NewFolder()

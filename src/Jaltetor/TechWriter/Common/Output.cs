@@ -246,7 +246,7 @@ namespace Jaltetor.TechWriter.Common
             ProcessStartInfo info = new ProcessStartInfo();
             info.UseShellExecute = true;
             info.Verb = "Open";
-            info.FileName = OutputFolder + @"\" + FileName;
+            info.FileName = Path.Combine(OutputFolder, FileName);
             info.RedirectStandardError = false;
             info.RedirectStandardInput = false;
             info.RedirectStandardOutput = false;

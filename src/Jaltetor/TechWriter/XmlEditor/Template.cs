@@ -455,12 +455,18 @@ namespace Jaltetor.TechWriter.XmlEditor
         protected void SetAnnotatedContent(IDescribable item, string itemType, IDescribable parent, string parentType, Dictionary<string, Annotation> annotationMap,
             List<Annotation> annotations, AnnotationType annotationType, DocBookFragment defaultContent, DocBookFragment newContent, string bindType)
         {
+            // A region the editor left unedited keeps what it had.
+            if (bindType == "default")
+            {
+                return;
+            }
+
             Annotation annotation = new Annotation(itemType, GetItemName(item), parentType, GetItemName(parent),
                 annotationType);
 
-            // Text equal to the default, a reset, or a region left unedited ("default") leaves no
-            // annotation behind, so the default shows again on the next bind.
-            if (newContent.InnerXml == defaultContent.InnerXml || bindType == "reset" || bindType == "default")
+            // Text equal to the default, or a reset, leaves no annotation behind, so the default
+            // shows again on the next bind.
+            if (newContent.InnerXml == defaultContent.InnerXml || bindType == "reset")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
@@ -489,12 +495,18 @@ namespace Jaltetor.TechWriter.XmlEditor
         protected void SetAnnotatedContent(IDescribable item, string itemType, Dictionary<string, Annotation> annotationMap,
             List<Annotation> annotations, AnnotationType annotationType, DocBookFragment defaultContent, DocBookFragment newContent, string bindType)
         {
+            // A region the editor left unedited keeps what it had.
+            if (bindType == "default")
+            {
+                return;
+            }
+
             Annotation annotation = new Annotation(itemType, GetItemName(item), annotationType);
 
             // With no default, empty content counts as unchanged, so blank fields create no
             // annotation.
             if ((defaultContent == null && newContent.InnerXml.Length == 0) ||
-                (defaultContent != null && newContent.InnerXml == defaultContent.InnerXml) || bindType == "reset" || bindType == "default")
+                (defaultContent != null && newContent.InnerXml == defaultContent.InnerXml) || bindType == "reset")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
@@ -524,9 +536,15 @@ namespace Jaltetor.TechWriter.XmlEditor
         protected void SetAnnotatedText(IDescribable item, string itemType, Dictionary<string, Annotation> annotationMap,
             List<Annotation> annotations, AnnotationType annotationType, string defaultContent, string newContent, string bindType)
         {
+            // A region the editor left unedited keeps what it had.
+            if (bindType == "default")
+            {
+                return;
+            }
+
             Annotation annotation = new Annotation(itemType, GetItemName(item), annotationType);
 
-            if (newContent == defaultContent || bindType == "reset" || bindType == "default")
+            if (newContent == defaultContent || bindType == "reset")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {

@@ -1,0 +1,165 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Jaltetor.TechWriter.Common;
+using Jaltetor.TechWriter.XmlEditor;
+using Xunit;
+
+namespace Jaltetor.TechWriter.Tests
+{
+	/// <summary>
+	/// The annotation editor in a form, on the MSHTML stand-in: a region bound for editing, as the
+	/// templates bind it.
+	/// </summary>
+	public sealed class EditorTests : IDisposable
+	{
+		private const string Region = "<d:section xmlns:d='http://docbook.org/ns/docbook' xmlns:a='http://www.w3.org/1999/xlink'>"
+			+ "<d:section a:role='http://jaltetor.com/bind/edit' a:href='property:Remarks' a:type='default'>"
+			+ "<d:bridgehead renderas='sect2'>Heading</d:bridgehead><d:para>First paragraph.</d:para>"
+			+ "<d:itemizedlist><d:listitem><d:para>One</d:para></d:listitem></d:itemizedlist>"
+			+ "<d:informaltable><d:col width='50%'/><d:col width='50%'/><d:tbody><d:tr><d:td>a</d:td><d:td>1</d:td></d:tr></d:tbody></d:informaltable>"
+			+ "<d:para><d:mediaobject><d:imageobject><d:imagedata fileref='IMAGE'/></d:imageobject></d:mediaobject></d:para>"
+			+ "</d:section></d:section>";
+
+		private Form mForm = new Form();
+		private XmlEditorControl mEditor = new XmlEditorControl();
+		private ImageCache mCache = new ImageCache();
+		private int mTextChanged;
+		private string mDocBook;
+
+		public EditorTests()
+		{
+			mEditor.Dock = DockStyle.Fill;
+			mForm.Controls.Add(mEditor);
+			mEditor.TextChanged += delegate { mTextChanged++; };
+			mForm.Show();
+			string key = mCache.PutImage(new Bitmap(8, 4), "pic.png", "Imported Images");
+			mDocBook = Region.Replace("IMAGE", key);
+			mEditor.ImportXml(mDocBook, mCache, "Title");
+			// The editor shows its document once its activation timer has run.
+			for (int i = 0; i < 200 && mEditor.Controls.Count == 0; i++)
+			{
+				Pump();
+			}
+		}
+
+		public void Dispose()
+		{
+			mForm.Dispose();
+			mCache.Close();
+		}
+
+		private static void Pump()
+		{
+			for (int i = 0; i < 10; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(1);
+			}
+		}
+
+		private TextBox Box(string text)
+		{
+			TextBox[] boxes = mEditor.Controls[0].Controls.OfType<TextBox>().ToArray();
+			return boxes.FirstOrDefault(b => b.Text == text) ?? boxes.First(b => b.Text.Contains(text));
+		}
+
+		private void Focus(string text)
+		{
+			Box(text).Focus();
+			Pump();
+		}
+
+		private XmlDocument Export(out XmlNamespaceManager ns)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(mEditor.ExportXml(mCache));
+			ns = new XmlNamespaceManager(doc.NameTable);
+			ns.AddNamespace("d", "http://docbook.org/ns/docbook");
+			ns.AddNamespace("a", "http://www.w3.org/1999/xlink");
+			return doc;
+		}
+
+		[Fact]
+		public void LoadAndExportWithoutEditsKeepTheDocBook()
+		{
+			XmlDocument expected = new XmlDocument();
+			expected.LoadXml(mDocBook);
+			XmlNamespaceManager ns;
+			XmlDocument exported = Export(out ns);
+			Assert.Equal(expected.DocumentElement.InnerXml, exported.DocumentElement.InnerXml);
+			Assert.Equal("default", exported.SelectSingleNode("//@a:type", ns).Value);
+		}
+
+		[Fact]
+		public void TypingInABlockRaisesTextChangedAndMarksTheRegion()
+		{
+			Focus("First");
+			Assert.True(mEditor.IsSelectionEditable());
+			Box("First").Text = "First edited paragraph.";
+			mEditor.InvokeTextChanged();
+			XmlNamespaceManager ns;
+			XmlDocument doc = Export(out ns);
+			Assert.True(mTextChanged > 0);
+			Assert.NotNull(doc.SelectSingleNode("//d:para[.='First edited paragraph.']", ns));
+			Assert.Equal("annotated", doc.SelectSingleNode("//@a:type", ns).Value);
+		}
+
+		[Fact]
+		public void TableCommandsChangeRowsColumnsAndTables()
+		{
+			XmlNamespaceManager ns;
+			Focus("a");
+			Assert.True(mEditor.IsInsideTable());
+			mEditor.InsertRowsBelow();
+			Focus("a");
+			mEditor.InsertColumnsRight();
+			Pump();
+			XmlDocument doc = Export(out ns);
+			Assert.Equal(2, doc.SelectNodes("//d:tr", ns).Count);
+			Assert.Equal(3, doc.SelectNodes("//d:tr[1]/d:td", ns).Count);
+			Focus("1");
+			mEditor.DeleteColumns();
+			Pump();
+			Assert.Equal(2, Export(out ns).SelectNodes("//d:tr[1]/d:td", ns).Count);
+			Focus("a");
+			mEditor.DeleteTable();
+			Pump();
+			Assert.Null(Export(out ns).SelectSingleNode("//d:informaltable", ns));
+			Focus("First");
+			mEditor.InsertTable(2, 3, true);
+			Pump();
+			Assert.Equal(3, Export(out ns).SelectNodes("//d:informaltable/d:col", ns).Count);
+		}
+
+		[Fact]
+		public void StyleAndFieldCommandsChangeTheDocument()
+		{
+			XmlNamespaceManager ns;
+			Focus("First");
+			Assert.True(mEditor.SetStyle("sect1"));
+			Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:bridgehead[@renderas='sect1'][.='First paragraph.']", ns));
+			Focus("Heading");
+			Assert.True(mEditor.InsertField("page-number", "Current Page Number", "#"));
+			Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//processing-instruction('twfield')", ns));
+			Focus("One");
+			mEditor.SelectionNumbering = true;
+			Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:orderedlist/d:listitem[d:para='One']", ns));
+		}
+
+		[Fact]
+		public void ResetMarksTheRegionReset()
+		{
+			Focus("First");
+			mEditor.Reset();
+			Pump();
+			XmlNamespaceManager ns;
+			Assert.Equal("reset", Export(out ns).SelectSingleNode("//@a:type", ns).Value);
+		}
+	}
+}
