@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Jaltetor.TechWriter.Common;
 using Jaltetor.TechWriter.Schema;
 using Xunit;
@@ -14,7 +15,19 @@ namespace Jaltetor.TechWriter.Tests
 	{
 		private static string Build(Output output, out string folder)
 		{
+			return Build(output, null, out folder);
+		}
+
+		private static string Build(Output output, string heading1Font, out string folder)
+		{
 			SchemaProject project = Fixtures.ShopProject(out folder);
+			if (heading1Font != null)
+			{
+				XmlDocument styles = project.GetOutputStyles();
+				styles.SelectSingleNode("//*[@name='Heading1']/*[@name='font-family']").InnerText = heading1Font;
+				project.OutputStyles = Path.Combine(folder, "styles.xsl");
+				styles.Save(project.OutputStyles);
+			}
 			project.OutputPath = folder;
 			project.Outputs.Add(output);
 			project.Build(Fixtures.Trial(), false);
@@ -75,6 +88,26 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void ViewerIsStartedOnTheBuiltOutput()
+		{
+			string bin = Fixtures.NewFolder();
+			string opened = Path.Combine(bin, "opened.txt");
+			File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+			Run("chmod", "+x " + Path.Combine(bin, "xdg-open"));
+			Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+			string folder;
+			DocBookOutput output = new DocBookOutput("DocBook", "shop");
+			string built = Build(output, out folder);
+
+			output.LaunchViewer();
+			for (int i = 0; i < 100 && !File.Exists(opened); i++)
+			{
+				System.Threading.Thread.Sleep(50);
+			}
+			Assert.Equal(built, File.ReadAllText(opened).Trim());
+		}
+
+		[Fact]
 		public void OutputFileNameWithInvalidCharactersIsRefused()
 		{
 			string folder;
@@ -88,11 +121,11 @@ namespace Jaltetor.TechWriter.Tests
 		public void RtfOutputWritesTheDocument()
 		{
 			string folder;
-			string rtf = Build(new RtfOutput("RTF", "shop"), out folder);
+			string rtf = Build(new RtfOutput("RTF", "shop"), "Georgia", out folder);
 			string text = File.ReadAllText(rtf);
 			Assert.StartsWith("{\\rtf1", text);
 			Assert.Contains("order Element", text);
-			Assert.Contains("Arial", text);
+			Assert.Contains("Georgia", text);
 		}
 
 		[Fact]

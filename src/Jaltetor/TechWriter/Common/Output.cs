@@ -333,9 +333,14 @@ namespace Jaltetor.TechWriter.Common
                     // ... try the open with dialog ...
                     try
                     {
-                        // Shows the Windows Open With dialog for the file. Returning here skips
-                        // the exception, and the finally block still closes the keys.
-                        System.Diagnostics.Process.Start("rundll32.exe", "shell32.dll, OpenAs_RunDLL " + info.FileName);
+                        // Shows the Windows Open With dialog for the file; on Unix, where the
+                        // shell execution above cannot open a document, xdg-open opens it with the
+                        // desktop's viewer. Returning here skips the exception, and the finally
+                        // block still closes the keys.
+                        if (Environment.OSVersion.Platform == PlatformID.Unix)
+                            System.Diagnostics.Process.Start("xdg-open", "\"" + info.FileName + "\"");
+                        else
+                            System.Diagnostics.Process.Start("rundll32.exe", "shell32.dll, OpenAs_RunDLL " + info.FileName);
                         return;
                     }
                     catch (System.ComponentModel.Win32Exception)

@@ -1761,11 +1761,6 @@ namespace Jaltetor.TechWriter.Common
 
         XmlNode info = stubXml.SelectSingleNode("d:article/d:info", mNsMgr);
 
-        // Header and footer must be set before the first page content is added. The info element
-        // must exist, or rendering throws.
-        doc.Footer = RenderHeaderFooter(info, false);
-        doc.Header = RenderHeaderFooter(info, true);
-
         XmlNode inlineArticle = stubXml.SelectSingleNode(
           "d:article[d:section[@role='inline']]", mNsMgr);
         XmlNode title;
@@ -1780,6 +1775,11 @@ namespace Jaltetor.TechWriter.Common
 
         // A title must be found here; the document-title field later reads mTitleText.
         mTitleText = title.InnerText;
+
+        // Header and footer must be set before the first page content is added. The info element
+        // must exist, or rendering throws.
+        doc.Footer = RenderHeaderFooter(info, false);
+        doc.Header = RenderHeaderFooter(info, true);
 
         XmlNodeList coverNodes = stubXml.SelectNodes("d:article/d:info/d:cover/node()", mNsMgr);
 

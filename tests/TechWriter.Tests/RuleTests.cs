@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using Jaltetor.TechWriter.Common;
+using Jaltetor.TechWriter.Schema;
+using Xunit;
+
+namespace Jaltetor.TechWriter.Tests
+{
+	/// <summary>
+	/// The rules the jobs rest on: comment models, filters, style sheets and topic links.
+	/// </summary>
+	public class RuleTests
+	{
+		[Theory]
+		[InlineData(CommentModel.Html, "<p>Sum <b>one</b>.</p>")]
+		[InlineData(CommentModel.HtmlEncoded, "&lt;p&gt;Sum &lt;b&gt;one&lt;/b&gt;.&lt;/p&gt;")]
+		[InlineData(CommentModel.JavaDoc, "Sum <b>one</b>.\n@param x The x.")]
+		[InlineData(CommentModel.XmlComments, "<summary>Sum <b>one</b>.</summary><param name=\"x\">The x.</param>")]
+		[InlineData(CommentModel.PlainText, "Sum one.")]
+		public void EveryCommentModelGivesTheSummary(CommentModel model, string comment)
+		{
+			CommentBlock block = CommentBlock.Parse(comment, model);
+			Assert.Equal("Sum one.", block.Summary.InnerText.Trim());
+		}
+
+		[Fact]
+		public void FiltersExcludeMatchingItemsAndTheLastMatchDecides()
+		{
+			string folder;
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			SchemaSource source = (SchemaSource)project.Sources[0];
+			source.Filters.Add(new Filter { FilterType = FilterType.Exclude, ItemType = SchemaSource.ElementItems, Pattern = "*" });
+			source.Filters.Add(new Filter { FilterType = FilterType.Include, ItemType = SchemaSource.ElementItems, Pattern = "ORD*" });
+			source.ApplyFilters();
+			Assert.False(source.Elements.Find(e => e.LocalName == "order").Exclude);
+			Assert.True(source.Elements.Find(e => e.LocalName == "item").Exclude);
+		}
+
+		[Fact]
+		public void StyleSheetsAreCheckedBeforeTheyAreUsed()
+		{
+			string folder;
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			XmlDocument styles = project.GetOutputStyles();
+			Assert.Equal(19, styles.SelectNodes("/*/*").Count);
+
+			string custom = Path.Combine(folder, "styles.xsl");
+			styles.SelectSingleNode("//*[@name='Heading1']/*[@name='color']").InnerText = "bluish";
+			styles.Save(custom);
+			project.OutputStyles = custom;
+			Assert.Contains("Heading1", Assert.Throws<ApplicationException>(() => project.GetOutputStyles()).Message);
+
+			styles.SelectSingleNode("//*[@name='Heading1']/*[@name='color']").InnerText = "Navy";
+			styles.DocumentElement.RemoveChild(styles.SelectSingleNode("//*[@name='Footer']"));
+			styles.Save(custom);
+			Assert.Contains("Footer", Assert.Throws<ApplicationException>(() => project.GetOutputStyles()).Message);
+		}
+
+		[Fact]
+		public void LinksMustReachWrittenTopicsAndAnnotationLinksAreMapped()
+		{
+			string folder;
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			SchemaReferenceContent content = new SchemaReferenceContent(project);
+			content.GenerateId("shop", "Sources");
+			content.GenerateIdRef("shop", "Sources");
+			content.VerifyReferences();
+			content.GenerateIdRef("gone", "Elements");
+			Assert.Contains("EL-gone", Assert.Throws<ApplicationException>(() => content.VerifyReferences()).Message);
+
+			StringWriter text = new StringWriter();
+			using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+			{
+				content.WriteDescription(writer, DocBookFragment.ParseXml("<d:para xmlns:d='http://docbook.org/ns/docbook'><d:link linkend='Elements.shop#order'>order</d:link></d:para>"));
+			}
+			Assert.Contains("linkend=\"EL-shop-order\"", text.ToString());
+		}
+	}
+}
