@@ -70,6 +70,9 @@ namespace Jaltetor.TechWriter
         public OutputTab()
         {
             InitializeComponent();
+            // The designed sizes are recorded now: the first Layout event comes only once the host
+            // has docked the tab, at whatever size its container had then.
+            OutputTab_Layout(this, null);
 
             // Roots the folder tree at the desktop.
             mBrowseFolderDialog.RootFolder = Environment.SpecialFolder.Desktop;
@@ -604,7 +607,9 @@ namespace Jaltetor.TechWriter
 
         private void OnTextChanged(object sender, EventArgs e)
         {
-            if (!mIsInitializing)
+            // Mono pushes the bound values again when the tab is first shown; only a change made
+            // while the user works in the tab marks the project.
+            if (!mIsInitializing && ContainsFocus)
             {
                 UpdateProject();
             }

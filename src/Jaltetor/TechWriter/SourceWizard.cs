@@ -159,7 +159,7 @@ namespace Jaltetor.TechWriter
 			}
 			mBackButton.Enabled = page > 0;
 			mNextButton.Enabled = page < mPages.Count - 1 || page == 0 && mSource == null;
-			mFinishButton.Enabled = page == mPages.Count - 1 && (verify == null || verify.Verified);
+			mFinishButton.Enabled = mSource != null && page == mPages.Count - 1 && (verify == null || verify.Verified);
 		}
 
 		private void mBackButton_Click(object sender, EventArgs e)
