@@ -39,6 +39,25 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void MinimizingDropsAnnotationsThatRepeatTheItemAndKeepsCategoryTitles()
+		{
+			string folder;
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			SchemaSource source = (SchemaSource)project.Sources[0];
+			SchemaElement order = source.Elements.Find(e => e.LocalName == "order");
+			Annotation repeat = new Annotation(SchemaSource.ElementItems, order.Name, AnnotationType.Description);
+			repeat.Xml = order.Description;
+			Annotation title = new Annotation(SchemaSource.ElementItems, string.Empty, AnnotationType.Title);
+			title.Text = "Shop elements";
+			source.Annotations.Add(repeat);
+			source.Annotations.Add(title);
+
+			source.MinimizeAnnotations();
+
+			Assert.Equal(new[] { title }, source.Annotations.ToArray());
+		}
+
+		[Fact]
 		public void StyleSheetsAreCheckedBeforeTheyAreUsed()
 		{
 			string folder;

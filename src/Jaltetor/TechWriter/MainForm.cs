@@ -116,10 +116,6 @@ namespace Jaltetor.TechWriter
 		public void SaveProject(string path)
 		{
 			mAnnotateTab.UnbindAndContinue(mProject);
-			foreach (Source source in mProject.Sources)
-			{
-				source.MinimizeAnnotations();
-			}
 			mProject.Save(path);
 			UpdateTitle();
 		}
@@ -312,6 +308,11 @@ namespace Jaltetor.TechWriter
 			catch (Exception ex) when (ex is InvalidOperationException || ex is InvalidDataException || ex is IOException)
 			{
 				MessageBox.Show(this, ex.Message, "Import Annotations", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+			// An import brings annotations that repeat the items' own text; those are removed.
+			foreach (Source source in mProject.Sources)
+			{
+				source.MinimizeAnnotations();
 			}
 			RebindAnnotations();
 			UpdateProject();

@@ -427,8 +427,8 @@ namespace Jaltetor.TechWriter.Schema {
                                 }
                             }
                         } else {
-                            if (annotation.AnnotationType != AnnotationType.Description ||
-                                IsXmlEqual(annotation.Xml, null)) {
+                            if (annotation.AnnotationType != AnnotationType.Description && annotation.AnnotationType != AnnotationType.Title ||
+                                annotation.AnnotationType == AnnotationType.Description && IsXmlEqual(annotation.Xml, null)) {
                                 Annotations.RemoveAt(i);
                             }
                         }
@@ -464,8 +464,8 @@ namespace Jaltetor.TechWriter.Schema {
                                 }
                             }
                         } else {
-                            if (annotation.AnnotationType != AnnotationType.Description ||
-                                IsXmlEqual(annotation.Xml, null)) {
+                            if (annotation.AnnotationType != AnnotationType.Description && annotation.AnnotationType != AnnotationType.Title ||
+                                annotation.AnnotationType == AnnotationType.Description && IsXmlEqual(annotation.Xml, null)) {
                                 Annotations.RemoveAt(i);
                             }
                         }
@@ -501,8 +501,8 @@ namespace Jaltetor.TechWriter.Schema {
                                 }
                             }
                         } else {
-                            if (annotation.AnnotationType != AnnotationType.Description ||
-                                IsXmlEqual(annotation.Xml, null)) {
+                            if (annotation.AnnotationType != AnnotationType.Description && annotation.AnnotationType != AnnotationType.Title ||
+                                annotation.AnnotationType == AnnotationType.Description && IsXmlEqual(annotation.Xml, null)) {
                                 Annotations.RemoveAt(i);
                             }
                         }
@@ -538,8 +538,8 @@ namespace Jaltetor.TechWriter.Schema {
                                 }
                             }
                         } else {
-                            if (annotation.AnnotationType != AnnotationType.Description ||
-                                IsXmlEqual(annotation.Xml, null)) {
+                            if (annotation.AnnotationType != AnnotationType.Description && annotation.AnnotationType != AnnotationType.Title ||
+                                annotation.AnnotationType == AnnotationType.Description && IsXmlEqual(annotation.Xml, null)) {
                                 Annotations.RemoveAt(i);
                             }
                         }
