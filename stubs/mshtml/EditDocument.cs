@@ -605,7 +605,18 @@ namespace mshtml
 			HtmlElement image = (HtmlElement)mDom.CreateElement("img");
 			Uri uri;
 			image.SetAttribute("src", Uri.TryCreate(path, UriKind.Absolute, out uri) ? uri.AbsoluteUri : path);
-			new BlockText(block).Insert(start, length, new List<XmlNode>(new XmlNode[] { image }));
+			if (block == EditingHost(block))
+			{
+				// An image typed into a region itself gets a paragraph of its own, the block the
+				// editor looks for around a selected image.
+				XmlElement para = mDom.CreateElement("p");
+				block.AppendChild(para);
+				para.AppendChild(image);
+			}
+			else
+			{
+				new BlockText(block).Insert(start, length, new List<XmlNode>(new XmlNode[] { image }));
+			}
 			SelectImage(image, block);
 			return true;
 		}

@@ -21,7 +21,7 @@ namespace Jaltetor.TechWriter.Tests
 			+ "<d:itemizedlist><d:listitem><d:para>One</d:para></d:listitem></d:itemizedlist>"
 			+ "<d:informaltable><d:col width='50%'/><d:col width='50%'/><d:tbody><d:tr><d:td>a</d:td><d:td>1</d:td></d:tr></d:tbody></d:informaltable>"
 			+ "<d:para><d:mediaobject><d:imageobject><d:imagedata fileref='IMAGE'/></d:imageobject></d:mediaobject></d:para>"
-			+ "</d:section></d:section>";
+			+ "</d:section><d:section a:role='http://jaltetor.com/bind/edit' a:href='property:Example' a:type='default'/></d:section>";
 
 		private Form mForm = new Form();
 		private XmlEditorControl mEditor = new XmlEditorControl();
@@ -150,6 +150,12 @@ namespace Jaltetor.TechWriter.Tests
 			mEditor.SelectionNumbering = true;
 			Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:orderedlist/d:listitem[d:para='One']", ns));
+			mEditor.Controls[0].Controls.OfType<TextBox>().Last(b => b.Text.Length == 0).Focus();
+			Pump();
+			string key = mCache.PutImage(new Bitmap(6, 3), "inserted.png", "Imported Images");
+			Assert.True(mEditor.InsertImage(mCache.GetImagePath(key), 3, 6));
+			Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:section[@a:href='property:Example']/d:para/d:mediaobject//d:imagedata[@fileref='" + key + "']", ns));
 		}
 
 		[Fact]

@@ -460,8 +460,14 @@ namespace Jaltetor.TechWriter
 		{
 			using (SplashForm about = new SplashForm(this, mLicense, true))
 			{
-				about.Click += delegate { about.Close(); };
-				about.Deactivate += delegate { about.Close(); };
+				// The splash has no buttons in preview: a click on it, or leaving it, closes it.
+				EventHandler close = delegate { about.Close(); };
+				about.Click += close;
+				foreach (Control control in about.Controls)
+				{
+					control.Click += close;
+				}
+				about.Deactivate += close;
 				about.ShowDialog(this);
 			}
 		}
