@@ -239,5 +239,30 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.Equal("order", moved.ItemName);
 			Assert.Equal("Kept text.", moved.Xml.InnerText);
 		}
+
+		[Fact]
+		public void SourcePropertiesRenameTheSource()
+		{
+			Select("shop");
+			Timer answer = new Timer();
+			answer.Interval = 100;
+			answer.Tick += delegate
+			{
+				SourceWizard wizard = Application.OpenForms.OfType<SourceWizard>().FirstOrDefault();
+				if (wizard != null)
+				{
+					answer.Stop();
+					Named<TextBox>(wizard, "mNameBox").Text = "store";
+					Named<Button>(wizard, "mNextButton").PerformClick();
+					Named<Button>(wizard, "mFinishButton").PerformClick();
+				}
+			};
+			answer.Start();
+			mWindow.SourceProperties();
+
+			Assert.Equal("store", Shop(mWindow.Project).Name);
+			Assert.NotNull(Node("store"));
+			Assert.True(mWindow.Project.IsDirty);
+		}
 	}
 }
