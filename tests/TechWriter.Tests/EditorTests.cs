@@ -41,7 +41,7 @@ namespace Jaltetor.TechWriter.Tests
 			// The editor shows its document once its activation timer has run.
 			for (int i = 0; i < 200 && mEditor.Controls.Count == 0; i++)
 			{
-				Pump();
+				Fixtures.Pump();
 			}
 		}
 
@@ -49,15 +49,6 @@ namespace Jaltetor.TechWriter.Tests
 		{
 			mForm.Dispose();
 			mCache.Close();
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(1);
-			}
 		}
 
 		private TextBox Box(string text)
@@ -69,7 +60,7 @@ namespace Jaltetor.TechWriter.Tests
 		private void Focus(string text)
 		{
 			Box(text).Focus();
-			Pump();
+			Fixtures.Pump();
 		}
 
 		private XmlDocument Export(out XmlNamespaceManager ns)
@@ -116,21 +107,21 @@ namespace Jaltetor.TechWriter.Tests
 			mEditor.InsertRowsBelow();
 			Focus("a");
 			mEditor.InsertColumnsRight();
-			Pump();
+			Fixtures.Pump();
 			XmlDocument doc = Export(out ns);
 			Assert.Equal(2, doc.SelectNodes("//d:tr", ns).Count);
 			Assert.Equal(3, doc.SelectNodes("//d:tr[1]/d:td", ns).Count);
 			Focus("1");
 			mEditor.DeleteColumns();
-			Pump();
+			Fixtures.Pump();
 			Assert.Equal(2, Export(out ns).SelectNodes("//d:tr[1]/d:td", ns).Count);
 			Focus("a");
 			mEditor.DeleteTable();
-			Pump();
+			Fixtures.Pump();
 			Assert.Null(Export(out ns).SelectSingleNode("//d:informaltable", ns));
 			Focus("First");
 			mEditor.InsertTable(2, 3, true);
-			Pump();
+			Fixtures.Pump();
 			Assert.Equal(3, Export(out ns).SelectNodes("//d:informaltable/d:col", ns).Count);
 		}
 
@@ -140,21 +131,21 @@ namespace Jaltetor.TechWriter.Tests
 			XmlNamespaceManager ns;
 			Focus("First");
 			Assert.True(mEditor.SetStyle("sect1"));
-			Pump();
+			Fixtures.Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:bridgehead[@renderas='sect1'][.='First paragraph.']", ns));
 			Focus("Heading");
 			Assert.True(mEditor.InsertField("page-number", "Current Page Number", "#"));
-			Pump();
+			Fixtures.Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//processing-instruction('twfield')", ns));
 			Focus("One");
 			mEditor.SelectionNumbering = true;
-			Pump();
+			Fixtures.Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:orderedlist/d:listitem[d:para='One']", ns));
 			mEditor.Controls[0].Controls.OfType<TextBox>().Last(b => b.Text.Length == 0).Focus();
-			Pump();
+			Fixtures.Pump();
 			string key = mCache.PutImage(new Bitmap(6, 3), "inserted.png", "Imported Images");
 			Assert.True(mEditor.InsertImage(mCache.GetImagePath(key), 3, 6));
-			Pump();
+			Fixtures.Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:section[@a:href='property:Example']/d:para/d:mediaobject//d:imagedata[@fileref='" + key + "']", ns));
 		}
 
@@ -163,7 +154,7 @@ namespace Jaltetor.TechWriter.Tests
 		{
 			Focus("First");
 			mEditor.Reset();
-			Pump();
+			Fixtures.Pump();
 			XmlNamespaceManager ns;
 			Assert.Equal("reset", Export(out ns).SelectSingleNode("//@a:type", ns).Value);
 		}

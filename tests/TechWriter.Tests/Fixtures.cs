@@ -22,6 +22,26 @@ namespace Jaltetor.TechWriter.Tests
 			return folder;
 		}
 
+		/// <summary>
+		/// The licence provider keeps the first licence for the whole process; this forgets it.
+		/// </summary>
+		public static void ForgetLicense()
+		{
+			typeof(TechWriterLicenseProvider).GetField("mLicense", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		}
+
+		/// <summary>
+		/// Lets the forms handle what is waiting for them.
+		/// </summary>
+		public static void Pump()
+		{
+			for (int i = 0; i < 10; i++)
+			{
+				System.Windows.Forms.Application.DoEvents();
+				System.Threading.Thread.Sleep(1);
+			}
+		}
+
 		public static TechWriterLicense Trial()
 		{
 			return new TechWriterLicense("", "", LicenseType.Trial, 1);

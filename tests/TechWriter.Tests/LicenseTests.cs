@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 using Jaltetor.TechWriter.Common;
 using Xunit;
@@ -14,8 +13,7 @@ namespace Jaltetor.TechWriter.Tests
 	{
 		public LicenseTests()
 		{
-			// The provider keeps the first licence for the whole process.
-			typeof(TechWriterLicenseProvider).GetField("mLicense", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Fixtures.ForgetLicense();
 		}
 
 		[Fact]

@@ -22,13 +22,13 @@ namespace Jaltetor.TechWriter.Tests
 		{
 			Properties.Settings settings = new Properties.Settings();
 			settings.TrialStartDate = Encryption.Encrypt(XmlConvert.ToString(DateTime.Now, XmlDateTimeSerializationMode.Utc));
-			typeof(TechWriterLicenseProvider).GetField("mLicense", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+			Fixtures.ForgetLicense();
 			mWindow = new MainForm(settings);
 			mWindow.Show();
 			SchemaProject project = Fixtures.ShopProject(out mFolder);
 			project.Save(project.Path);
 			mWindow.OpenProject(project.Path);
-			Pump();
+			Fixtures.Pump();
 		}
 
 		public void Dispose()
@@ -36,14 +36,6 @@ namespace Jaltetor.TechWriter.Tests
 			mWindow.Project.IsDirty = false;
 			mWindow.Close();
 			mWindow.Dispose();
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Application.DoEvents();
-			}
 		}
 
 		private static IEnumerable<T> Find<T>(Control root) where T : Control
@@ -87,7 +79,7 @@ namespace Jaltetor.TechWriter.Tests
 		private void Select(string text)
 		{
 			Node(text).TreeView.SelectedNode = Node(text);
-			Pump();
+			Fixtures.Pump();
 		}
 
 		private TextBox EditorBox(string text)
@@ -161,7 +153,7 @@ namespace Jaltetor.TechWriter.Tests
 			Select("order");
 			TextBox description = EditorBox(from);
 			description.Focus();
-			Pump();
+			Fixtures.Pump();
 			description.Text = to;
 			Find<XmlEditor.XmlEditorControl>(mWindow).First().InvokeTextChanged();
 			Select("item");
