@@ -78,6 +78,31 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void BuyHandsTheStoreUrlToTheBrowser()
+		{
+			string folder = Fixtures.NewFolder();
+			string opened = Path.Combine(folder, "opened");
+			File.WriteAllText(Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(folder, "xdg-open")).WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+			try
+			{
+				MainForm product = new MainForm(new Properties.Settings());
+				Assert.Equal(1928, TechWriterLicenseProvider.Buy(product, "XML Schema", product.License));
+				for (int i = 0; i < 500 && !File.Exists(opened); i++)
+				{
+					System.Threading.Thread.Sleep(10);
+				}
+				Assert.StartsWith("http://store.esellerate.net/s.aspx?s=", File.ReadAllText(opened));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+		}
+
+		[Fact]
 		public void InstallerWritesTrackingCodeAndTrialStartIntoTheConfig()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

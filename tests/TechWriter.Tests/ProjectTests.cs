@@ -115,13 +115,14 @@ namespace Jaltetor.TechWriter.Tests
 			string folder;
 			SchemaProject project = Fixtures.ShopProject(out folder);
 			SchemaSource source = (SchemaSource)project.Sources[0];
-			Annotation annotation = Describe(source, "order", "See <d:link linkend='Elements.shop'>the elements</d:link>.");
+			Annotation annotation = Describe(source, "order", "See <d:link linkend='Elements.shop'>the elements</d:link> and <d:link linkend='Elements.shop#item'>item</d:link>.");
 
 			source.Name = "store";
 			project.RenameSource("shop", "store");
 
-			Assert.Equal("See the elements.", annotation.Xml.InnerText);
+			Assert.Equal("See the elements and item.", annotation.Xml.InnerText);
 			Assert.Contains("Elements.store\"", annotation.Xml.InnerXml.Replace("'", "\""));
+			Assert.Contains("Elements.store#item\"", annotation.Xml.InnerXml.Replace("'", "\""));
 		}
 
 		[Fact]

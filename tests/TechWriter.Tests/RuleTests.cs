@@ -18,6 +18,7 @@ namespace Jaltetor.TechWriter.Tests
 		[InlineData(CommentModel.HtmlEncoded, "&lt;p&gt;Sum &lt;b&gt;one&lt;/b&gt;.&lt;/p&gt;")]
 		[InlineData(CommentModel.JavaDoc, "Sum <b>one</b>.\n@param x The x.")]
 		[InlineData(CommentModel.XmlComments, "<summary>Sum <b>one</b>.</summary><param name=\"x\">The x.</param>")]
+		[InlineData(CommentModel.XmlComments, "<summary xmlns=\"urn:example:shop\">Sum <b>one</b>.</summary>")]
 		[InlineData(CommentModel.PlainText, "Sum one.")]
 		public void EveryCommentModelGivesTheSummary(CommentModel model, string comment)
 		{

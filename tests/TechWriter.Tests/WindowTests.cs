@@ -163,6 +163,12 @@ namespace Jaltetor.TechWriter.Tests
 		public void AnnotationsExportAndImportThroughTheWindow()
 		{
 			string text = "An order of one customer.";
+			Annotation description = new Annotation("Sources", string.Empty, AnnotationType.Description);
+			description.Xml = new DocBookFragment("The shop's orders.");
+			mWindow.Project.Annotations.Add(description);
+			Annotation remarks = new Annotation(SchemaSource.ElementItems, "customer [element order]", AnnotationType.Remarks);
+			remarks.Xml = DocBookFragment.ParseXml("<d:para xmlns:d='http://docbook.org/ns/docbook'>Kept for a year.</d:para>");
+			Shop(mWindow.Project).Annotations.Add(remarks);
 			foreach (string file in new[] { "annotations.csv", "annotations.xml" })
 			{
 				string path = Path.Combine(mFolder, file);
@@ -170,10 +176,34 @@ namespace Jaltetor.TechWriter.Tests
 				mWindow.ExportAnnotations(path);
 				EditOrderDescription("Exported " + file, "Changed.");
 				mWindow.ImportAnnotations(path);
-				Annotation imported = Shop(mWindow.Project).Annotations.Single(a => a.ItemName == "order" && a.AnnotationType == AnnotationType.Description);
+				List<Annotation> annotations = Shop(mWindow.Project).Annotations;
+				Annotation imported = annotations.Single(a => a.ItemName == "order" && a.AnnotationType == AnnotationType.Description);
 				Assert.Equal("Exported " + file, imported.Xml.InnerText.Trim());
+				Assert.Equal("Kept for a year.", annotations.Single(a => a.ItemName == remarks.ItemName && a.AnnotationType == AnnotationType.Remarks).Xml.InnerText.Trim());
+				Assert.DoesNotContain(annotations, a => a.ItemName == remarks.ItemName && a.AnnotationType == AnnotationType.Description && a.Xml != null && a.Xml.InnerText.Length > 0);
+				Assert.Equal("The shop's orders.", mWindow.Project.Annotations.Single(a => a.AnnotationType == AnnotationType.Description).Xml.InnerText.Trim());
 				text = "Exported " + file;
 			}
+		}
+
+		[Fact]
+		public void AnEditInAnOutputsSettingsMarksTheProjectAndShowsInTheList()
+		{
+			mWindow.Project.Outputs.Add(new DocBookOutput("DocBook", "shop"));
+			mWindow.SaveProject(mWindow.Project.Path);
+			mWindow.OpenProject(mWindow.Project.Path);
+			Named<TabControl>(mWindow, "mTabs").SelectedIndex = 2;
+			DataGridView list = Named<DataGridView>(mWindow, "mOutputGrid");
+			list.CurrentCell = list.Rows[0].Cells[0];
+			Fixtures.Pump();
+
+			PropertyGrid grid = Find<PropertyGrid>(mWindow).Single();
+			System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)["Name"].SetValue(grid.SelectedObject, "Manual");
+			typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(grid, new object[] { new PropertyValueChangedEventArgs(null, "DocBook") });
+
+			Assert.True(mWindow.Project.IsDirty);
+			Assert.Equal("Manual", list.Rows[0].Cells[0].Value);
 		}
 
 		[Fact]

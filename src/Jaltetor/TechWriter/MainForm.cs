@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Data;
@@ -335,6 +336,22 @@ namespace Jaltetor.TechWriter
 			{
 				writer.WriteStartElement("Annotations");
 				writer.WriteAttributeString("model", CommentModel.Html.ToString());
+				// The project's title and description come first, in the top-level Annotation that
+				// ImportXml reads them from.
+				Dictionary<string, Annotation> annotations = Annotation.ListToDictionary(mProject.Annotations);
+				string title = Annotation.GetText(annotations, new Annotation("Sources", string.Empty, AnnotationType.Title), null);
+				CommentBlock block = new CommentBlock();
+				block.Summary = Annotation.GetXml(annotations, new Annotation("Sources", string.Empty, AnnotationType.Description), null);
+				if (title != null || block.Summary != null)
+				{
+					writer.WriteStartElement("Annotation");
+					if (title != null)
+					{
+						writer.WriteAttributeString("title", title);
+					}
+					block.FormatToXml(CommentModel.Html, false, writer);
+					writer.WriteEndElement();
+				}
 				foreach (Source source in mProject.Sources)
 				{
 					source.WriteAnnotationsToXml(mProject, writer, CommentModel.Html);

@@ -464,6 +464,13 @@ namespace Jaltetor.TechWriter
 
         private void group_TextChanged(object sender, EventArgs e)
         {
+            // An edit in the output's settings marks the project, and the list shows the output's
+            // current name.
+            if (mOutputGrid.CurrentRow != null)
+            {
+                mOutputGrid.CurrentRow.Cells[0].Value = mSettings.Outputs[mOutputGrid.CurrentRow.Index].Name;
+            }
+            UpdateProject();
         }
 
         private void OutputTab_Resize(object sender, EventArgs e)

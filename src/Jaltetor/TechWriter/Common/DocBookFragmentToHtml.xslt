@@ -2,7 +2,7 @@
 <!--
   Turns the article that CommentBlock.WriteContentTo writes into HTML comment text, in the form
   that CommentBlock.FromHtml (through HtmlUtility) reads back:
-  * the summary first, as one paragraph, then the remarks;
+  * the summary first, as one paragraph (empty when there are only remarks), then the remarks;
   * every other section as a div whose class is the section role, and the name of a parameter,
     enumeration value, column or exception as a span with the class "title".
 -->
@@ -19,6 +19,10 @@
   </xsl:template>
 
   <xsl:template match="d:section[@role = 'summary' or @role = 'remarks']">
+    <!-- Remarks without a summary follow an empty paragraph, which is read back as the summary. -->
+    <xsl:if test="@role = 'remarks' and node() and not(preceding-sibling::d:section[@role = 'summary']/node())">
+      <p/>
+    </xsl:if>
     <xsl:call-template name="blocks">
       <xsl:with-param name="nodes" select="node()"/>
     </xsl:call-template>

@@ -897,13 +897,15 @@ namespace Jaltetor.TechWriter.Common
 					{
 						string value = fileRef.Value;
 						// fileref and linkend values follow the same prefix.sourceName form as
-						// image groups, and only the part after the first dot is replaced.
+						// image groups, and only the source name after the first dot is replaced;
+						// a '#' and the item name after it stay.
 						int pos = value.IndexOf('.');
+						int end = (value + "#").IndexOf('#', pos + 1);
 						if (pos != -1)
 						{
-							if (value.Substring(pos + 1) == oldName)
+							if (value.Substring(pos + 1, end - pos - 1) == oldName)
 							{
-								fileRef.Value = value.Substring(0, pos + 1) + newName;
+								fileRef.Value = value.Substring(0, pos + 1) + newName + value.Substring(end);
 							}
 						}
 					}
@@ -917,11 +919,12 @@ namespace Jaltetor.TechWriter.Common
 					{
 						string value = linkEnd.Value;
 						int pos = value.IndexOf('.');
+						int end = (value + "#").IndexOf('#', pos + 1);
 						if (pos != -1)
 						{
-							if (value.Substring(pos + 1) == oldName)
+							if (value.Substring(pos + 1, end - pos - 1) == oldName)
 							{
-								linkEnd.Value = value.Substring(0, pos + 1) + newName;
+								linkEnd.Value = value.Substring(0, pos + 1) + newName + value.Substring(end);
 							}
 						}
 					}

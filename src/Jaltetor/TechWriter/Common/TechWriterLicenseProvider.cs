@@ -126,7 +126,16 @@ public class TechWriterLicenseProvider : LicenseProvider {
 			}
 		}
 		catch (Win32Exception) {
-			// Returns -1 when no browser or handler could be started for the URL.
+			// On Unix, where shell execution cannot open a URL, xdg-open hands it to the
+			// desktop's browser. Returns -1 when no browser or handler could be started for the URL.
+			if (Environment.OSVersion.Platform == PlatformID.Unix) {
+				try {
+					Process.Start("xdg-open", "\"" + registryUrl + "\"");
+					return 1928;
+				}
+				catch (Win32Exception) {
+				}
+			}
 			return -1;
 		}
 	}

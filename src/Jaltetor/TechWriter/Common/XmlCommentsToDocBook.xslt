@@ -4,7 +4,9 @@
   DocBook 5 that CommentBlock.FromXmlComments reads: a section with the role "comments" holding
   one section per summary, remarks, example and returns, and container sections (params, enums,
   columns, exceptions) holding one titled section per param, enum, column and exception.
-  The HTML that documentation tools accept inside comments is read as well.
+  The sections are found by local name, so comments that a schema's default namespace puts in
+  that namespace are read too. The HTML that documentation tools accept inside comments is read
+  as well.
   White space is read as HTML reads it, except in code.
 -->
 <xsl:stylesheet version="1.0"
@@ -20,25 +22,25 @@
 
   <xsl:template match="/">
     <d:section role="comments">
-      <xsl:for-each select="//summary | //remarks | //example | //returns">
+      <xsl:for-each select="//*[local-name() = 'summary' or local-name() = 'remarks' or local-name() = 'example' or local-name() = 'returns']">
         <d:section role="{local-name()}">
           <xsl:apply-templates/>
         </d:section>
       </xsl:for-each>
       <xsl:call-template name="group">
-        <xsl:with-param name="items" select="//param"/>
+        <xsl:with-param name="items" select="//*[local-name() = 'param']"/>
         <xsl:with-param name="role" select="'param'"/>
       </xsl:call-template>
       <xsl:call-template name="group">
-        <xsl:with-param name="items" select="//enum"/>
+        <xsl:with-param name="items" select="//*[local-name() = 'enum']"/>
         <xsl:with-param name="role" select="'enum'"/>
       </xsl:call-template>
       <xsl:call-template name="group">
-        <xsl:with-param name="items" select="//column"/>
+        <xsl:with-param name="items" select="//*[local-name() = 'column']"/>
         <xsl:with-param name="role" select="'column'"/>
       </xsl:call-template>
       <xsl:call-template name="group">
-        <xsl:with-param name="items" select="//exception"/>
+        <xsl:with-param name="items" select="//*[local-name() = 'exception']"/>
         <xsl:with-param name="role" select="'exception'"/>
       </xsl:call-template>
     </d:section>
