@@ -181,6 +181,7 @@ namespace Jaltetor.TechWriter.Tests
 				Assert.Equal("Exported " + file, imported.Xml.InnerText.Trim());
 				Assert.Equal("Kept for a year.", annotations.Single(a => a.ItemName == remarks.ItemName && a.AnnotationType == AnnotationType.Remarks).Xml.InnerText.Trim());
 				Assert.DoesNotContain(annotations, a => a.ItemName == remarks.ItemName && a.AnnotationType == AnnotationType.Description && a.Xml != null && a.Xml.InnerText.Length > 0);
+				Assert.DoesNotContain(annotations, a => a.ItemType == SchemaSource.SourceItems && a.AnnotationType == AnnotationType.Description);
 				Assert.Equal("The shop's orders.", mWindow.Project.Annotations.Single(a => a.AnnotationType == AnnotationType.Description).Xml.InnerText.Trim());
 				text = "Exported " + file;
 			}

@@ -240,6 +240,9 @@ namespace Jaltetor.TechWriter.Schema {
             // The source header is described with the source's Name. Category headers below use an
             // empty name, so their annotations are keyed by item type alone.
             Summary defaultSummary = new Summary(String.Empty, null, this.Name, null);
+            // The source's own description is the fallback, as an item's own is for the items
+            // below, so an import does not replace it with nothing.
+            defaultSummary.Description = this.Description;
             // One block is reused for every header, and only Summary is reassigned, so nothing but
             // summaries is written through it.
             CommentBlock block = new CommentBlock();
