@@ -693,9 +693,13 @@ namespace mshtml
 			}
 			else
 			{
-				if (block == EditingHost(block) || block.LocalName == "td" || block.LocalName == "th")
+				if (block.LocalName == "td" || block.LocalName == "th")
 				{
 					return false;
+				}
+				if (block == EditingHost(block))
+				{
+					block = Paragraph(block);
 				}
 				XmlElement newItem = mDom.CreateElement("li");
 				XmlNode previous = block.PreviousSibling;
@@ -712,6 +716,25 @@ namespace mshtml
 				newItem.AppendChild(block);
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The text typed into a region or a cell itself (its content beside its blocks) goes into
+		/// a new paragraph at its start, which gets the caret.
+		/// </summary>
+		private HtmlElement Paragraph(HtmlElement block)
+		{
+			HtmlElement para = (HtmlElement)mDom.CreateElement("p");
+			foreach (XmlNode node in new ChildNodeCollection(block))
+			{
+				if (!(node is HtmlElement && Surface.IsBlock(node.LocalName)))
+				{
+					para.AppendChild(node);
+				}
+			}
+			block.InsertBefore(para, block.FirstChild);
+			Caret = para;
+			return para;
 		}
 
 		/// <summary>
