@@ -190,10 +190,11 @@ namespace mshtml
 	}
 
 	/// <summary>
-	/// A block's text as its text box shows it: the block's text nodes one after another, where a
-	/// white-space run holding a line break or tab shows as one space, and not at all at either
-	/// end (pre shows everything). Edits in those terms are made on the text nodes; text inside a
-	/// non-editable element (a field) is never changed, only removed with its element.
+	/// A block's text as its text box shows it: the text nodes of the block's own content (outside
+	/// the blocks it holds) one after another, where a white-space run holding a line break or tab
+	/// shows as one space, and not at all at either end (pre shows everything). Edits in those
+	/// terms are made on the text nodes; text inside a non-editable element (a field) is never
+	/// changed, only removed with its element.
 	/// </summary>
 	internal class BlockText
 	{
@@ -209,7 +210,7 @@ namespace mshtml
 		{
 			mBlock = block;
 			StringBuilder all = new StringBuilder();
-			foreach (XmlNode node in block.SelectNodes(".//text()"))
+			foreach (XmlNode node in block.SelectNodes(".//text()" + Surface.OwnContent(block)))
 			{
 				mNodes.Add((XmlText)node);
 				mNodeStarts.Add(all.Length);

@@ -176,6 +176,11 @@ namespace mshtml
 			}
 			int indent = name == "ul" || name == "ol" || name == "blockquote" || name == "dd" ? 20 : 0;
 			int used = 0;
+			// Text beside the blocks (typed before a table or an image was put in) shows first.
+			if (Array.IndexOf(TextBlockTags, name) >= 0 && new BlockText(element).Text.Trim().Length > 0)
+			{
+				used = AddBlock((HtmlElement)element, x + indent, y, width - indent);
+			}
 			foreach (XmlNode child in element.ChildNodes)
 			{
 				if (child is XmlElement)
@@ -189,6 +194,14 @@ namespace mshtml
 		private static string BlockTest()
 		{
 			return "self::" + string.Join(" or self::", BlockTags);
+		}
+
+		/// <summary>
+		/// A predicate for the nodes of a block's own content, outside the blocks it holds.
+		/// </summary>
+		internal static string OwnContent(XmlElement block)
+		{
+			return "[count(ancestor::*[" + BlockTest() + "]) = " + block.SelectNodes("ancestor-or-self::*[" + BlockTest() + "]").Count + "]";
 		}
 
 		/// <summary>
@@ -229,7 +242,7 @@ namespace mshtml
 			Controls.Add(control);
 			int used = height + 4;
 
-			foreach (XmlNode node in block.SelectNodes(".//img"))
+			foreach (XmlNode node in block.SelectNodes(".//img" + OwnContent(block)))
 			{
 				Label image = new Label();
 				image.AutoSize = true;
