@@ -738,6 +738,39 @@ namespace mshtml
 		}
 
 		/// <summary>
+		/// Return: the selected text goes, the block ends at the caret and what follows goes into
+		/// a new block of the same kind after it, which gets the caret. In a region or a cell
+		/// itself, the text first gets its paragraph.
+		/// </summary>
+		internal void NewParagraph(HtmlElement block, int start, int length)
+		{
+			if (block == EditingHost(block) || block.LocalName == "td" || block.LocalName == "th")
+			{
+				block = Paragraph(block);
+			}
+			XmlElement mark = mDom.CreateElement("br");
+			new BlockText(block).Insert(start, length, new List<XmlNode>(new XmlNode[] { mark }));
+			XmlNode first = mark;
+			XmlNode parent;
+			do
+			{
+				parent = first.ParentNode;
+				XmlNode part = parent.CloneNode(false);
+				while (first != null)
+				{
+					XmlNode next = first.NextSibling;
+					part.AppendChild(first);
+					first = next;
+				}
+				parent.ParentNode.InsertAfter(part, parent);
+				first = part;
+			}
+			while (parent != block);
+			mark.ParentNode.RemoveChild(mark);
+			Select((HtmlElement)first);
+		}
+
+		/// <summary>
 		/// A list item moves into a list inside the item before it; another block moves into a
 		/// blockquote.
 		/// </summary>

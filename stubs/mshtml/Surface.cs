@@ -224,6 +224,7 @@ namespace mshtml
 				box.Text = text;
 				box.Tag = block;
 				box.Enter += new EventHandler(Box_Enter);
+				box.KeyDown += new KeyEventHandler(Box_KeyDown);
 				box.TextChanged += new EventHandler(Box_TextChanged);
 				mBoxes[block] = box;
 				control = box;
@@ -293,6 +294,22 @@ namespace mshtml
 			if (!mRebuilding)
 			{
 				mDocument.SetCaret((HtmlElement)((TextBox)sender).Tag);
+			}
+		}
+
+		/// <summary>
+		/// Return outside pre starts a new paragraph.
+		/// </summary>
+		private void Box_KeyDown(object sender, KeyEventArgs e)
+		{
+			TextBox box = (TextBox)sender;
+			if (e.KeyData == Keys.Return && !box.AcceptsReturn)
+			{
+				int start;
+				int length;
+				GetSelection((HtmlElement)box.Tag, out start, out length);
+				mDocument.NewParagraph((HtmlElement)box.Tag, start, length);
+				e.SuppressKeyPress = true;
 			}
 		}
 
