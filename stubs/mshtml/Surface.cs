@@ -220,6 +220,8 @@ namespace mshtml
 				box.Multiline = true;
 				box.WordWrap = true;
 				box.AcceptsReturn = block.LocalName == "pre";
+				// Without Mono's own Undo/Cut/Copy/Paste menu, the editor's menu shows.
+				box.ContextMenu = null;
 				box.TextAlign = align == "center" ? HorizontalAlignment.Center : align == "right" ? HorizontalAlignment.Right : HorizontalAlignment.Left;
 				box.Text = text;
 				box.Tag = block;
