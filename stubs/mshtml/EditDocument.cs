@@ -1,9 +1,11 @@
 // Stand-in for Internet Explorer's MSHTML editing engine: the document object. It holds the DOM
 // of the HTML written to it, the selection (the focused block of its surface, or a selected
-// image), the engine's connection points and its editing commands. A command acts on the focused
-// block, or on the text selected in it where the block's text allows.
+// image), the engine's connection points and its editing and print commands. A command acts on
+// the focused block, or on the text selected in it where the block's text allows.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
@@ -436,12 +438,17 @@ namespace mshtml
 		private static readonly int[] SupportedCommands = { 17, 31, 43, 52, 56, 2186, 2230, 2247, 2248 };
 
 		/// <summary>
-		/// The engine's numbered commands: Delete, SelectAll, Undo, Bold, Italic, Indent,
-		/// RemoveFormat, Subscript, Superscript. The others (printing, find, colours, save, stop,
-		/// compose settings) are not supported.
+		/// The engine's numbered commands: Print, Delete, SelectAll, Undo, Bold, Italic, Indent,
+		/// RemoveFormat, Subscript, Superscript. The others (print preview, find, colours, save,
+		/// stop, compose settings) are not supported.
 		/// </summary>
 		public int Exec(ref Guid pguidCmdGroup, int nCmdID, int nCmdexecopt, object[] pvaIn, object[] pvaOut)
 		{
+			if (pguidCmdGroup == CGID_MSHTML && nCmdID == 27)
+			{
+				Print(nCmdexecopt != 2);
+				return 0;
+			}
 			if (pguidCmdGroup != CGID_MSHTML || Array.IndexOf(SupportedCommands, nCmdID) < 0)
 			{
 				return OLECMDERR_E_NOTSUPPORTED;
@@ -500,6 +507,43 @@ namespace mshtml
 			bool supported = pguidCmdGroup == CGID_MSHTML && Array.IndexOf(SupportedCommands, prgCmds.cmdID) >= 0;
 			prgCmds.cmdf = supported ? (EditableBlock != null ? 3 : 1) : 0;
 			return 0;
+		}
+
+		/// <summary>
+		/// Prints the document's text as the surface shows it, after the print dialog unless the
+		/// caller asks not to prompt. Where Mono finds no printer, its message shows.
+		/// </summary>
+		private void Print(bool prompt)
+		{
+			StringBuilder all = new StringBuilder();
+			foreach (Control control in mSurface.Controls)
+			{
+				all.AppendLine(control.Text);
+			}
+			string text = all.ToString();
+			PrintDocument document = new PrintDocument();
+			document.PrintPage += delegate(object sender, PrintPageEventArgs e)
+			{
+				int chars;
+				int lines;
+				e.Graphics.MeasureString(text, mSurface.Font, e.MarginBounds.Size, StringFormat.GenericDefault, out chars, out lines);
+				e.Graphics.DrawString(text.Substring(0, chars), mSurface.Font, Brushes.Black, e.MarginBounds, StringFormat.GenericDefault);
+				text = text.Substring(chars);
+				e.HasMorePages = text.Length > 0;
+			};
+			PrintDialog dialog = new PrintDialog();
+			dialog.Document = document;
+			try
+			{
+				if (!prompt || dialog.ShowDialog() == DialogResult.OK)
+				{
+					document.Print();
+				}
+			}
+			catch (InvalidPrinterException e)
+			{
+				MessageBox.Show(e.Message);
+			}
 		}
 
 		/// <summary>
