@@ -313,10 +313,10 @@ namespace Jaltetor.TechWriter.XmlEditor
                     if (propInfo.PropertyType == typeof(DocBookFragment))
                     {
                         // Content of a non-describable item is stored straight on the property,
-                        // without annotations.
+                        // without annotations; a reset region stores empty content.
                         if (!(item is IDescribable))
                         {
-                            propInfo.SetValue(item, new DocBookFragment(node.ChildNodes), null);
+                            propInfo.SetValue(item, type == "reset" ? new DocBookFragment() : new DocBookFragment(node.ChildNodes), null);
                             continue;
                         }
 
