@@ -61,9 +61,9 @@ namespace Jaltetor.TechWriter
 			// mFileMenu
 			// 
 			this.mFileMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-				new System.Windows.Forms.ToolStripMenuItem("&New", null, new System.EventHandler(this.mNewMenuItem_Click), System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.N),
-				new System.Windows.Forms.ToolStripMenuItem("&Open...", null, new System.EventHandler(this.mOpenMenuItem_Click), System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O),
-				new System.Windows.Forms.ToolStripMenuItem("&Save", null, new System.EventHandler(this.mSaveMenuItem_Click), System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.S),
+				new System.Windows.Forms.ToolStripMenuItem("&New", null, new System.EventHandler(this.mNewMenuItem_Click)) { ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.N },
+				new System.Windows.Forms.ToolStripMenuItem("&Open...", null, new System.EventHandler(this.mOpenMenuItem_Click)) { ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O },
+				new System.Windows.Forms.ToolStripMenuItem("&Save", null, new System.EventHandler(this.mSaveMenuItem_Click)) { ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.S },
 				new System.Windows.Forms.ToolStripMenuItem("Save &As...", null, new System.EventHandler(this.mSaveAsMenuItem_Click)),
 				new System.Windows.Forms.ToolStripSeparator(),
 				new System.Windows.Forms.ToolStripMenuItem("&Import Annotations...", null, new System.EventHandler(this.mImportMenuItem_Click)),
@@ -143,7 +143,7 @@ namespace Jaltetor.TechWriter
 			// mBuildMenu
 			// 
 			this.mBuildMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-				new System.Windows.Forms.ToolStripMenuItem("Build &All", null, new System.EventHandler(this.mBuildAllMenuItem_Click), System.Windows.Forms.Keys.F5),
+				new System.Windows.Forms.ToolStripMenuItem("Build &All", null, new System.EventHandler(this.mBuildAllMenuItem_Click)) { ShortcutKeys = System.Windows.Forms.Keys.F5 },
 				this.mBuildOutputMenuItem,
 				this.mViewOutputMenuItem});
 			this.mBuildMenu.DropDownOpening += new System.EventHandler(this.mBuildMenu_DropDownOpening);
