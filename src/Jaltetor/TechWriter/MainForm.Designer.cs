@@ -81,7 +81,7 @@ namespace Jaltetor.TechWriter
 				new System.Windows.Forms.ToolStripSeparator(),
 				new System.Windows.Forms.ToolStripMenuItem("&Remove Annotation", null, delegate { this.mAnnotateTab.RemoveAnnotation(); }),
 				new System.Windows.Forms.ToolStripSeparator(),
-				new System.Windows.Forms.ToolStripMenuItem("&Print...", null, delegate { this.mAnnotateTab.Print(); })});
+				new System.Windows.Forms.ToolStripMenuItem("Pr&int...", null, delegate { this.mAnnotateTab.Print(); })});
 			// 
 			// mInsertMenu
 			// 
@@ -122,7 +122,7 @@ namespace Jaltetor.TechWriter
 				new System.Windows.Forms.ToolStripSeparator(),
 				new System.Windows.Forms.ToolStripMenuItem("B&old", null, delegate { this.mAnnotateTab.Bold(); }),
 				new System.Windows.Forms.ToolStripMenuItem("&Italic", null, delegate { this.mAnnotateTab.Italics(); }),
-				new System.Windows.Forms.ToolStripMenuItem("Su&bscript", null, delegate { this.mAnnotateTab.Subscript(); }),
+				new System.Windows.Forms.ToolStripMenuItem("Subscrip&t", null, delegate { this.mAnnotateTab.Subscript(); }),
 				new System.Windows.Forms.ToolStripMenuItem("Su&perscript", null, delegate { this.mAnnotateTab.Superscript(); }),
 				new System.Windows.Forms.ToolStripSeparator(),
 				new System.Windows.Forms.ToolStripMenuItem("Align &Left", null, delegate { this.mAnnotateTab.AlignLeft(); }),
