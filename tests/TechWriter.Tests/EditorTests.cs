@@ -150,6 +150,32 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void TypedTextStaysBesideATableAndTakesAListAndReturn()
+		{
+			XmlNamespaceManager ns;
+			TextBox region = mEditor.Controls[0].Controls.OfType<TextBox>().Last(b => b.Text.Length == 0);
+			region.Focus();
+			Fixtures.Pump();
+			region.Text = "Typed";
+			Assert.True(mEditor.InsertTable(1, 2, false));
+			Fixtures.Pump();
+			Assert.Contains(mEditor.Controls[0].Controls.OfType<TextBox>(), b => b.Text == "Typed");
+			Focus("Typed");
+			mEditor.SelectionBullets = true;
+			Fixtures.Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:section[@a:href='property:Example']/d:itemizedlist/d:listitem[d:para='Typed']", ns));
+			Focus("First");
+			TextBox first = Box("First");
+			first.Select(first.Text.Length, 0);
+			// Return as the text box gets it from the keyboard (WM_KEYDOWN).
+			Message key = Message.Create(first.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
+			first.WindowTarget.OnMessage(ref key);
+			Fixtures.Pump();
+			mEditor.Controls[0].Controls.OfType<TextBox>().First(b => b.Focused).Text = "Second";
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:para[.='First paragraph.']/following-sibling::d:para[1][.='Second']", ns));
+		}
+
+		[Fact]
 		public void ResetMarksTheRegionReset()
 		{
 			Focus("First");
