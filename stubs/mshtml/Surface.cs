@@ -227,6 +227,7 @@ namespace mshtml
 				box.Tag = block;
 				box.Enter += new EventHandler(Box_Enter);
 				box.KeyDown += new KeyEventHandler(Box_KeyDown);
+				box.MouseDown += new MouseEventHandler(Box_MouseDown);
 				box.TextChanged += new EventHandler(Box_TextChanged);
 				mBoxes[block] = box;
 				control = box;
@@ -297,6 +298,14 @@ namespace mshtml
 			{
 				mDocument.SetCaret((HtmlElement)((TextBox)sender).Tag);
 			}
+		}
+
+		/// <summary>
+		/// A right click too puts the caret in the block, before the context menu opens.
+		/// </summary>
+		private void Box_MouseDown(object sender, MouseEventArgs e)
+		{
+			((TextBox)sender).Focus();
 		}
 
 		/// <summary>
