@@ -176,6 +176,11 @@ namespace mshtml
 			}
 			int indent = name == "ul" || name == "ol" || name == "blockquote" || name == "dd" ? 20 : 0;
 			int used = 0;
+			// Text beside the blocks (typed before a table or an image was put in) shows first.
+			if (Array.IndexOf(TextBlockTags, name) >= 0 && new BlockText(element).Text.Trim().Length > 0)
+			{
+				used = AddBlock((HtmlElement)element, x + indent, y, width - indent);
+			}
 			foreach (XmlNode child in element.ChildNodes)
 			{
 				if (child is XmlElement)
@@ -189,6 +194,14 @@ namespace mshtml
 		private static string BlockTest()
 		{
 			return "self::" + string.Join(" or self::", BlockTags);
+		}
+
+		/// <summary>
+		/// A predicate for the nodes of a block's own content, outside the blocks it holds.
+		/// </summary>
+		internal static string OwnContent(XmlElement block)
+		{
+			return "[count(ancestor::*[" + BlockTest() + "]) = " + block.SelectNodes("ancestor-or-self::*[" + BlockTest() + "]").Count + "]";
 		}
 
 		/// <summary>
@@ -207,10 +220,14 @@ namespace mshtml
 				box.Multiline = true;
 				box.WordWrap = true;
 				box.AcceptsReturn = block.LocalName == "pre";
+				// Without Mono's own Undo/Cut/Copy/Paste menu, the editor's menu shows.
+				box.ContextMenu = null;
 				box.TextAlign = align == "center" ? HorizontalAlignment.Center : align == "right" ? HorizontalAlignment.Right : HorizontalAlignment.Left;
 				box.Text = text;
 				box.Tag = block;
 				box.Enter += new EventHandler(Box_Enter);
+				box.KeyDown += new KeyEventHandler(Box_KeyDown);
+				box.MouseDown += new MouseEventHandler(Box_MouseDown);
 				box.TextChanged += new EventHandler(Box_TextChanged);
 				mBoxes[block] = box;
 				control = box;
@@ -229,7 +246,7 @@ namespace mshtml
 			Controls.Add(control);
 			int used = height + 4;
 
-			foreach (XmlNode node in block.SelectNodes(".//img"))
+			foreach (XmlNode node in block.SelectNodes(".//img" + OwnContent(block)))
 			{
 				Label image = new Label();
 				image.AutoSize = true;
@@ -280,6 +297,30 @@ namespace mshtml
 			if (!mRebuilding)
 			{
 				mDocument.SetCaret((HtmlElement)((TextBox)sender).Tag);
+			}
+		}
+
+		/// <summary>
+		/// A right click too puts the caret in the block, before the context menu opens.
+		/// </summary>
+		private void Box_MouseDown(object sender, MouseEventArgs e)
+		{
+			((TextBox)sender).Focus();
+		}
+
+		/// <summary>
+		/// Return outside pre starts a new paragraph.
+		/// </summary>
+		private void Box_KeyDown(object sender, KeyEventArgs e)
+		{
+			TextBox box = (TextBox)sender;
+			if (e.KeyData == Keys.Return && !box.AcceptsReturn)
+			{
+				int start;
+				int length;
+				GetSelection((HtmlElement)box.Tag, out start, out length);
+				mDocument.NewParagraph((HtmlElement)box.Tag, start, length);
+				e.SuppressKeyPress = true;
 			}
 		}
 
