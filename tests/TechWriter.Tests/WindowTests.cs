@@ -233,6 +233,18 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void RemoveAnnotationEmptiesTheCoverPage()
+		{
+			mWindow.Project.CoverPage.TopSection = new DocBookFragment("Draft");
+			Select("Cover Page");
+			EditorBox("Draft").Focus();
+			Fixtures.Pump();
+			ToolStripMenuItem edit = (ToolStripMenuItem)Find<MenuStrip>(mWindow).First().Items.Cast<ToolStripItem>().First(i => i.Text == "&Edit");
+			edit.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "&Remove Annotation").PerformClick();
+			Assert.Equal(string.Empty, mWindow.Project.CoverPage.TopSection.InnerText);
+		}
+
+		[Fact]
 		public void MismatchedAnnotationIsReassignedToTheChosenItem()
 		{
 			Annotation orphan = new Annotation(SchemaSource.ElementItems, "orders", AnnotationType.Description);
