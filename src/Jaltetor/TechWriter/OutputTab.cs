@@ -423,6 +423,7 @@ namespace Jaltetor.TechWriter
             mOmitDocumentSummary.DataBindings.Clear();
             mMarkMissingDescriptions.DataBindings.Clear();
             mLanguageFileBox.DataBindings.Clear();
+            mOutputStylesBox.DataBindings.Clear();
 
             mSettings = null;
         }

@@ -190,7 +190,7 @@ namespace Jaltetor.TechWriter
 			mExpired = license.Expired;
 
 			Version v = asm.GetName().Version;
-			mReleaseLabel.Text = String.Format( "Release {0}.{1} Build {2}", v.Minor, v.Revision, v.Build );
+			mReleaseLabel.Text = String.Format( "Release {0}.{1} Build {2}", v.Major, v.Minor, v.Build );
 
 			if (license.LicenseType == LicenseType.Trial && !preview)
 			{
