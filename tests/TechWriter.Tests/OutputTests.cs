@@ -18,9 +18,13 @@ namespace Jaltetor.TechWriter.Tests
 			return Build(output, null, out folder);
 		}
 
-		private static string Build(Output output, string heading1Font, out string folder)
+		private static string Build(Output output, string heading1Font, out string folder, Action<SchemaProject> change = null)
 		{
 			SchemaProject project = Fixtures.ShopProject(out folder);
+			if (change != null)
+			{
+				change(project);
+			}
 			if (heading1Font != null)
 			{
 				XmlDocument styles = project.GetOutputStyles();
@@ -85,6 +89,9 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.Contains("techwriter.hhc", listing);
 			Assert.Contains("techwriter.hhk", listing);
 			Assert.Contains(".html", listing);
+
+			chm = Build(new Help1Output("Help", "shop"), null, out folder, p => p.Sources[0].Name = "shop {draft}");
+			Assert.Contains("techwriter.hhc", Run("chmls", "list \"" + chm + "\""));
 		}
 
 		[Fact]

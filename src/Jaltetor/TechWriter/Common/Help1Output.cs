@@ -243,9 +243,9 @@ namespace Jaltetor.TechWriter.Common {
         if (mIncludeSearch)
           buttonStyles = "0x62520";
           
-        // The format argument replaces {0} with the button flags. The title is inserted unescaped,
-        // so a quote in it would break the field list.
-        chhpFile.WriteLine("MsdnHelp=\"" + settings.Title + "\",\"techwriter.hhc\",\"" + hhkFileName + "\",\"" + first + "\",\"" + first + "\",,,,,{0},220,0x387e,[86,51,872,558],,,,,,,0", buttonStyles);
+        // The button flags are the tenth field. The title is inserted unescaped, so a quote in it
+        // would break the field list.
+        chhpFile.WriteLine("MsdnHelp=\"" + settings.Title + "\",\"techwriter.hhc\",\"" + hhkFileName + "\",\"" + first + "\",\"" + first + "\",,,,," + buttonStyles + ",220,0x387e,[86,51,872,558],,,,,,,0");
         chhpFile.WriteLine("");
         chhpFile.WriteLine("[INFOTYPES]");
 
