@@ -133,6 +133,15 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.StartsWith("{\\rtf1", text);
 			Assert.Contains("order Element", text);
 			Assert.Contains("Georgia", text);
+
+			rtf = Build(new RtfOutput("RTF", "shop"), null, out folder, p =>
+			{
+				SchemaSource source = (SchemaSource)p.Sources[0];
+				Annotation table = new Annotation(SchemaSource.ElementItems, source.Elements.Find(e => e.LocalName == "order" && !e.IsLocal).Name, AnnotationType.Description);
+				table.Xml = DocBookFragment.ParseXml("<d:informaltable xmlns:d='http://docbook.org/ns/docbook'><d:tbody><d:tr><d:td>Alpha</d:td></d:tr><d:tr class='endGroup0'><d:td/></d:tr><d:tr><d:td>Omega</d:td></d:tr></d:tbody></d:informaltable>");
+				source.Annotations.Add(table);
+			});
+			Assert.Contains("Omega", File.ReadAllText(rtf));
 		}
 
 		[Fact]

@@ -434,13 +434,14 @@ namespace Jaltetor.TechWriter.Common
       }
 
       // Rows are deleted from the end of the table so that the indexes of rows still to be checked
-      // do not shift. endNdx is the body index plus 1.
+      // do not shift. endNdx is the body index plus 1, which is the table row when a header row
+      // takes row 0.
       for (int endNdx = bodyRows.Count; endNdx > 0; --endNdx)
       {
         XmlNode row = bodyRows[endNdx - 1];
 
         if ((row.Attributes["class"] != null) && row.Attributes["class"].Value.StartsWith("endGroup"))
-          table.DeleteRow(endNdx);
+          table.DeleteRow(headerRow.Count > 0 ? endNdx : endNdx - 1);
       }
 
       // A layout table sitting inside the cover gets three rows of fixed height 32. The package has
