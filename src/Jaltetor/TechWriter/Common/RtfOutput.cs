@@ -806,6 +806,7 @@ namespace Jaltetor.TechWriter.Common
 
           para.Clear();
           RenderProcessingInstruction(para, node);
+          doc.Add(para);
 
           continue;
         }
