@@ -702,23 +702,23 @@ namespace Jaltetor.TechWriter.Common
         {
           case "px":
           case "":
-            return size/26*96;
+            return size/96*72;
 
           case "in":
-            return size*96;
+            return size*72;
 
           case "cm":
-            return size/2.54f*96;
+            return size/2.54f*72;
 
           case "mm":
-            return size/25.4f*96;
+            return size/25.4f*72;
 
           case "pt":
             // Points pass through unchanged, so "12pt" gives 12; one em counts as 9 points.
             return size;
 
           case "pc":
-            return size/6*96;
+            return size/6*72;
 
           case "em":
             return size*9;
