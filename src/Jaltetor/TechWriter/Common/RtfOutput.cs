@@ -1082,7 +1082,10 @@ namespace Jaltetor.TechWriter.Common
                 para = null;
               }
 
-              cell.Add(RenderTable(node));
+              IElement cellTable = RenderTable(node);
+
+              if (cellTable != null)
+                cell.Add(cellTable);
 
               break;
 
