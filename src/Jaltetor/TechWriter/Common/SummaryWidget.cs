@@ -79,6 +79,15 @@ namespace Jaltetor.TechWriter.Common
                     if (column.Name == "column")
                     {
                         XPathNavigator property = entry.SelectSingleNode(column.Value);
+
+                        // An object without the property gets an empty cell, so the row keeps its
+                        // column count.
+                        if (property == null)
+                        {
+                            writer.WriteElementString("td", "");
+                            continue;
+                        }
+
                         Annotation annotation = mContext.AnnotationCache.GetAnnotation(property, mContext.Source);
 
                         writer.WriteStartElement("td");
@@ -90,7 +99,9 @@ namespace Jaltetor.TechWriter.Common
                         // property's own value.
                         writer.WriteAttributeString("a", "type", "http://www.w3.org/1999/xlink", annotation == null ? "default" : "annotated");
 
-                        string text = property.TypedValue as string;
+                        // A property with child elements has no string value; in untyped XML its
+                        // typed value would be the flattened text of those children.
+                        string text = property.SelectSingleNode("*") == null ? property.Value : null;
 
                         if (text != null)
                         {
