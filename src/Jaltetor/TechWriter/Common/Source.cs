@@ -677,13 +677,14 @@ namespace Jaltetor.TechWriter.Common
                 System.Xml.XmlReaderSettings rs = new System.Xml.XmlReaderSettings();
                 // Reads the whole generated file once with default reader settings. A malformed
                 // document throws from Read, so the build fails here rather than leaving a broken
-                // file for the user. The reader is closed only if every Read succeeds.
-                System.Xml.XmlReader s = System.Xml.XmlReader.Create(OutputFolder + "\\" + FileName, rs);
-                while (!s.EOF)
+                // file for the user. The reader is closed either way.
+                using (System.Xml.XmlReader s = System.Xml.XmlReader.Create(OutputFolder + "\\" + FileName, rs))
                 {
-                    s.Read();
+                    while (!s.EOF)
+                    {
+                        s.Read();
+                    }
                 }
-                s.Close();
             }
             catch (System.Xml.Schema.XmlSchemaValidationException ex)
             {
