@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml;
 using Jaltetor.TechWriter.Common;
 using Jaltetor.TechWriter.Schema;
@@ -142,6 +144,24 @@ namespace Jaltetor.TechWriter.Tests
 				source.Annotations.Add(table);
 			});
 			Assert.Contains("Omega", File.ReadAllText(rtf));
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				rtf = Build(new RtfOutput("RTF", "shop"), null, out folder, p =>
+				{
+					XmlDocument styles = p.GetOutputStyles();
+					styles.SelectSingleNode("//*[@name='Heading1']/*[@name='font-size']").InnerText = "20.5pt";
+					p.OutputStyles = Path.ChangeExtension(p.Path, ".xsl");
+					styles.Save(p.OutputStyles);
+				});
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Matches(@"\\fs40\\[^;]*heading 1;", File.ReadAllText(rtf));
 		}
 
 		[Fact]

@@ -694,7 +694,7 @@ namespace Jaltetor.TechWriter.Common
       if (ml.Success)
       {
         // A leading "0" lets ".5" and an empty number parse, as "0.5" and "0".
-        float size = Convert.ToSingle("0" + ml.Groups[1].Value); // Prepend 0 to prevent "." parse error
+        float size = Convert.ToSingle("0" + ml.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
 
         string units = ml.Groups[3].Value;
 
@@ -741,7 +741,7 @@ namespace Jaltetor.TechWriter.Common
 
       if (ml.Success)
       {
-        float size = Convert.ToSingle("0" + ml.Groups[1].Value); // Prepend 0 to prevent "." parse error
+        float size = Convert.ToSingle("0" + ml.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
 
         string units = ml.Groups[3].Value;
 
