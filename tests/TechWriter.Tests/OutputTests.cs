@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml;
 using Jaltetor.TechWriter.Common;
 using Jaltetor.TechWriter.Schema;
@@ -18,9 +20,13 @@ namespace Jaltetor.TechWriter.Tests
 			return Build(output, null, out folder);
 		}
 
-		private static string Build(Output output, string heading1Font, out string folder)
+		private static string Build(Output output, string heading1Font, out string folder, Action<SchemaProject> change = null)
 		{
 			SchemaProject project = Fixtures.ShopProject(out folder);
+			if (change != null)
+			{
+				change(project);
+			}
 			if (heading1Font != null)
 			{
 				XmlDocument styles = project.GetOutputStyles();
@@ -85,6 +91,9 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.Contains("techwriter.hhc", listing);
 			Assert.Contains("techwriter.hhk", listing);
 			Assert.Contains(".html", listing);
+
+			chm = Build(new Help1Output("Help", "shop"), null, out folder, p => p.Sources[0].Name = "shop {draft}");
+			Assert.Contains("techwriter.hhc", Run("chmls", "list \"" + chm + "\""));
 		}
 
 		[Fact]
@@ -126,6 +135,33 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.StartsWith("{\\rtf1", text);
 			Assert.Contains("order Element", text);
 			Assert.Contains("Georgia", text);
+
+			rtf = Build(new RtfOutput("RTF", "shop"), null, out folder, p =>
+			{
+				SchemaSource source = (SchemaSource)p.Sources[0];
+				Annotation table = new Annotation(SchemaSource.ElementItems, source.Elements.Find(e => e.LocalName == "order" && !e.IsLocal).Name, AnnotationType.Description);
+				table.Xml = DocBookFragment.ParseXml("<d:informaltable xmlns:d='http://docbook.org/ns/docbook'><d:tbody><d:tr><d:td>Alpha</d:td></d:tr><d:tr class='endGroup0'><d:td/></d:tr><d:tr><d:td>Omega</d:td></d:tr></d:tbody></d:informaltable>");
+				source.Annotations.Add(table);
+			});
+			Assert.Contains("Omega", File.ReadAllText(rtf));
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				rtf = Build(new RtfOutput("RTF", "shop"), null, out folder, p =>
+				{
+					XmlDocument styles = p.GetOutputStyles();
+					styles.SelectSingleNode("//*[@name='Heading1']/*[@name='font-size']").InnerText = "20.5pt";
+					p.OutputStyles = Path.ChangeExtension(p.Path, ".xsl");
+					styles.Save(p.OutputStyles);
+				});
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Matches(@"\\fs40\\[^;]*heading 1;", File.ReadAllText(rtf));
 		}
 
 		[Fact]

@@ -434,13 +434,14 @@ namespace Jaltetor.TechWriter.Common
       }
 
       // Rows are deleted from the end of the table so that the indexes of rows still to be checked
-      // do not shift. endNdx is the body index plus 1.
+      // do not shift. endNdx is the body index plus 1, which is the table row when a header row
+      // takes row 0.
       for (int endNdx = bodyRows.Count; endNdx > 0; --endNdx)
       {
         XmlNode row = bodyRows[endNdx - 1];
 
         if ((row.Attributes["class"] != null) && row.Attributes["class"].Value.StartsWith("endGroup"))
-          table.DeleteRow(endNdx);
+          table.DeleteRow(headerRow.Count > 0 ? endNdx : endNdx - 1);
       }
 
       // A layout table sitting inside the cover gets three rows of fixed height 32. The package has
@@ -693,7 +694,7 @@ namespace Jaltetor.TechWriter.Common
       if (ml.Success)
       {
         // A leading "0" lets ".5" and an empty number parse, as "0.5" and "0".
-        float size = Convert.ToSingle("0" + ml.Groups[1].Value); // Prepend 0 to prevent "." parse error
+        float size = Convert.ToSingle("0" + ml.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
 
         string units = ml.Groups[3].Value;
 
@@ -701,23 +702,23 @@ namespace Jaltetor.TechWriter.Common
         {
           case "px":
           case "":
-            return size/26*96;
+            return size/96*72;
 
           case "in":
-            return size*96;
+            return size*72;
 
           case "cm":
-            return size/2.54f*96;
+            return size/2.54f*72;
 
           case "mm":
-            return size/25.4f*96;
+            return size/25.4f*72;
 
           case "pt":
             // Points pass through unchanged, so "12pt" gives 12; one em counts as 9 points.
             return size;
 
           case "pc":
-            return size/6*96;
+            return size/6*72;
 
           case "em":
             return size*9;
@@ -740,7 +741,7 @@ namespace Jaltetor.TechWriter.Common
 
       if (ml.Success)
       {
-        float size = Convert.ToSingle("0" + ml.Groups[1].Value); // Prepend 0 to prevent "." parse error
+        float size = Convert.ToSingle("0" + ml.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
 
         string units = ml.Groups[3].Value;
 
@@ -805,6 +806,7 @@ namespace Jaltetor.TechWriter.Common
 
           para.Clear();
           RenderProcessingInstruction(para, node);
+          doc.Add(para);
 
           continue;
         }
@@ -1080,7 +1082,10 @@ namespace Jaltetor.TechWriter.Common
                 para = null;
               }
 
-              cell.Add(RenderTable(node));
+              IElement cellTable = RenderTable(node);
+
+              if (cellTable != null)
+                cell.Add(cellTable);
 
               break;
 
