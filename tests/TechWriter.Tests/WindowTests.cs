@@ -233,6 +233,20 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void AnItemListTemplateWritesItsInnerXml()
+		{
+			SchemaSource shop = Shop(mWindow.Project);
+			Summary summary = new Summary(null, "Elements: shop", string.Empty, shop.GetTopLevelItems(SchemaSource.ElementItems));
+			XmlEditor.Template template = XmlEditor.Template.GetTemplate(shop, shop.Annotations, "SchemaElements", "List", mWindow.Project);
+			System.Text.StringBuilder xml = new System.Text.StringBuilder();
+			using (XmlWriter writer = XmlWriter.Create(xml, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+			{
+				template.WriteInnerXml(summary, SchemaSource.ElementItems, shop, writer);
+			}
+			Assert.Contains("An order of one customer.", xml.ToString());
+		}
+
+		[Fact]
 		public void RemoveAnnotationEmptiesTheCoverPage()
 		{
 			mWindow.Project.CoverPage.TopSection = new DocBookFragment("Draft");

@@ -35,12 +35,12 @@ namespace Jaltetor.TechWriter.XmlEditor
         }
 
         /// <summary>
-        /// Writes only the root's children, not the root itself, and leaves Xml unchanged. Source
-        /// is null here.
+        /// Writes only the root's children, not the root itself, and leaves Xml unchanged. The
+        /// source gives the types of nested and enumerated items, as in Bind.
         /// </summary>
-        public void WriteInnerXml(IDescribable item, string itemType, XmlWriter writer)
+        public void WriteInnerXml(IDescribable item, string itemType, Source source, XmlWriter writer)
         {
-            XmlDocument doc = DoBind(item, itemType, null);
+            XmlDocument doc = DoBind(item, itemType, source);
 
             foreach (XmlNode child in doc.DocumentElement.ChildNodes)
             {
