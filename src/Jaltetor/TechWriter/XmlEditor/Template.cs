@@ -107,11 +107,16 @@ namespace Jaltetor.TechWriter.XmlEditor
                         }
 
                         // When the path can't be followed, the nearest ancestor marked with a
-                        // condition attribute is removed, along with the node.
+                        // condition attribute is removed, along with the node; without one, the
+                        // node alone is removed.
                         XmlNode condition = node.SelectSingleNode("ancestor::*[@condition]");
                         if (missing && condition != null)
                         {
                             condition.ParentNode.RemoveChild(condition);
+                        }
+                        else if (missing)
+                        {
+                            node.ParentNode.RemoveChild(node);
                         }
 
                         if (missing)
