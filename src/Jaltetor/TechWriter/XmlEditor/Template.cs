@@ -470,8 +470,9 @@ namespace Jaltetor.TechWriter.XmlEditor
                 annotationType);
 
             // Text equal to the default, or a reset, leaves no annotation behind, so the default
-            // shows again on the next bind.
-            if (newContent.InnerXml == defaultContent.InnerXml || bindType == "reset")
+            // shows again on the next bind. A missing default counts as an empty fragment.
+            if ((defaultContent == null && newContent.InnerXml.Length == 0) ||
+                (defaultContent != null && newContent.InnerXml == defaultContent.InnerXml) || bindType == "reset")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
