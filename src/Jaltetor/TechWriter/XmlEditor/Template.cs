@@ -343,9 +343,9 @@ namespace Jaltetor.TechWriter.XmlEditor
                     else
                     {
 
-                        SetAnnotatedText(item as IDescribable, itemType, annotationMap, mAnnotations,
+                        SetAnnotatedText(outerobj as IDescribable, itemType, annotationMap, mAnnotations,
                             (AnnotationType)Enum.Parse(typeof(AnnotationType), name),
-                            propInfo.GetValue(item, null) as string,
+                            propInfo.GetValue(outerobj, null) as string,
                             node.InnerText, type);
                     }
                 }
