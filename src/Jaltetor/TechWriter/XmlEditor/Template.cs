@@ -5,6 +5,7 @@ using System.Xml.Schema;
 using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Jaltetor.TechWriter.Common;
 
 namespace Jaltetor.TechWriter.XmlEditor
@@ -600,7 +601,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                 xa.Value = "default";
                 parentNode.Attributes.Append(xa);
             }
-            foreach (XmlNode child in parentNode.ChildNodes)
+            foreach (XmlNode child in parentNode.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (child.NodeType != XmlNodeType.Attribute)
                 {
@@ -654,7 +655,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                 xa.Value = "default";
                 parentNode.Attributes.Append(xa);
             }
-            foreach (XmlNode child in parentNode.ChildNodes)
+            foreach (XmlNode child in parentNode.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (child.NodeType != XmlNodeType.Attribute)
                 {
@@ -702,7 +703,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                 xa.Value = "default";
                 parentNode.Attributes.Append(xa);
             }
-            foreach (XmlNode child in parentNode.ChildNodes)
+            foreach (XmlNode child in parentNode.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (child.NodeType != XmlNodeType.Attribute)
                 {
