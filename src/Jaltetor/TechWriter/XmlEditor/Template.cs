@@ -255,9 +255,9 @@ namespace Jaltetor.TechWriter.XmlEditor
                             }
                         }
                         last++;
-                        // Clones go to the end of the parent in enumeration order, after the
-                        // template node and any siblings that follow it.
-                        node.ParentNode.AppendChild(repeatNode);
+                        // Clones go before the template node in enumeration order, so they take its
+                        // place and are not reached again by the node list.
+                        node.ParentNode.InsertBefore(repeatNode, node);
                     }
 
                     // The condition ancestor has to be found before the template node is detached.
