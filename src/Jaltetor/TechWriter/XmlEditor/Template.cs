@@ -185,10 +185,10 @@ namespace Jaltetor.TechWriter.XmlEditor
                     int last = 0;
                     foreach (object o in enumerable)
                     {
-                        // Only elements with an Exclude property that is false are emitted.
-                        // Elements without that property are skipped as well.
+                        // Elements with an Exclude property that is true are skipped. Elements
+                        // without that property, such as strings, are emitted.
                         PropertyInfo excludeInfo = o.GetType().GetProperty("Exclude");
-                        if (excludeInfo == null || (bool)excludeInfo.GetValue(o, null))
+                        if (excludeInfo != null && (bool)excludeInfo.GetValue(o, null))
                         {
                             continue;
                         }
@@ -386,7 +386,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                         if (bracket != -1)
                         {
                             PropertyInfo pInfo = o.GetType().GetProperty("Exclude");
-                            bool exclude = (bool)pInfo.GetValue(o, null);
+                            bool exclude = pInfo != null && (bool)pInfo.GetValue(o, null);
                             if (exclude)
                             {
                                 continue;
