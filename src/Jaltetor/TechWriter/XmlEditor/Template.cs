@@ -5,6 +5,7 @@ using System.Xml.Schema;
 using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Jaltetor.TechWriter.Common;
 
 namespace Jaltetor.TechWriter.XmlEditor
@@ -35,12 +36,12 @@ namespace Jaltetor.TechWriter.XmlEditor
         }
 
         /// <summary>
-        /// Writes only the root's children, not the root itself, and leaves Xml unchanged. Source
-        /// is null here.
+        /// Writes only the root's children, not the root itself, and leaves Xml unchanged. The
+        /// source gives the types of nested and enumerated items, as in Bind.
         /// </summary>
-        public void WriteInnerXml(IDescribable item, string itemType, XmlWriter writer)
+        public void WriteInnerXml(IDescribable item, string itemType, Source source, XmlWriter writer)
         {
-            XmlDocument doc = DoBind(item, itemType, null);
+            XmlDocument doc = DoBind(item, itemType, source);
 
             foreach (XmlNode child in doc.DocumentElement.ChildNodes)
             {
@@ -107,11 +108,16 @@ namespace Jaltetor.TechWriter.XmlEditor
                         }
 
                         // When the path can't be followed, the nearest ancestor marked with a
-                        // condition attribute is removed, along with the node.
+                        // condition attribute is removed, along with the node; without one, the
+                        // node alone is removed.
                         XmlNode condition = node.SelectSingleNode("ancestor::*[@condition]");
                         if (missing && condition != null)
                         {
                             condition.ParentNode.RemoveChild(condition);
+                        }
+                        else if (missing)
+                        {
+                            node.ParentNode.RemoveChild(node);
                         }
 
                         if (missing)
@@ -179,10 +185,10 @@ namespace Jaltetor.TechWriter.XmlEditor
                     int last = 0;
                     foreach (object o in enumerable)
                     {
-                        // Only elements with an Exclude property that is false are emitted.
-                        // Elements without that property are skipped as well.
+                        // Elements with an Exclude property that is true are skipped. Elements
+                        // without that property, such as strings, are emitted.
                         PropertyInfo excludeInfo = o.GetType().GetProperty("Exclude");
-                        if (excludeInfo == null || (bool)excludeInfo.GetValue(o, null))
+                        if (excludeInfo != null && (bool)excludeInfo.GetValue(o, null))
                         {
                             continue;
                         }
@@ -249,9 +255,9 @@ namespace Jaltetor.TechWriter.XmlEditor
                             }
                         }
                         last++;
-                        // Clones go to the end of the parent in enumeration order, after the
-                        // template node and any siblings that follow it.
-                        node.ParentNode.AppendChild(repeatNode);
+                        // Clones go before the template node in enumeration order, so they take its
+                        // place and are not reached again by the node list.
+                        node.ParentNode.InsertBefore(repeatNode, node);
                     }
 
                     // The condition ancestor has to be found before the template node is detached.
@@ -338,9 +344,9 @@ namespace Jaltetor.TechWriter.XmlEditor
                     else
                     {
 
-                        SetAnnotatedText(item as IDescribable, itemType, annotationMap, mAnnotations,
+                        SetAnnotatedText(outerobj as IDescribable, itemType, annotationMap, mAnnotations,
                             (AnnotationType)Enum.Parse(typeof(AnnotationType), name),
-                            propInfo.GetValue(item, null) as string,
+                            propInfo.GetValue(outerobj, null) as string,
                             node.InnerText, type);
                     }
                 }
@@ -380,7 +386,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                         if (bracket != -1)
                         {
                             PropertyInfo pInfo = o.GetType().GetProperty("Exclude");
-                            bool exclude = (bool)pInfo.GetValue(o, null);
+                            bool exclude = pInfo != null && (bool)pInfo.GetValue(o, null);
                             if (exclude)
                             {
                                 continue;
@@ -465,8 +471,9 @@ namespace Jaltetor.TechWriter.XmlEditor
                 annotationType);
 
             // Text equal to the default, or a reset, leaves no annotation behind, so the default
-            // shows again on the next bind.
-            if (newContent.InnerXml == defaultContent.InnerXml || bindType == "reset")
+            // shows again on the next bind. A missing default counts as an empty fragment.
+            if ((defaultContent == null && newContent.InnerXml.Length == 0) ||
+                (defaultContent != null && newContent.InnerXml == defaultContent.InnerXml) || bindType == "reset")
             {
                 if (annotationMap.ContainsKey(annotation.Key))
                 {
@@ -594,7 +601,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                 xa.Value = "default";
                 parentNode.Attributes.Append(xa);
             }
-            foreach (XmlNode child in parentNode.ChildNodes)
+            foreach (XmlNode child in parentNode.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (child.NodeType != XmlNodeType.Attribute)
                 {
@@ -648,7 +655,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                 xa.Value = "default";
                 parentNode.Attributes.Append(xa);
             }
-            foreach (XmlNode child in parentNode.ChildNodes)
+            foreach (XmlNode child in parentNode.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (child.NodeType != XmlNodeType.Attribute)
                 {
@@ -696,7 +703,7 @@ namespace Jaltetor.TechWriter.XmlEditor
                 xa.Value = "default";
                 parentNode.Attributes.Append(xa);
             }
-            foreach (XmlNode child in parentNode.ChildNodes)
+            foreach (XmlNode child in parentNode.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (child.NodeType != XmlNodeType.Attribute)
                 {
