@@ -74,16 +74,23 @@ namespace Jaltetor.TechWriter.Tests
 			Annotation remarks = new Annotation(SchemaSource.ElementItems, source.Annotations[0].ItemName, AnnotationType.Remarks);
 			remarks.Xml = CommentBlock.FromPlainText("x\r\n\r\nFirst remark.\r\n\r\nSecond remark.").Remarks;
 			source.Annotations.Add(remarks);
+			Annotation title = new Annotation(SchemaSource.ElementItems, string.Empty, AnnotationType.Title);
+			title.Text = "Shop elements";
+			source.Annotations.Add(title);
 			string file = Path.Combine(folder, "annotations.csv");
 
 			Annotation.Export(project, file);
+			// Rows as a spreadsheet writes them: empty cells unquoted, an empty last cell included.
+			File.AppendAllText(file, "shop,Elements,item,,,Description,Typed in a sheet.\nshop,Attributes,,,,Title,\n");
 			source.Annotations.Clear();
 			Annotation.Import(project, file);
 
-			Assert.Equal(2, source.Annotations.Count);
+			Assert.Equal(5, source.Annotations.Count);
 			Assert.Equal("Exported text.", source.Annotations[0].Xml.InnerText.Trim());
 			Assert.Contains("First remark.", source.Annotations[1].Xml.InnerText);
 			Assert.Contains("Second remark.", source.Annotations[1].Xml.InnerText);
+			Assert.Equal("Shop elements", source.Annotations[2].Text);
+			Assert.Equal("Typed in a sheet.", source.Annotations[3].Xml.InnerText);
 		}
 
 		[Fact]

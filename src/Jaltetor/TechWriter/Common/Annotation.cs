@@ -466,6 +466,9 @@ public class Annotation {
 		if (this.AnnotationType == AnnotationType.Remarks) {
 			CommentBlock remarksComment = CommentBlock.FromPlainText("placeholder\r\n\r\n" + values[6]);
 			Xml = remarksComment.Remarks;
+		} else if (this.AnnotationType == AnnotationType.Title) {
+			// A title is written as its raw Text, so it is read back as Text.
+			Text = values[6];
 		} else {
 			CommentBlock summaryComment = CommentBlock.FromPlainText(values[6]);
 			Xml = summaryComment.Summary;
@@ -552,9 +555,8 @@ public class Annotation {
 						value.Append("\n");
 					}
 				} else {
-					// An unquoted field runs to the next comma.
+					// An unquoted field runs to the next comma, and is empty when one follows at once.
 					isQuoted = false;
-					value.Append(chars[i++]);
 					while (i < chars.Length && chars[i] != ',') {
 						value.Append(chars[i++]);
 					}
@@ -567,6 +569,10 @@ public class Annotation {
 					list.Add(value.ToString());
 					value.Length = 0;
 					isQuoted = false;
+					// A comma that ends the line is followed by an empty last field.
+					if (i == chars.Length && chars[i - 1] == ',') {
+						list.Add(string.Empty);
+					}
 				}
 			}
 		}
