@@ -123,11 +123,16 @@ namespace Jaltetor.TechWriter.Tests
 			SchemaProject project = Fixtures.ShopProject(out folder);
 			SchemaSource source = (SchemaSource)project.Sources[0];
 			Annotation annotation = Describe(source, "order", "See <d:link linkend='Elements.shop'>the elements</d:link> and <d:link linkend='Elements.shop#item'>item</d:link>.");
+			Annotation typed = new Annotation(SchemaSource.ElementItems, annotation.ItemName, AnnotationType.Remarks);
+			typed.Xml = CommentBlock.FromPlainText("Typed\r\ntext.").Summary;
+			source.Annotations.Add(typed);
 
 			source.Name = "store";
 			project.RenameSource("shop", "store");
 
 			Assert.Equal("See the elements and item.", annotation.Xml.InnerText);
+			Assert.Equal("Typedtext.", typed.Xml.InnerText);
+			Assert.Contains("<?lb", typed.Xml.InnerXml);
 			Assert.Contains("Elements.store\"", annotation.Xml.InnerXml.Replace("'", "\""));
 			Assert.Contains("Elements.store#item\"", annotation.Xml.InnerXml.Replace("'", "\""));
 		}

@@ -931,7 +931,7 @@ namespace Jaltetor.TechWriter.Common
 				}
 
 
-				annotation.Xml = new DocBookFragment(dom.SelectNodes("/xml/*"));
+				annotation.Xml = new DocBookFragment(dom.SelectNodes("/xml/node()"));
 			}
 		}
 
