@@ -138,6 +138,20 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void GlobalSourcesWithTheSameItemsBuildOneObjectCache()
+		{
+			string folder;
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			SchemaSource copy = Fixtures.AddSource(project, typeof(XsdSource), "shop.xsd");
+			copy.Name = "copy";
+			SchemaElement order = copy.Elements.Find(e => e.LocalName == "order" && !e.IsLocal);
+
+			ObjectCache cache = project.BuildObjectCache(copy);
+
+			Assert.Same(order, cache.GetObject(order.Name, "Elements", copy));
+		}
+
+		[Fact]
 		public void DocBookBuildWritesTheSchemaTopicsAndOptionsShapeIt()
 		{
 			string folder;

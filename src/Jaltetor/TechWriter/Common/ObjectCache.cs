@@ -29,14 +29,19 @@ namespace Jaltetor.TechWriter.Common
 				if (mGlobalCache.ContainsKey(type))
 				{
 					Dictionary<string, IDescribable> innerObjectCache = mGlobalCache[type];
+					// The first global source that defines a name keeps it.
 					foreach (string key in list.Keys)
 					{
-						innerObjectCache.Add(key, list[key]);
+						if (!innerObjectCache.ContainsKey(key))
+						{
+							innerObjectCache.Add(key, list[key]);
+						}
 					}
 				}
 				else
 				{
-					mGlobalCache.Add(type, list);
+					// A copy, so that later global sources do not add to this source's own list.
+					mGlobalCache.Add(type, new Dictionary<string, IDescribable>(list));
 				}
 			}
 
