@@ -26,6 +26,18 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.Equal("Sum one.", block.Summary.InnerText.Trim());
 		}
 
+		[Theory]
+		[InlineData("Sum one.\n@param [x] The x.", "Sum one.")]
+		[InlineData("Sum one.\n@param \"x\" The x.", "Sum one.")]
+		[InlineData("Sum one.\n@param x The {@link Elements.shop x}.", "Sum one.")]
+		[InlineData("Sum one, ask a@b.org.\n@param x The x.", "Sum one, ask a@b.org.")]
+		public void JavaDocTagsKeepTheirNamesAndText(string comment, string summary)
+		{
+			CommentBlock block = CommentBlock.Parse(comment, CommentModel.JavaDoc);
+			Assert.Equal(summary, block.Summary.InnerText.Trim());
+			Assert.Equal("The x.", block.Parameters["x"].InnerText.Trim());
+		}
+
 		[Fact]
 		public void FiltersExcludeMatchingItemsAndTheLastMatchDecides()
 		{

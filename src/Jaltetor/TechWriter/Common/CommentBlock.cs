@@ -405,12 +405,12 @@ namespace Jaltetor.TechWriter.Common
                 return comment;
             comments = comments.Trim();
 
-            // The first "@" that does not directly follow "{" starts the block tags. Inline tags
-            // such as "{@link x}" stay in the body text. An "@" at position 0 is taken as a tag at
-            // once.
+            // The first "@" that starts a word starts the block tags. Inline tags such as
+            // "{@link x}" and addresses such as "a@b.org" stay in the body text. An "@" at
+            // position 0 is taken as a tag at once.
             int mainIndex = comments.IndexOf('@');
             while (mainIndex > 0 && mainIndex < comments.Length - 1
-                && comments.Substring(mainIndex - 1, 1) == "{")
+                && !char.IsWhiteSpace(comments, mainIndex - 1))
             {
                 mainIndex = comments.IndexOf('@', mainIndex + 1);
             }
@@ -423,9 +423,9 @@ namespace Jaltetor.TechWriter.Common
                 SplitSummaryAndRemarks(doc, comment);
 
                 // The tag text starts with "@", so the first item of the split is empty. It
-                // matches no tag name and is skipped. An "@" inside a tag's text also starts a new
-                // item.
-                string[] attrs = attributed.Split('@');
+                // matches no tag name and is skipped. Only an "@" that starts a word starts a new
+                // item, so inline tags and addresses stay in a tag's text.
+                string[] attrs = System.Text.RegularExpressions.Regex.Split(attributed, "(?<!\\S)@");
                 foreach (string attribute in attrs)
                 {
                     // Tabs and line breaks become spaces only in the copy used to match tag names
@@ -471,6 +471,9 @@ namespace Jaltetor.TechWriter.Common
                         {
                             sb = new StringBuilder();
                             sb.Append(parts[1].Substring(1));
+                            // A single bracketed word loses its closing bracket here.
+                            if (parts[1].Length > 1 && parts[1].EndsWith("]"))
+                                sb.Length--;
                             while (p < parts.Length - 1 && !parts[p].EndsWith("]"))
                             {
                                 p++;
@@ -491,6 +494,8 @@ namespace Jaltetor.TechWriter.Common
                         {
                             sb = new StringBuilder();
                             sb.Append(parts[1].Substring(1));
+                            if (parts[1].Length > 1 && parts[1].EndsWith("\""))
+                                sb.Length--;
                             while (p < parts.Length - 1 && !parts[p].EndsWith("\""))
                             {
                                 p++;
