@@ -223,20 +223,24 @@ namespace Jaltetor.TechWriter.Common
                 {
                     case "param":
                         // The title gives the key. The nodes other than the title become the
-                        // fragment.
-                        comment.Parameters.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        // fragment. As in the other parsers, the first section with a name wins.
+                        if (!comment.Parameters.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
+                            comment.Parameters.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "enum":
-                        comment.Enums.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Enums.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
+                            comment.Enums.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "column":
-                        comment.Columns.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Columns.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
+                            comment.Columns.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "exception":
-                        comment.Exceptions.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Exceptions.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
+                            comment.Exceptions.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "returns":
