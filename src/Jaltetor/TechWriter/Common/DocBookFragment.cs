@@ -77,7 +77,8 @@ namespace Jaltetor.TechWriter.Common
             XmlNode section = parent.CreateElement("d:section", "http://docbook.org/ns/docbook");
             XmlElement para = parent.CreateElement("d:para", "http://docbook.org/ns/docbook");
             // InnerText stores the text escaped, so any markup in it is not parsed.
-            section.InnerText = text;
+            para.InnerText = text;
+            section.AppendChild(para);
             mSection.Add(section);
         }
 
@@ -112,7 +113,7 @@ namespace Jaltetor.TechWriter.Common
                 {
                     // Nodes are deep-cloned into the first node's document, so the originals stay
                     // with their parents.
-                    XmlNode newNode = nodes[i].CloneNode(true);
+                    XmlNode newNode = wrapper.OwnerDocument.ImportNode(nodes[i], true);
                     wrapper.AppendChild(newNode);
                 }
             }
