@@ -26,13 +26,14 @@ public class AnnotationCache {
 
 	/// <summary>
 	/// Throws if the source name was already added, or if two annotations share a key within the
-	/// list or across global sources. Add each source once, before any other call for it.
+	/// list. Across global sources the first annotation with a key is the shared one. Add each
+	/// source once, before any other call for it.
 	/// </summary>
 	public void Add(List<Annotation> list, Source source) {
 		Dictionary<string, Annotation> cache = new Dictionary<string, Annotation>();
 		foreach (Annotation annotation in list) {
 			cache.Add(annotation.Key, annotation);
-			if (source.IsGlobal) {
+			if (source.IsGlobal && !mGlobalCache.ContainsKey(annotation.Key)) {
 				mGlobalCache.Add(annotation.Key, annotation);
 			}
 		}
@@ -80,8 +81,15 @@ public class AnnotationCache {
 			Dictionary<string, Annotation> cache = mSourceCache[source.Name];
 			cache.Remove(value.Key);
 
-			if (mGlobalCache.ContainsKey(value.Key)) {
+			// The shared lookup loses only this very annotation, and then so do the list and
+			// lookup of the global source that holds it.
+			if (mGlobalCache.ContainsKey(value.Key) && mGlobalCache[value.Key] == value) {
 				mGlobalCache.Remove(value.Key);
+				foreach (string name in mList.Keys) {
+					if (mList[name].Remove(value)) {
+						mSourceCache[name].Remove(value.Key);
+					}
+				}
 			}
 		}
 	}
