@@ -80,9 +80,9 @@ namespace Jaltetor.TechWriter.Common
                 Manifest m = (Manifest)deserializer.Deserialize(reader);
                 return m;
             }
-            catch (Exception)
+            catch (InvalidOperationException x)
             {
-                return null;
+                throw new ApplicationException("Unable to read the image manifest.", x);
             }
         }
 
