@@ -74,16 +74,23 @@ namespace Jaltetor.TechWriter.Tests
 			Annotation remarks = new Annotation(SchemaSource.ElementItems, source.Annotations[0].ItemName, AnnotationType.Remarks);
 			remarks.Xml = CommentBlock.FromPlainText("x\r\n\r\nFirst remark.\r\n\r\nSecond remark.").Remarks;
 			source.Annotations.Add(remarks);
+			Annotation title = new Annotation(SchemaSource.ElementItems, string.Empty, AnnotationType.Title);
+			title.Text = "Shop elements";
+			source.Annotations.Add(title);
 			string file = Path.Combine(folder, "annotations.csv");
 
 			Annotation.Export(project, file);
+			// Rows as a spreadsheet writes them: empty cells unquoted, an empty last cell included.
+			File.AppendAllText(file, "shop,Elements,item,,,Description,Typed in a sheet.\nshop,Attributes,,,,Title,\n");
 			source.Annotations.Clear();
 			Annotation.Import(project, file);
 
-			Assert.Equal(2, source.Annotations.Count);
+			Assert.Equal(5, source.Annotations.Count);
 			Assert.Equal("Exported text.", source.Annotations[0].Xml.InnerText.Trim());
 			Assert.Contains("First remark.", source.Annotations[1].Xml.InnerText);
 			Assert.Contains("Second remark.", source.Annotations[1].Xml.InnerText);
+			Assert.Equal("Shop elements", source.Annotations[2].Text);
+			Assert.Equal("Typed in a sheet.", source.Annotations[3].Xml.InnerText);
 		}
 
 		[Fact]
@@ -116,13 +123,32 @@ namespace Jaltetor.TechWriter.Tests
 			SchemaProject project = Fixtures.ShopProject(out folder);
 			SchemaSource source = (SchemaSource)project.Sources[0];
 			Annotation annotation = Describe(source, "order", "See <d:link linkend='Elements.shop'>the elements</d:link> and <d:link linkend='Elements.shop#item'>item</d:link>.");
+			Annotation typed = new Annotation(SchemaSource.ElementItems, annotation.ItemName, AnnotationType.Remarks);
+			typed.Xml = CommentBlock.FromPlainText("Typed\r\ntext.").Summary;
+			source.Annotations.Add(typed);
 
 			source.Name = "store";
 			project.RenameSource("shop", "store");
 
 			Assert.Equal("See the elements and item.", annotation.Xml.InnerText);
+			Assert.Equal("Typedtext.", typed.Xml.InnerText);
+			Assert.Contains("<?lb", typed.Xml.InnerXml);
 			Assert.Contains("Elements.store\"", annotation.Xml.InnerXml.Replace("'", "\""));
 			Assert.Contains("Elements.store#item\"", annotation.Xml.InnerXml.Replace("'", "\""));
+		}
+
+		[Fact]
+		public void GlobalSourcesWithTheSameItemsBuildOneObjectCache()
+		{
+			string folder;
+			SchemaProject project = Fixtures.ShopProject(out folder);
+			SchemaSource copy = Fixtures.AddSource(project, typeof(XsdSource), "shop.xsd");
+			copy.Name = "copy";
+			SchemaElement order = copy.Elements.Find(e => e.LocalName == "order" && !e.IsLocal);
+
+			ObjectCache cache = project.BuildObjectCache(copy);
+
+			Assert.Same(order, cache.GetObject(order.Name, "Elements", copy));
 		}
 
 		[Fact]
