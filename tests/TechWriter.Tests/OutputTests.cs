@@ -60,6 +60,7 @@ namespace Jaltetor.TechWriter.Tests
 			string start = Build(new HtmlOutput("HTML", "shop"), out folder);
 			string html = File.ReadAllText(start);
 			Assert.Contains("shop Reference", html);
+			Assert.Contains("<p>This document contains", html);
 			Assert.DoesNotContain("${tw_", html);
 			string[] pages = Directory.GetFiles(folder, "*.html");
 			Assert.True(pages.Length > 5);
