@@ -36,6 +36,13 @@ namespace Jaltetor.TechWriter.Tests
 		}
 
 		[Fact]
+		public void XsdSourceWithAnIncludeThatIsNotFoundStillLoads()
+		{
+			SchemaSource source = Fixtures.AddSource(new SchemaProject(), typeof(XsdSource), "note.xsd");
+			Assert.Contains(source.Elements, e => e.LocalName == "note");
+		}
+
+		[Fact]
 		public void XmlInstanceSourceInfersItsSchema()
 		{
 			SchemaProject project = new SchemaProject();

@@ -555,8 +555,9 @@ namespace Jaltetor.TechWriter.Schema
 					else
 						this.LoadSchemas(import.Schema, schemaLocation, false);
 				}
+				// An include whose schema did not resolve is skipped, like such an import.
 				XmlSchemaInclude imp = include as XmlSchemaInclude;
-				if (imp != null) 
+				if (imp != null && imp.Schema != null) 
 				{
 					schemaLocation = this.NormalizeSchemaLocation(schemaPath, imp.SchemaLocation);
 					if (this.mVisitedSchema.ContainsKey(schemaLocation))
