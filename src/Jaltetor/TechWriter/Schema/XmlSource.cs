@@ -209,6 +209,11 @@ namespace Jaltetor.TechWriter.Schema
          if (TargetNamespace != null && TargetNamespace.Namespace != null)
          {
             prefix = doc.DocumentElement.GetPrefixOfNamespace(TargetNamespace.Namespace);
+            // A default namespace has no prefix, but XPath needs one to match its names.
+            if (prefix.Length == 0 && TargetNamespace.Namespace.Length > 0)
+            {
+               prefix = "tns";
+            }
             nsmgr.AddNamespace(prefix, TargetNamespace.Namespace);
          }
 
@@ -219,7 +224,7 @@ namespace Jaltetor.TechWriter.Schema
             string path2 = e.Path + "/" + e.LocalName;
             if (e.Parent != null)
             {
-               path2 = "/" + e.ParentName + path2;
+               path2 = "/" + SchemaSource.GetLocalName(e.ParentName) + path2;
             }
             if (prefix != null && prefix.Length > 0)
             {
