@@ -1102,7 +1102,7 @@ namespace Jaltetor.TechWriter.Schema
 				{
 					if (name.StartsWith("http:"))
 						name = name.Substring(5);
-					name = name.Substring(name.IndexOf(':') + 1);
+					name = name.Substring(name.LastIndexOf(':') + 1);
 					node = mDoc.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
 				}
 				if (node != null)
