@@ -432,12 +432,13 @@ namespace Jaltetor.TechWriter.Schema
 		/// </summary>
 		private void LoadSchema(XmlSchema schema)
 		{
-			// Only the first top-level annotation is used here, unlike the root description built
-			// in Load, which joins all of them.
+			// Only the first top-level annotation is used here, and only when the source has no
+			// description yet, so the root description built in Load, which joins all of them,
+			// is kept.
 			foreach (System.Xml.Schema.XmlSchemaObject temp in schema.Items)
 			{
 				XmlSchemaAnnotation annotation = temp as XmlSchemaAnnotation;
-				if (annotation != null)
+				if (annotation != null && (this.Description == null || this.Description.Nodes.Count == 0))
 				{
 					this.ParseComments(this.LoadDescription(annotation), this);
 					break;
