@@ -339,12 +339,12 @@ namespace Jaltetor.TechWriter.Schema
         /// </summary>
         public SchemaAttribute ToReference()
         {
-            // Only identity and type fields are copied; prefix, Required, descriptions,
-            // restrictions and enumerations stay at their defaults.
+            // Only identity and type fields are copied; Required, descriptions, restrictions and
+            // enumerations stay at their defaults. The prefix is copied, so the reference's Name
+            // matches the map keys of ListToDictionary.
             SchemaAttribute rv = new SchemaAttribute();
             rv.IsReference = true;
-            // Prefix is not copied, so the reference's Name has no prefix part and matches only
-            // map keys built without one.
+            rv.Prefix = this.Prefix;
             rv.LocalName = this.LocalName;
             rv.Namespace = this.Namespace;
             rv.ParentName = this.ParentName;
