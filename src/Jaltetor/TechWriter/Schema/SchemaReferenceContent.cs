@@ -2454,7 +2454,7 @@ namespace Jaltetor.TechWriter.Schema {
 						nextCompositor.MinOccurs = 0;
 						nextCompositor.MaxOccurs = 1;
 						nextCompositor.Particles = new List<SchemaParticle>(mSubstitutionGroupMap[nextElement.Name].ToArray());
-						if (elementMap.ContainsKey(nextElement.Name)) {
+						if (elementMap.ContainsKey(qualifiedName)) {
 							if (elementMap[qualifiedName].IsAbstract == false) {
 								nextCompositor.Particles.Insert(0, nextElement);
 							}
