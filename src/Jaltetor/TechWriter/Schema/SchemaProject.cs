@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Jaltetor.TechWriter.Common;
@@ -491,9 +492,10 @@ namespace Jaltetor.TechWriter.Schema {
                                 // the owner document, not only those under this node; with several
                                 // nodes in one document, the same attributes are visited again,
                                 // but moved ones are no longer in the DocBook namespace and are
-                                // left alone.
+                                // left alone. The list is copied first, because the loop changes
+                                // the document the lazily read list walks.
                                 XmlNodeList nodes = node.SelectNodes("//@*");
-                                foreach (XmlNode attrNode in nodes) {
+                                foreach (XmlNode attrNode in nodes.Cast<XmlNode>().ToList()) {
                                     // Attributes in the DocBook namespace are replaced by
                                     // unqualified attributes with the same local name and value,
                                     // keeping them on the same parent element.
@@ -518,7 +520,7 @@ namespace Jaltetor.TechWriter.Schema {
                     if (annotation.Xml != null) {
                         foreach (XmlNode node in annotation.Xml.Nodes) {
                             XmlNodeList nodes = node.SelectNodes("//@*");
-                            foreach (XmlNode attrNode in nodes) {
+                            foreach (XmlNode attrNode in nodes.Cast<XmlNode>().ToList()) {
                                 if (attrNode.NamespaceURI == "http://docbook.org/ns/docbook") {
                                     XmlAttribute newNode = node.OwnerDocument.CreateAttribute(attrNode.LocalName);
                                     newNode.Value = attrNode.Value;
