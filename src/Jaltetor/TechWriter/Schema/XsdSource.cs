@@ -432,12 +432,13 @@ namespace Jaltetor.TechWriter.Schema
 		/// </summary>
 		private void LoadSchema(XmlSchema schema)
 		{
-			// Only the first top-level annotation is used here, unlike the root description built
-			// in Load, which joins all of them.
+			// Only the first top-level annotation is used here, and only when the source has no
+			// description yet, so the root description built in Load, which joins all of them,
+			// is kept.
 			foreach (System.Xml.Schema.XmlSchemaObject temp in schema.Items)
 			{
 				XmlSchemaAnnotation annotation = temp as XmlSchemaAnnotation;
-				if (annotation != null)
+				if (annotation != null && (this.Description == null || this.Description.Nodes.Count == 0))
 				{
 					this.ParseComments(this.LoadDescription(annotation), this);
 					break;
@@ -555,8 +556,9 @@ namespace Jaltetor.TechWriter.Schema
 					else
 						this.LoadSchemas(import.Schema, schemaLocation, false);
 				}
+				// An include whose schema did not resolve is skipped, like such an import.
 				XmlSchemaInclude imp = include as XmlSchemaInclude;
-				if (imp != null) 
+				if (imp != null && imp.Schema != null) 
 				{
 					schemaLocation = this.NormalizeSchemaLocation(schemaPath, imp.SchemaLocation);
 					if (this.mVisitedSchema.ContainsKey(schemaLocation))
@@ -1101,7 +1103,7 @@ namespace Jaltetor.TechWriter.Schema
 				{
 					if (name.StartsWith("http:"))
 						name = name.Substring(5);
-					name = name.Substring(name.IndexOf(':') + 1);
+					name = name.Substring(name.LastIndexOf(':') + 1);
 					node = mDoc.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
 				}
 				if (node != null)
