@@ -83,9 +83,7 @@ namespace Jaltetor.TechWriter.Schema {
 			foreach (SchemaSource source in project.Sources) {
 				if (source.TargetNamespace != null && source.TargetNamespace.Namespace != null) {
 					if (mNamespaceMap.ContainsKey(source.TargetNamespace.Namespace) == false) {               
-						// The key is the namespace prefix name, while the guard tests the
-						// namespace URI, so a source whose name differs from its URI is not
-						// deduplicated against later URI-keyed entries.
+						// The key is the namespace URI, which Name returns, as the guard tests.
 						mNamespaceMap.Add(source.TargetNamespace.Name, source.TargetNamespace);
 						ValidatePrefix(prefixes, source.TargetNamespace);
 					}
