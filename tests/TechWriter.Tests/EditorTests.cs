@@ -147,6 +147,11 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.True(mEditor.InsertImage(mCache.GetImagePath(key), 3, 6));
 			Fixtures.Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:section[@a:href='property:Example']/d:para/d:mediaobject//d:imagedata[@fileref='" + key + "']", ns));
+			// An image in a table cell is left selected too.
+			Focus("a");
+			Assert.True(mEditor.InsertImage(mCache.GetImagePath(key), 3, 6));
+			Fixtures.Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:td//d:imagedata[@fileref='" + key + "']", ns));
 		}
 
 		[Fact]

@@ -1892,6 +1892,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         if (rAngeC != null)
         {
           IHTMLElement el = rAngeC.commonParentElement();
+          rAnge = (Document.body as IHTMLBodyElement).createTextRange();
+          rAnge.moveToElementText(el);
           
           while (el != null)
           {
@@ -1908,8 +1910,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               {
                 IHTMLTxtRange txR = (Document.body as IHTMLBodyElement).createTextRange();
                 txR.moveToElementText(cel);
-                // The text range here is null because this branch is reached only when the
-                // selection is not a text range.
+                // The text range here covers the selected element.
                 if (rAnge.inRange(txR))
                 {
                   elList.Add(cel);
