@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Jaltetor.TechWriter.Common;
 using Jaltetor.TechWriter.XmlEditor;
+using mshtml;
 using Xunit;
 
 namespace Jaltetor.TechWriter.Tests
@@ -178,6 +179,22 @@ namespace Jaltetor.TechWriter.Tests
 			Fixtures.Pump();
 			mEditor.Controls[0].Controls.OfType<TextBox>().First(b => b.Focused).Text = "Second";
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:para[.='First paragraph.']/following-sibling::d:para[1][.='Second']", ns));
+		}
+
+		[Fact]
+		public void ItemsNestedInAnItemExportAsItemsOfItsList()
+		{
+			// MSHTML's editing can leave items inside an item.
+			IHTMLDOMNode item = (IHTMLDOMNode)((IHTMLElement)Box("One").Tag).parentElement;
+			foreach (string text in new[] { "Two", "Three" })
+			{
+				IHTMLElement nested = mEditor.Document.createElement("li");
+				nested.innerText = text;
+				item.appendChild((IHTMLDOMNode)nested);
+			}
+			XmlNamespaceManager ns;
+			XmlNodeList items = Export(out ns).SelectNodes("//d:itemizedlist/d:listitem", ns);
+			Assert.Equal(new[] { "One", "Two", "Three" }, items.Cast<XmlNode>().Select(i => i.InnerText));
 		}
 
 		[Fact]

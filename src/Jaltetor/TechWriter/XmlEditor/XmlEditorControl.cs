@@ -1303,14 +1303,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       XmlNodeList xNdLst = xDoc.SelectNodes("//li");
       foreach (XmlNode xNd in xNdLst)
       {
-        // Removing a child while enumerating ChildNodes can skip the next child.
-        foreach (XmlNode cNd in xNd.ChildNodes)
+        // The last nested item is lifted each pass, so the lifted items keep their order.
+        for (XmlNode cNd = xNd.SelectSingleNode("li[last()]"); cNd != null; cNd = xNd.SelectSingleNode("li[last()]"))
         {
-          if (cNd.LocalName == "li")
-          {
-            xNd.RemoveChild(cNd);
-            xNd.ParentNode.InsertAfter(cNd,xNd);
-          }
+          xNd.RemoveChild(cNd);
+          xNd.ParentNode.InsertAfter(cNd,xNd);
         }
         while (xNd.NextSibling != null && xNd.NextSibling.LocalName != "li")
         {
