@@ -2337,12 +2337,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             {
               IHTMLDOMChildrenCollection cC = el1.childNodes as IHTMLDOMChildrenCollection;
 
-              // Appending moves each child into the new element, so the removal loop below finds
-              // little or nothing left; it runs backwards so removals do not shift the indexes
-              // still to visit.
-              foreach (IHTMLDOMNode chd in cC)
+              // Each pass moves the first child into the new element, so none is skipped and the
+              // removal loop below finds nothing left; it runs backwards so removals do not shift
+              // the indexes still to visit.
+              while (cC.length > 0)
               {
-                el2.appendChild(chd);
+                el2.appendChild(cC.item(0) as IHTMLDOMNode);
               }
               for (int ix = cC.length - 1; ix >= 0; ix--)
               {
@@ -2361,9 +2361,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             {
               IHTMLDOMChildrenCollection cC = el1.childNodes as IHTMLDOMChildrenCollection;
 
-              foreach (IHTMLDOMNode chd in cC)
+              while (cC.length > 0)
               {
-                el2.appendChild(chd);
+                el2.appendChild(cC.item(0) as IHTMLDOMNode);
               }
               for (int ix = cC.length - 1; ix >= 0; ix--)
               {
