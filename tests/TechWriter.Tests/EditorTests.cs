@@ -88,6 +88,9 @@ namespace Jaltetor.TechWriter.Tests
 		[Fact]
 		public void TypingInABlockRaisesTextChangedAndMarksTheRegion()
 		{
+			mEditor.ClearSelection();
+			mEditor.InvokeTextChanged();
+			Assert.Null(mEditor.Document.body.className);
 			Focus("First");
 			Assert.True(mEditor.IsSelectionEditable());
 			Box("First").Text = "First edited paragraph.";

@@ -703,7 +703,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     public void InvokeTextChanged()
     {
       mshtml.IHTMLElement el = this.Document.activeElement;
-      while (el != null && el.getAttribute("a-type",0) == null)
+      while (el != null && el.getAttribute("a-type",0) == System.DBNull.Value)
       {
         el = el.parentElement;
       }
