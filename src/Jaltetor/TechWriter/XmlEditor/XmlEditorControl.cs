@@ -1247,12 +1247,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       outStream.Seek(0,SeekOrigin.Begin);
       TextReader tr = new StreamReader(outStream);
       
-      sDocument = tr.ReadToEnd().Replace("\x00A0","&nbsp;");
+      string html = tr.ReadToEnd().Replace("\x00A0","&nbsp;");
       tr.Close();
       
       outStream.Close();
       
-      XmlUtility.LoadDocument(ref m_htmldoc, sDocument, mAlwaysLoadAnsi, false);
+      XmlUtility.LoadDocument(ref m_htmldoc, html, mAlwaysLoadAnsi, false);
       
       // Resets only after a successful load, so an exception leaves the counter raised.
       this.iLoadAttempts = 0;
