@@ -77,6 +77,12 @@ namespace Jaltetor.TechWriter.Tests
 		[Fact]
 		public void LoadAndExportWithoutEditsKeepTheDocBook()
 		{
+			// A host that changes how its form is shown recreates the editor's window.
+			int created = 0;
+			mEditor.HandleCreated += delegate { created++; };
+			mForm.ShowInTaskbar = false;
+			Fixtures.Pump();
+			Assert.Equal(1, created);
 			XmlDocument expected = new XmlDocument();
 			expected.LoadXml(mDocBook);
 			XmlNamespaceManager ns;

@@ -96,6 +96,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 		  {
         initMshtml();
 		  }
+		  base.OnHandleCreated(e);
 		}
 
 		protected override void OnHandleDestroyed(System.EventArgs e) 
