@@ -22,8 +22,8 @@ namespace Jaltetor.TechWriter.XmlEditor
       [Description("Gets/Sets the revised URL that will be used to navigate.")]
       public string NewTarget
       {
-          get { return pTarget; }
-          set { pTarget = value; }
+          get { return pNewTarget; }
+          set { pNewTarget = value; }
       }
   }
 
