@@ -1444,7 +1444,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
     }
     
-    [Description("Gets/Sets if the context menu on right clicks will be displayed."), DefaultValue(true)]
+    [Description("Gets/Sets if the context menu on right clicks will be displayed."), DefaultValue(false)]
     public bool IsContextMenuEnabled
     {
       get {return mIsContextMenuEnabled;}
@@ -1488,7 +1488,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
     }
     
-    [Description("Gets/Sets if links that are clicked on in the editor will be opened in the editor or launch your default browser."), DefaultValue(false)]
+    [Description("Gets/Sets if links that are clicked on in the editor will be opened in the editor or launch your default browser."), DefaultValue(true)]
     public bool OpenLinksInNewWindow
     {
       get {return mLinksNewWindow;}
