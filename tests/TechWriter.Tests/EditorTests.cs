@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Jaltetor.TechWriter.Common;
 using Jaltetor.TechWriter.XmlEditor;
+using mshtml;
 using Xunit;
 
 namespace Jaltetor.TechWriter.Tests
@@ -76,6 +77,12 @@ namespace Jaltetor.TechWriter.Tests
 		[Fact]
 		public void LoadAndExportWithoutEditsKeepTheDocBook()
 		{
+			// A host that changes how its form is shown recreates the editor's window.
+			int created = 0;
+			mEditor.HandleCreated += delegate { created++; };
+			mForm.ShowInTaskbar = false;
+			Fixtures.Pump();
+			Assert.Equal(1, created);
 			XmlDocument expected = new XmlDocument();
 			expected.LoadXml(mDocBook);
 			XmlNamespaceManager ns;
@@ -87,6 +94,9 @@ namespace Jaltetor.TechWriter.Tests
 		[Fact]
 		public void TypingInABlockRaisesTextChangedAndMarksTheRegion()
 		{
+			mEditor.ClearSelection();
+			mEditor.InvokeTextChanged();
+			Assert.Null(mEditor.Document.body.className);
 			Focus("First");
 			Assert.True(mEditor.IsSelectionEditable());
 			Box("First").Text = "First edited paragraph.";
@@ -147,6 +157,11 @@ namespace Jaltetor.TechWriter.Tests
 			Assert.True(mEditor.InsertImage(mCache.GetImagePath(key), 3, 6));
 			Fixtures.Pump();
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:section[@a:href='property:Example']/d:para/d:mediaobject//d:imagedata[@fileref='" + key + "']", ns));
+			// An image in a table cell is left selected too.
+			Focus("a");
+			Assert.True(mEditor.InsertImage(mCache.GetImagePath(key), 3, 6));
+			Fixtures.Pump();
+			Assert.NotNull(Export(out ns).SelectSingleNode("//d:td//d:imagedata[@fileref='" + key + "']", ns));
 		}
 
 		[Fact]
@@ -173,6 +188,22 @@ namespace Jaltetor.TechWriter.Tests
 			Fixtures.Pump();
 			mEditor.Controls[0].Controls.OfType<TextBox>().First(b => b.Focused).Text = "Second";
 			Assert.NotNull(Export(out ns).SelectSingleNode("//d:para[.='First paragraph.']/following-sibling::d:para[1][.='Second']", ns));
+		}
+
+		[Fact]
+		public void ItemsNestedInAnItemExportAsItemsOfItsList()
+		{
+			// MSHTML's editing can leave items inside an item.
+			IHTMLDOMNode item = (IHTMLDOMNode)((IHTMLElement)Box("One").Tag).parentElement;
+			foreach (string text in new[] { "Two", "Three" })
+			{
+				IHTMLElement nested = mEditor.Document.createElement("li");
+				nested.innerText = text;
+				item.appendChild((IHTMLDOMNode)nested);
+			}
+			XmlNamespaceManager ns;
+			XmlNodeList items = Export(out ns).SelectNodes("//d:itemizedlist/d:listitem", ns);
+			Assert.Equal(new[] { "One", "Two", "Three" }, items.Cast<XmlNode>().Select(i => i.InnerText));
 		}
 
 		[Fact]

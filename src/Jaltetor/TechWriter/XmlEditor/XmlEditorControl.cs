@@ -96,6 +96,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 		  {
         initMshtml();
 		  }
+		  base.OnHandleCreated(e);
 		}
 
 		protected override void OnHandleDestroyed(System.EventArgs e) 
@@ -703,7 +704,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     public void InvokeTextChanged()
     {
       mshtml.IHTMLElement el = this.Document.activeElement;
-      while (el != null && el.getAttribute("a-type",0) == null)
+      while (el != null && el.getAttribute("a-type",0) == System.DBNull.Value)
       {
         el = el.parentElement;
       }
@@ -1247,12 +1248,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       outStream.Seek(0,SeekOrigin.Begin);
       TextReader tr = new StreamReader(outStream);
       
-      sDocument = tr.ReadToEnd().Replace("\x00A0","&nbsp;");
+      string html = tr.ReadToEnd().Replace("\x00A0","&nbsp;");
       tr.Close();
       
       outStream.Close();
       
-      XmlUtility.LoadDocument(ref m_htmldoc, sDocument, mAlwaysLoadAnsi, false);
+      XmlUtility.LoadDocument(ref m_htmldoc, html, mAlwaysLoadAnsi, false);
       
       // Resets only after a successful load, so an exception leaves the counter raised.
       this.iLoadAttempts = 0;
@@ -1303,14 +1304,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       XmlNodeList xNdLst = xDoc.SelectNodes("//li");
       foreach (XmlNode xNd in xNdLst)
       {
-        // Removing a child while enumerating ChildNodes can skip the next child.
-        foreach (XmlNode cNd in xNd.ChildNodes)
+        // The last nested item is lifted each pass, so the lifted items keep their order.
+        for (XmlNode cNd = xNd.SelectSingleNode("li[last()]"); cNd != null; cNd = xNd.SelectSingleNode("li[last()]"))
         {
-          if (cNd.LocalName == "li")
-          {
-            xNd.RemoveChild(cNd);
-            xNd.ParentNode.InsertAfter(cNd,xNd);
-          }
+          xNd.RemoveChild(cNd);
+          xNd.ParentNode.InsertAfter(cNd,xNd);
         }
         while (xNd.NextSibling != null && xNd.NextSibling.LocalName != "li")
         {
@@ -1446,7 +1444,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
     }
     
-    [Description("Gets/Sets if the context menu on right clicks will be displayed."), DefaultValue(true)]
+    [Description("Gets/Sets if the context menu on right clicks will be displayed."), DefaultValue(false)]
     public bool IsContextMenuEnabled
     {
       get {return mIsContextMenuEnabled;}
@@ -1490,7 +1488,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
     }
     
-    [Description("Gets/Sets if links that are clicked on in the editor will be opened in the editor or launch your default browser."), DefaultValue(false)]
+    [Description("Gets/Sets if links that are clicked on in the editor will be opened in the editor or launch your default browser."), DefaultValue(true)]
     public bool OpenLinksInNewWindow
     {
       get {return mLinksNewWindow;}
@@ -1892,6 +1890,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         if (rAngeC != null)
         {
           IHTMLElement el = rAngeC.commonParentElement();
+          rAnge = (Document.body as IHTMLBodyElement).createTextRange();
+          rAnge.moveToElementText(el);
           
           while (el != null)
           {
@@ -1908,8 +1908,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               {
                 IHTMLTxtRange txR = (Document.body as IHTMLBodyElement).createTextRange();
                 txR.moveToElementText(cel);
-                // The text range here is null because this branch is reached only when the
-                // selection is not a text range.
+                // The text range here covers the selected element.
                 if (rAnge.inRange(txR))
                 {
                   elList.Add(cel);
@@ -2339,12 +2338,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             {
               IHTMLDOMChildrenCollection cC = el1.childNodes as IHTMLDOMChildrenCollection;
 
-              // Appending moves each child into the new element, so the removal loop below finds
-              // little or nothing left; it runs backwards so removals do not shift the indexes
-              // still to visit.
-              foreach (IHTMLDOMNode chd in cC)
+              // Each pass moves the first child into the new element, so none is skipped and the
+              // removal loop below finds nothing left; it runs backwards so removals do not shift
+              // the indexes still to visit.
+              while (cC.length > 0)
               {
-                el2.appendChild(chd);
+                el2.appendChild(cC.item(0) as IHTMLDOMNode);
               }
               for (int ix = cC.length - 1; ix >= 0; ix--)
               {
@@ -2363,9 +2362,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             {
               IHTMLDOMChildrenCollection cC = el1.childNodes as IHTMLDOMChildrenCollection;
 
-              foreach (IHTMLDOMNode chd in cC)
+              while (cC.length > 0)
               {
-                el2.appendChild(chd);
+                el2.appendChild(cC.item(0) as IHTMLDOMNode);
               }
               for (int ix = cC.length - 1; ix >= 0; ix--)
               {
