@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
@@ -215,9 +216,10 @@ namespace Jaltetor.TechWriter.Common
             XmlDocument doc = NormalizeHtmlComments(comments);
             // The role attribute decides where each section goes. Sections that are handled are
             // taken out of the document, so that only the summary and remarks content is left for
-            // SplitSummaryAndRemarks.
+            // SplitSummaryAndRemarks. The list is copied first, because the loop changes the
+            // document the lazily read list walks.
             XmlNodeList sections = doc.SelectNodes("//d:section[@role]", mNsMgr);
-            foreach (XmlNode section in sections)
+            foreach (XmlNode section in sections.Cast<XmlNode>().ToList())
             {
                 switch (section.Attributes["role"].Value)
                 {

@@ -665,8 +665,8 @@ namespace Jaltetor.TechWriter.Common
 
                 // create our minimal stylesheet
                 System.Xml.Xsl.XsltArgumentList xal = new System.Xml.Xsl.XsltArgumentList();
-                // The transform receives the scratch folder path, so image references in the
-                // output point at files that are deleted in the finally block.
+                // The transform receives the scratch folder that holds the watermark. The folder is
+                // deleted in the finally block, so GenerateDocBook.xslt refers to nothing in it.
                 xal.AddParam("imageFolder", "", tempTarget);
                 xal.AddParam("license", "", license.LicenseType == LicenseType.Trial ? "trial" : "full");
 
