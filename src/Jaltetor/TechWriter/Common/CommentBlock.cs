@@ -221,28 +221,30 @@ namespace Jaltetor.TechWriter.Common
             XmlNodeList sections = doc.SelectNodes("//d:section[@role]", mNsMgr);
             foreach (XmlNode section in sections.Cast<XmlNode>().ToList())
             {
+                // The title, where a section has one, names its param, enum, column or exception.
+                XmlNode title = section.SelectSingleNode("d:title", mNsMgr);
                 switch (section.Attributes["role"].Value)
                 {
                     case "param":
                         // The title gives the key. The nodes other than the title become the
                         // fragment. As in the other parsers, the first section with a name wins.
-                        if (!comment.Parameters.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
-                            comment.Parameters.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Parameters.ContainsKey(title.InnerText))
+                            comment.Parameters.Add(title.InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "enum":
-                        if (!comment.Enums.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
-                            comment.Enums.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Enums.ContainsKey(title.InnerText))
+                            comment.Enums.Add(title.InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "column":
-                        if (!comment.Columns.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
-                            comment.Columns.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Columns.ContainsKey(title.InnerText))
+                            comment.Columns.Add(title.InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "exception":
-                        if (!comment.Exceptions.ContainsKey(section.SelectSingleNode("d:title", mNsMgr).InnerText))
-                            comment.Exceptions.Add(section.SelectSingleNode("d:title", mNsMgr).InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
+                        if (!comment.Exceptions.ContainsKey(title.InnerText))
+                            comment.Exceptions.Add(title.InnerText, new DocBookFragment(section.SelectNodes("node()[local-name() != 'title']")));
                         section.ParentNode.RemoveChild(section);
                         break;
                     case "returns":
