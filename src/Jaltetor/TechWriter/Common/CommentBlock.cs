@@ -279,9 +279,9 @@ namespace Jaltetor.TechWriter.Common
                 }
             }
 
-            // Remove unused 'containers'...
+            // Remove unused 'containers'... The list is copied first, as above.
             sections = doc.SelectNodes("//d:section[@role = 'params' or @role = 'columns' or @role = 'enums' or @role = 'exceptions']", mNsMgr);
-            foreach (XmlNode section in sections)
+            foreach (XmlNode section in sections.Cast<XmlNode>().ToList())
             {
                 section.ParentNode.RemoveChild(section);
             }
