@@ -643,8 +643,8 @@ namespace Jaltetor.TechWriter.Common
             if (comments == null || comments.Trim().Length == 0)
                 return comment;
 
-            StringWriter ouput = new StringWriter();
-            XmlTextWriter writer = new XmlTextWriter(ouput);
+            StringWriter output = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(output);
             writer.WriteStartElement("d", "section", ns);
             // This attribute declares DocBook as the default namespace on the root, besides the
             // "d" prefix.
@@ -683,10 +683,10 @@ namespace Jaltetor.TechWriter.Common
                 writer.WriteEndElement();
                 writer.WriteEndElement();
                 writer.Close();
-                ouput.Close();
+                output.Close();
 
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml(ouput.ToString());
+                doc.LoadXml(output.ToString());
 
                 // The summary is the inside of the first para.
                 comment.Summary = new DocBookFragment(doc.SelectNodes("/d:section/d:para[1]/node()", mNsMgr));
@@ -1006,13 +1006,13 @@ namespace Jaltetor.TechWriter.Common
             if (model != CommentModel.PlainText)
             {
                 strw = new StringWriter();
-                XmlWriterSettings sttings = new XmlWriterSettings();
-                sttings.IndentChars = " ";
-                sttings.Indent = true;
-                sttings.NewLineChars = "\r\n";
-                sttings.OmitXmlDeclaration = true;
-                sttings.ConformanceLevel = ConformanceLevel.Fragment;
-                w = XmlWriter.Create(strw, sttings);
+                XmlWriterSettings settings = new XmlWriterSettings();
+                settings.IndentChars = " ";
+                settings.Indent = true;
+                settings.NewLineChars = "\r\n";
+                settings.OmitXmlDeclaration = true;
+                settings.ConformanceLevel = ConformanceLevel.Fragment;
+                w = XmlWriter.Create(strw, settings);
                 switch (model)
                 {
                     case CommentModel.Html:
