@@ -40,7 +40,7 @@ namespace Jaltetor.TechWriter.Common
         /// embedded in this assembly. If a resource cannot be loaded, the type initializer fails
         /// and this class cannot be used at all.
         /// </summary>
-        static XslCompiledTransform mConvertXmlTransform = LoadTransform("XmlCommentsToDocBook.xslt");
+        static XslCompiledTransform mConvertFromXmlTransform = LoadTransform("XmlCommentsToDocBook.xslt");
         static XslCompiledTransform mConvertToHtmlTransform = LoadTransform("DocBookFragmentToHtml.xslt");
         static XslCompiledTransform mConvertToJavaDocTransform = LoadTransform("DocBookFragmentToJavaDoc.xslt");
         static XslCompiledTransform mConvertToXmlTransform = LoadTransform("DocBookFragmentToXmlComments.xslt");
@@ -893,7 +893,7 @@ namespace Jaltetor.TechWriter.Common
             {
                 tr = new XmlTextReader(r);
                 tw = new XmlTextWriter(strw);
-                mConvertXmlTransform.Transform(tr, tw);
+                mConvertFromXmlTransform.Transform(tr, tw);
                 tw.Close();
                 tr.Close();
             }
