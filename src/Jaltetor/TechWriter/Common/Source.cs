@@ -370,14 +370,14 @@ namespace Jaltetor.TechWriter.Common
 			// A single Annotation serves as the lookup key for both queries. Only its type changes
 			// between them, so the description and the title are looked up under the same item
 			// type and name.
-			Annotation dash = new Annotation( itemType, item.Name, AnnotationType.Description );
+			Annotation reference = new Annotation( itemType, item.Name, AnnotationType.Description );
 			// The item's own description is the fallback when the map holds no description
 			// annotation.
-			newItem.Description = Annotation.GetXml( annotationMap, dash, item.Description );
+			newItem.Description = Annotation.GetXml( annotationMap, reference, item.Description );
 
-			dash.AnnotationType = AnnotationType.Title;
+			reference.AnnotationType = AnnotationType.Title;
 			// The title falls back to defaultTitle, not to the item's current title.
-			newItem.Title = Annotation.GetText(annotationMap, dash, defaultTitle );
+			newItem.Title = Annotation.GetText(annotationMap, reference, defaultTitle );
 
             return newItem;
 		}
