@@ -45,23 +45,23 @@ namespace Jaltetor.TechWriter.Common {
 			// Summary
 			// **************************************************
 
-			WidgetType outputType = new WidgetType();
-			outputType.Name = "Summary";
-			outputType.Description = "Summary of items displayed in a table.";
-			outputType.ModuleType = typeof(SummaryWidget);
-			LoadIcon(outputType, "PdfOutput.png");
-			types.Add(outputType.Id, outputType);
+			WidgetType widgetType = new WidgetType();
+			widgetType.Name = "Summary";
+			widgetType.Description = "Summary of items displayed in a table.";
+			widgetType.ModuleType = typeof(SummaryWidget);
+			LoadIcon(widgetType, "PdfOutput.png");
+			types.Add(widgetType.Id, widgetType);
 
 			return types;
     }
   
-    static void LoadIcon(WidgetType outputType, string iconFile) {
+    static void LoadIcon(WidgetType widgetType, string iconFile) {
       Assembly assembly = Assembly.GetExecutingAssembly();
       // The resource name is the namespace plus the Icons folder, for example
       // "Jaltetor.TechWriter.Common.Icons.PdfOutput.png". If the resource is missing, the stream is
       // null and the Bitmap constructor throws.
       Stream stream = assembly.GetManifestResourceStream("Jaltetor.TechWriter.Common.Icons." + iconFile);
-      outputType.Icon = new Bitmap(stream);
+      widgetType.Icon = new Bitmap(stream);
     }
 
 		// **************************************************
