@@ -77,8 +77,7 @@ namespace Jaltetor.TechWriter.Common
                 new UnreferencedObjectEventHandler(
                     formatter_UnreferencedObject);
 
-                Manifest m = (Manifest)deserializer.Deserialize(reader);
-                return m;
+                return (Manifest)deserializer.Deserialize(reader);
             }
             catch (InvalidOperationException x)
             {

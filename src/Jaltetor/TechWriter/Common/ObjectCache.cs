@@ -115,8 +115,7 @@ namespace Jaltetor.TechWriter.Common
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.LoadXml(stringWriter.ToString());
 
-			XPathNavigator result = xmlDoc.CreateNavigator().SelectSingleNode("/*");
-			return result;
+			return xmlDoc.CreateNavigator().SelectSingleNode("/*");
 		}
 
   }

@@ -119,8 +119,7 @@ namespace Jaltetor.TechWriter.Common
 
             if (ci != null)
             {
-                Output p = ci.Invoke(new object[] { name, fileName }) as Output;
-                return p;
+                return ci.Invoke(new object[] { name, fileName }) as Output;
             }
             return null;
         }

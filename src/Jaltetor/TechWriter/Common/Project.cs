@@ -326,8 +326,7 @@ namespace Jaltetor.TechWriter.Common
 				formatter.UnknownElement += new XmlElementEventHandler(formatter_UnknownElement);
 				formatter.UnknownAttribute += new XmlAttributeEventHandler(formatter_UnknownAttribute);
 				formatter.UnreferencedObject += new UnreferencedObjectEventHandler(formatter_UnreferencedObject);
-				Project p = (Project)formatter.Deserialize(reader);
-				return p;
+				return (Project)formatter.Deserialize(reader);
 			}
 			catch (Exception)
 			{

@@ -134,8 +134,7 @@ namespace Jaltetor.TechWriter.Common {
     public static Widget CreateWidgetModule(WidgetType widgetType, string name, string fileName) {
       ConstructorInfo ctor = widgetType.ModuleType.GetConstructor(Type.EmptyTypes);
       if (ctor != null) {
-        Widget widget = ctor.Invoke(null) as Widget;
-        return widget;
+        return ctor.Invoke(null) as Widget;
       } else {
         return null;
       }
