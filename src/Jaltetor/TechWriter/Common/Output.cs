@@ -886,8 +886,7 @@ namespace Jaltetor.TechWriter.Common
                 }
 
                 // Handle last buffer write
-                string output2 = regex.Match(buffer.ToString()).Result(template);
-                writer.Write(output2);
+                writer.Write(regex.Match(buffer.ToString()).Result(template));
             }
             catch (UnauthorizedAccessException ex)
             {
