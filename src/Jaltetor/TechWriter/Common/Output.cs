@@ -253,8 +253,8 @@ namespace Jaltetor.TechWriter.Common
 
             System.Diagnostics.Process process = null;
             RegistryKey root = null;
-            RegistryKey key1 = null;
-            RegistryKey key2 = null;
+            RegistryKey fileTypeKey = null;
+            RegistryKey commandKey = null;
             try
             {
                 // Attempt to get start command properties from registry
@@ -262,16 +262,16 @@ namespace Jaltetor.TechWriter.Common
                 root = Registry.ClassesRoot.OpenSubKey(extension);
                 if (root != null)
                 {
-                    String keyName1 = root.GetValue("") as String;
-                    if (keyName1 != null)
+                    String fileType = root.GetValue("") as String;
+                    if (fileType != null)
                     {
-                        key1 = Registry.ClassesRoot.OpenSubKey(keyName1);
-                        if (key1 != null)
+                        fileTypeKey = Registry.ClassesRoot.OpenSubKey(fileType);
+                        if (fileTypeKey != null)
                         {
-                            key2 = key1.OpenSubKey(@"shell\Open\command");
-                            if (key2 != null)
+                            commandKey = fileTypeKey.OpenSubKey(@"shell\Open\command");
+                            if (commandKey != null)
                             {
-                                string startCommand = key2.GetValue("") as string;
+                                string startCommand = commandKey.GetValue("") as string;
                                 if (startCommand != null)
                                 {
                                     // %1 in the registry command becomes "{0}\{1}" and is filled
@@ -358,13 +358,13 @@ namespace Jaltetor.TechWriter.Common
                 {
                     root.Close();
                 }
-                if (key1 != null)
+                if (fileTypeKey != null)
                 {
-                    key1.Close();
+                    fileTypeKey.Close();
                 }
-                if (key2 != null)
+                if (commandKey != null)
                 {
-                    key2.Close();
+                    commandKey.Close();
                 }
                 if (process != null)
                 {
