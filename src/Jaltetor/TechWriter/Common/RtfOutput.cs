@@ -125,12 +125,12 @@ namespace Jaltetor.TechWriter.Common
       mNormalStyle.SetFontName("Arial");
       mNormalStyle.Size = 9;
 
-      mListStyle = new RtfParagraphStyle("List", "Arial", 9, 0, Color.Black);
+      mListStyle = new RtfParagraphStyle("List", "Arial", 9, Font.NORMAL, Color.Black);
       mListStyle.SetIndentLeft(18);
       mListStyle.SetSpacingBefore(0);
       mListStyle.SetSpacingAfter(0);
 
-      mExampleStyle = new RtfParagraphStyle("Example", "Arial", 9, 0, Color.Black);
+      mExampleStyle = new RtfParagraphStyle("Example", "Arial", 9, Font.NORMAL, Color.Black);
       mExampleStyle.SetIndentLeft(18);
 
       mTitleStyle = new RtfParagraphStyle("Title", "Arial", 20, Font.BOLD, Color.Black);
@@ -139,20 +139,20 @@ namespace Jaltetor.TechWriter.Common
       mTocTitleStyle.SetAlignment(Element.ALIGN_RIGHT);
       mTocTitleStyle.SetSpacingAfter(9);
 
-      mTableCellStyle = new RtfParagraphStyle("Table Cell", "Arial", 9, 0, Color.Black);
+      mTableCellStyle = new RtfParagraphStyle("Table Cell", "Arial", 9, Font.NORMAL, Color.Black);
       mTableCellStyle.SetIndentLeft(2);
       mTableCellStyle.SetIndentRight(2);
       mTableCellStyle.SetSpacingAfter(2);
       mTableCellStyle.SetSpacingBefore(2);
 
-      mTableHeaderStyle = new RtfParagraphStyle("Table Header", "Arial", 9, 0, Color.Black);
+      mTableHeaderStyle = new RtfParagraphStyle("Table Header", "Arial", 9, Font.NORMAL, Color.Black);
       mTableHeaderStyle.SetIndentLeft(2);
       mTableHeaderStyle.SetIndentRight(2);
       mTableHeaderStyle.SetSpacingAfter(2);
       mTableHeaderStyle.SetSpacingBefore(2);
 
-      mFooterStyle = new RtfParagraphStyle("Footer", "Arial", 9, 0, Color.Black);
-      mHeaderStyle = new RtfParagraphStyle("Header", "Arial", 9, 0, Color.Black);
+      mFooterStyle = new RtfParagraphStyle("Footer", "Arial", 9, Font.NORMAL, Color.Black);
+      mHeaderStyle = new RtfParagraphStyle("Header", "Arial", 9, Font.NORMAL, Color.Black);
 
       mSubheadingStyle = new RtfParagraphStyle("Subheading", "Arial", 10, Font.BOLD,
         Color.Black);
@@ -176,7 +176,7 @@ namespace Jaltetor.TechWriter.Common
       // TOC levels indent by 9 points per level, so levels 1 to 4 sit at 0, 9, 18 and 27.
       for (int ndx = 0; ndx < mTocStyles.Length; ++ndx)
       {
-        mTocStyles[ndx] = new RtfParagraphStyle("TOC " + (ndx + 1), "Arial", 9, 0, Color.Black);
+        mTocStyles[ndx] = new RtfParagraphStyle("TOC " + (ndx + 1), "Arial", 9, Font.NORMAL, Color.Black);
         mTocStyles[ndx].SetIndentLeft(ndx*9);
       }
     }
