@@ -373,10 +373,10 @@ public class Annotation {
 						if (typeAttribute == null) {
 							throw new InvalidOperationException("Missing type attribute");
 						}
-						XmlAttribute nameAttribute2 = specificItem.Attributes["name"];
+						XmlAttribute itemNameAttribute = specificItem.Attributes["name"];
 						string name = string.Empty;
-						if (nameAttribute2 != null) {
-							name = nameAttribute2.Value;
+						if (itemNameAttribute != null) {
+							name = itemNameAttribute.Value;
 						} else if (typeAttribute.Value == "Sources") {
 							name = nameAttribute.Value;
 						}
