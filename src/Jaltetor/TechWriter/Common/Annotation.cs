@@ -416,19 +416,19 @@ public class Annotation {
 						// For any other item type both go under "Parameters", and the return
 						// value's name is empty.
 						if (comment.Parameters.Count > 0 || comment.Returns != null) {
-							string inputParameterNames = "Parameters";
-							string outParameterName = "Parameters";
+							string inputParameterType = "Parameters";
+							string outputParameterType = "Parameters";
 							if (typeAttribute.Value == "Methods") {
-								inputParameterNames = "Method Input Arguments";
-								outParameterName = "Method Output Arguments";
+								inputParameterType = "Method Input Arguments";
+								outputParameterType = "Method Output Arguments";
 							}
 							foreach (string parameterName in comment.Parameters.Keys) {
-								specific = new Annotation(inputParameterNames, parameterName, typeAttribute.Value, name, AnnotationType.Description);
+								specific = new Annotation(inputParameterType, parameterName, typeAttribute.Value, name, AnnotationType.Description);
 								specific.Xml = comment.Parameters[parameterName];
 								sourceHash[nameAttribute.Value].Annotations.Add(specific);
 							}
 							if (comment.Returns != null) {
-								specific = new Annotation(outParameterName, string.Empty, typeAttribute.Value, name, AnnotationType.Description);
+								specific = new Annotation(outputParameterType, string.Empty, typeAttribute.Value, name, AnnotationType.Description);
 								specific.Xml = comment.Returns;
 								sourceHash[nameAttribute.Value].Annotations.Add(specific);
 							}
