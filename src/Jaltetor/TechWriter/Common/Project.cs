@@ -910,8 +910,8 @@ namespace Jaltetor.TechWriter.Common
 					}
 				}
 
-				images = dom.SelectNodes("//*[local-name() = 'link']");
-				foreach (XmlNode n in images)
+				XmlNodeList links = dom.SelectNodes("//*[local-name() = 'link']");
+				foreach (XmlNode n in links)
 				{
 					XmlNode linkEnd = n.Attributes.GetNamedItem("linkend");
 					if (linkEnd != null && linkEnd.Value != null)
