@@ -689,14 +689,14 @@ namespace Jaltetor.TechWriter.Common
       // Every part of the pattern is optional, so it matches almost any single-line text. Units
       // that are not recognised, such as "%", return 0.
       Regex unitParser = new Regex("^(\\d*(\\.\\d*)?)(.*)$");
-      Match ml = unitParser.Match(measure);
+      Match match = unitParser.Match(measure);
 
-      if (ml.Success)
+      if (match.Success)
       {
         // A leading "0" lets ".5" and an empty number parse, as "0.5" and "0".
-        float size = Convert.ToSingle("0" + ml.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
+        float size = Convert.ToSingle("0" + match.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
 
-        string units = ml.Groups[3].Value;
+        string units = match.Groups[3].Value;
 
         switch (units)
         {
@@ -737,13 +737,13 @@ namespace Jaltetor.TechWriter.Common
     private float ConvertToPixels(string measure)
     {
       Regex unitParser = new Regex("^(\\d*(\\.\\d*)?)(.*)$");
-      Match ml = unitParser.Match(measure);
+      Match match = unitParser.Match(measure);
 
-      if (ml.Success)
+      if (match.Success)
       {
-        float size = Convert.ToSingle("0" + ml.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
+        float size = Convert.ToSingle("0" + match.Groups[1].Value, CultureInfo.InvariantCulture); // Prepend 0 to prevent "." parse error
 
-        string units = ml.Groups[3].Value;
+        string units = match.Groups[3].Value;
 
         switch (units)
         {
