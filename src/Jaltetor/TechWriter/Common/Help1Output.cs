@@ -102,7 +102,7 @@ namespace Jaltetor.TechWriter.Common {
 			StreamWriter writer = null;
 			StreamReader reader = null;
 			Process process = null;
-			TextWriter chhpFile = null;
+			TextWriter projectFile = null;
       // Read before the try block. A missing or null image folder throws here, before any
       // temporary folder exists.
       string[] imageFiles = Directory.GetFiles(imageFolder);
@@ -157,18 +157,18 @@ namespace Jaltetor.TechWriter.Common {
 
         Transform(input, "GenerateHelp1.xslt", temp + "\\techwriter.html", arguments);
         
-        chhpFile = new StreamWriter(temp + "\\techwriter.hhp");
-        chhpFile.WriteLine("[FILES]");
-        chhpFile.WriteLine(temp + "\\GeneratedStyles.css");
-        chhpFile.WriteLine(temp + "\\Help1Styles.css");
+        projectFile = new StreamWriter(temp + "\\techwriter.hhp");
+        projectFile.WriteLine("[FILES]");
+        projectFile.WriteLine(temp + "\\GeneratedStyles.css");
+        projectFile.WriteLine(temp + "\\Help1Styles.css");
         
         if (File.Exists(imageFolder + "\\AllScreen.gif")) {
-          chhpFile.WriteLine(temp + "\\TopTab.gif");
-          chhpFile.WriteLine(temp + "\\BottomTab.gif");
+          projectFile.WriteLine(temp + "\\TopTab.gif");
+          projectFile.WriteLine(temp + "\\BottomTab.gif");
         }
         
         foreach (string imageFile in imageFiles) {
-          chhpFile.WriteLine(imageFile);
+          projectFile.WriteLine(imageFile);
         }
 
         reader = new StreamReader(temp + "\\techwriter.html");
@@ -201,7 +201,7 @@ namespace Jaltetor.TechWriter.Common {
 
             // Write a new output file
             string snippetFileName = temp + "\\" + fileName;
-            chhpFile.WriteLine(snippetFileName);
+            projectFile.WriteLine(snippetFileName);
             writer = new StreamWriter(snippetFileName);
           }
           // If any line comes before the first marker, the writer is still null and this throws.
@@ -213,31 +213,31 @@ namespace Jaltetor.TechWriter.Common {
         }
         reader.Close();
 
-        chhpFile.WriteLine("[OPTIONS]");
-        chhpFile.WriteLine("Title=" + settings.Title);
-        chhpFile.WriteLine("Binary TOC=Yes");
-        chhpFile.WriteLine("Compatibility=1.1 or later");
+        projectFile.WriteLine("[OPTIONS]");
+        projectFile.WriteLine("Title=" + settings.Title);
+        projectFile.WriteLine("Binary TOC=Yes");
+        projectFile.WriteLine("Compatibility=1.1 or later");
         // The compiled file path comes from the output folder and file name, so the compiler
         // writes outside the temporary folder.
-        chhpFile.WriteLine("Compiled file=" + OutputFolder + "\\" + FileName);
-        chhpFile.WriteLine("Default Window=MsdnHelp");
-        chhpFile.WriteLine("Default topic=" + first);
-        chhpFile.WriteLine("Display compile progress=No");
-        chhpFile.WriteLine("Error log file=techwriter.log");
+        projectFile.WriteLine("Compiled file=" + OutputFolder + "\\" + FileName);
+        projectFile.WriteLine("Default Window=MsdnHelp");
+        projectFile.WriteLine("Default topic=" + first);
+        projectFile.WriteLine("Display compile progress=No");
+        projectFile.WriteLine("Error log file=techwriter.log");
         
         if (mIncludeSearch) {
-          chhpFile.WriteLine("Full-text search=Yes");
+          projectFile.WriteLine("Full-text search=Yes");
         }
 
         string hhkFileName = "";
         if (mIncludeIndex) {
-          chhpFile.WriteLine("Index file=techwriter.hhk");
+          projectFile.WriteLine("Index file=techwriter.hhk");
           hhkFileName = "techwriter.hhk";
         }
-        chhpFile.WriteLine("Language=0x409 English (United States)");
-        chhpFile.WriteLine("Contents file=techwriter.hhc");
-        chhpFile.WriteLine("");
-        chhpFile.WriteLine("[WINDOWS]");
+        projectFile.WriteLine("Language=0x409 English (United States)");
+        projectFile.WriteLine("Contents file=techwriter.hhc");
+        projectFile.WriteLine("");
+        projectFile.WriteLine("[WINDOWS]");
         // Window button flags. Search adds bits to the plain set.
         string buttonStyles = "0x42120";
         if (mIncludeSearch)
@@ -245,12 +245,12 @@ namespace Jaltetor.TechWriter.Common {
           
         // The button flags are the tenth field. The title is inserted unescaped, so a quote in it
         // would break the field list.
-        chhpFile.WriteLine("MsdnHelp=\"" + settings.Title + "\",\"techwriter.hhc\",\"" + hhkFileName + "\",\"" + first + "\",\"" + first + "\",,,,," + buttonStyles + ",220,0x387e,[86,51,872,558],,,,,,,0");
-        chhpFile.WriteLine("");
-        chhpFile.WriteLine("[INFOTYPES]");
+        projectFile.WriteLine("MsdnHelp=\"" + settings.Title + "\",\"techwriter.hhc\",\"" + hhkFileName + "\",\"" + first + "\",\"" + first + "\",,,,," + buttonStyles + ",220,0x387e,[86,51,872,558],,,,,,,0");
+        projectFile.WriteLine("");
+        projectFile.WriteLine("[INFOTYPES]");
 
-        chhpFile.Close();
-        chhpFile = null;
+        projectFile.Close();
+        projectFile = null;
         
         // The compiler runs on a separate STA thread and is joined, which keeps this method
         // synchronous. Its result comes back through mCompileResult.
@@ -265,8 +265,8 @@ namespace Jaltetor.TechWriter.Common {
 			} catch (PathTooLongException ex) {
 				throw new ApplicationException(ex.Message, ex);
 			} finally {
-				if (chhpFile != null) {
-					chhpFile.Close();
+				if (projectFile != null) {
+					projectFile.Close();
 				}
 				if (process != null) {
 					process.Close();
