@@ -523,7 +523,7 @@ namespace Jaltetor.TechWriter.Schema {
 			mProject = Settings as SchemaProject;
 			mSource = source;
 			mAnnotationMap = Annotation.ListToDictionary(source.Annotations);
-			SchemaSource source2 = source.ApplyAnnotations(source, mAnnotationMap, string.Format(mTextMap["SchemaTitle"], source.Name)) as SchemaSource;
+			SchemaSource annotatedSource = source.ApplyAnnotations(source, mAnnotationMap, string.Format(mTextMap["SchemaTitle"], source.Name));
 
 			writer.WriteStartElement("section");
 			// The source topic id is built from the source name, while the four group topics below
@@ -531,21 +531,21 @@ namespace Jaltetor.TechWriter.Schema {
 			// use the same rule as the group topics they point to.
 			writer.WriteAttributeString("xml:id", GenerateId(source.Name, "Sources"));
 			writer.WriteAttributeString("role", "topic");
-			writer.WriteElementString("title", source2.Title);
+			writer.WriteElementString("title", annotatedSource.Title);
 			writer.WriteStartElement("info");
 			writer.WriteStartElement("keywordset");
-			writer.WriteElementString("keyword", source2.Title);
+			writer.WriteElementString("keyword", annotatedSource.Title);
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 			
 			// Schema comments
 
 			if (mProject.IncludeSchemaComments) {
-				if (source2.Description != null && source2.Description.Nodes.Count > 0) {
+				if (annotatedSource.Description != null && annotatedSource.Description.Nodes.Count > 0) {
 					writer.WriteStartElement("section");
 					writer.WriteAttributeString("role", "inline");
 					writer.WriteElementString("title", mTextMap["SchemaDescriptionHeading"]);
-					WriteDescription(writer, source2.Description);
+					WriteDescription(writer, annotatedSource.Description);
 					writer.WriteEndElement();
 				}
 			}
@@ -576,11 +576,11 @@ namespace Jaltetor.TechWriter.Schema {
 			// Schema remarks
 
 			if (mProject.IncludeSchemaRemarks) {
-				if (source2.Remarks != null && source2.Remarks.Nodes.Count > 0) {
+				if (annotatedSource.Remarks != null && annotatedSource.Remarks.Nodes.Count > 0) {
 					writer.WriteStartElement("section");
 					writer.WriteAttributeString("role", "inline");
 					writer.WriteElementString("title", mTextMap["SchemaRemarksHeading"]);
-					WriteDescription(writer, source2.Remarks);
+					WriteDescription(writer, annotatedSource.Remarks);
 					writer.WriteEndElement();
 				}
 			}
@@ -739,12 +739,12 @@ namespace Jaltetor.TechWriter.Schema {
 
 				foreach (SchemaComplexType complexType in complexTypes) {
 					if (complexType.Exclude == false) {
-						SchemaComplexType complexType2 = mSource.ApplyAnnotations(complexType, mAnnotationMap, string.Format(mTextMap["ComplexTypeTitle"], FormatComplexTypeName(complexType))) as SchemaComplexType;
+						SchemaComplexType annotatedComplexType = mSource.ApplyAnnotations(complexType, mAnnotationMap, string.Format(mTextMap["ComplexTypeTitle"], FormatComplexTypeName(complexType)));
 
 						writer.WriteStartElement("section");
 						writer.WriteAttributeString("xml:id", GenerateId(mSource.Requalify(complexType.QualifiedName), "Complex Types"));
 						writer.WriteAttributeString("role", "topic");
-						writer.WriteElementString("title", complexType2.Title);
+						writer.WriteElementString("title", annotatedComplexType.Title);
 						writer.WriteElementString("titleabbrev", FormatComplexTypeName(complexType));
 						writer.WriteStartElement("info");
 						writer.WriteStartElement("keywordset");
@@ -756,20 +756,20 @@ namespace Jaltetor.TechWriter.Schema {
 						// Description
 
 						if (mProject.IncludeComplexTypeComments) {
-							if ((mProject.MarkMissingDescriptions == true || complexType2.Description != null && complexType2.Description.Nodes.Count > 0)) {
+							if ((mProject.MarkMissingDescriptions == true || annotatedComplexType.Description != null && annotatedComplexType.Description.Nodes.Count > 0)) {
 								writer.WriteStartElement("section");
 								writer.WriteAttributeString("role", "inline");
 								writer.WriteElementString("title", mTextMap["ComplexTypeDescriptionHeading"]);
-								if (complexType2.Description == null || complexType2.Description.Nodes.Count == 0) {
+								if (annotatedComplexType.Description == null || annotatedComplexType.Description.Nodes.Count == 0) {
 									if (mProject.MarkMissingDescriptions) {
 										writer.WriteElementString("errortext", mTextMap["ErrorMissingDescription"]);
 									}
 									else {
-										WriteDescription(writer, complexType2.Description);
+										WriteDescription(writer, annotatedComplexType.Description);
 									}
 								}
 								else {
-									WriteDescription(writer, complexType2.Description);
+									WriteDescription(writer, annotatedComplexType.Description);
 								}
 								writer.WriteEndElement();
 							}
@@ -902,11 +902,11 @@ namespace Jaltetor.TechWriter.Schema {
 						// Complex type remarks
 
 						if (mProject.IncludeComplexTypeRemarks) {
-							if (complexType2.Remarks != null && complexType2.Remarks.Nodes.Count > 0) {
+							if (annotatedComplexType.Remarks != null && annotatedComplexType.Remarks.Nodes.Count > 0) {
 								writer.WriteStartElement("section");
 								writer.WriteAttributeString("role", "inline");
 								writer.WriteElementString("title", mTextMap["ComplexTypeRemarksHeading"]);
-								WriteDescription(writer, complexType2.Remarks);
+								WriteDescription(writer, annotatedComplexType.Remarks);
 								writer.WriteEndElement();
 							}
 						}
@@ -1057,12 +1057,12 @@ namespace Jaltetor.TechWriter.Schema {
 
 				foreach (SchemaSimpleType simpleType in simpleTypes) {
 					if (simpleType.Exclude == false) {
-						SchemaSimpleType simpleType2 = mSource.ApplyAnnotations(simpleType,  mAnnotationMap, string.Format(mTextMap["SimpleTypeTitle"], FormatSimpleTypeName(simpleType))) as SchemaSimpleType;
+						SchemaSimpleType annotatedSimpleType = mSource.ApplyAnnotations(simpleType,  mAnnotationMap, string.Format(mTextMap["SimpleTypeTitle"], FormatSimpleTypeName(simpleType)));
 
 						writer.WriteStartElement("section");
 						writer.WriteAttributeString("xml:id", GenerateId(mSource.Requalify(simpleType.QualifiedName), "Simple Types"));
 						writer.WriteAttributeString("role", "topic");
-						writer.WriteElementString("title", simpleType2.Title);
+						writer.WriteElementString("title", annotatedSimpleType.Title);
 						writer.WriteElementString("titleabbrev", FormatSimpleTypeName(simpleType));
 						writer.WriteStartElement("info");
 						writer.WriteStartElement("keywordset");
@@ -1073,20 +1073,20 @@ namespace Jaltetor.TechWriter.Schema {
 						// Description
 
 						if (mProject.IncludeSimpleTypeComments) {
-							if (mProject.MarkMissingDescriptions == true || simpleType2.Description != null && simpleType2.Description.Nodes.Count > 0) {
+							if (mProject.MarkMissingDescriptions == true || annotatedSimpleType.Description != null && annotatedSimpleType.Description.Nodes.Count > 0) {
 								writer.WriteStartElement("section");
 								writer.WriteAttributeString("role", "inline");
 								writer.WriteElementString("title", mTextMap["SimpleTypeDescriptionHeading"]);
-								if (simpleType2.Description == null || simpleType2.Description.Nodes.Count == 0) {
+								if (annotatedSimpleType.Description == null || annotatedSimpleType.Description.Nodes.Count == 0) {
 									if (mProject.MarkMissingDescriptions) {
 										writer.WriteElementString("errortext", mTextMap["ErrorMissingDescription"]);
 									}
 									else {
-										WriteDescription(writer, simpleType2.Description);
+										WriteDescription(writer, annotatedSimpleType.Description);
 									}
 								}
 								else {
-									WriteDescription(writer, simpleType2.Description);
+									WriteDescription(writer, annotatedSimpleType.Description);
 								}
 								writer.WriteEndElement();
 							}
@@ -1203,7 +1203,7 @@ namespace Jaltetor.TechWriter.Schema {
 								// Rows come from the annotated copy so that enumeration
 								// descriptions from the annotation file are included, while the
 								// count check above reads the original.
-								foreach (SchemaEnumeration enumeration in simpleType2.Enumerations) {
+								foreach (SchemaEnumeration enumeration in annotatedSimpleType.Enumerations) {
 									writer.WriteStartElement("tr");
 									if (mProject.IncludeSimpleTypeComments) {
 										WritePlainCell(writer, enumeration.Name);
@@ -1303,11 +1303,11 @@ namespace Jaltetor.TechWriter.Schema {
 						// Simple type remarks
 
 						if (mProject.IncludeSimpleTypeRemarks) {
-							if (simpleType2.Remarks != null && simpleType2.Remarks.Nodes.Count > 0) {
+							if (annotatedSimpleType.Remarks != null && annotatedSimpleType.Remarks.Nodes.Count > 0) {
 								writer.WriteStartElement("section");
 								writer.WriteAttributeString("role", "inline");
 								writer.WriteElementString("title", mTextMap["SimpleTypeRemarksHeading"]);
-								WriteDescription(writer, simpleType2.Remarks);
+								WriteDescription(writer, annotatedSimpleType.Remarks);
 								writer.WriteEndElement();
 							}
 						}
@@ -1427,12 +1427,12 @@ namespace Jaltetor.TechWriter.Schema {
 
 			foreach (SchemaElement element in elements) {
 				if (element.Exclude == false && element.IsAbstract == false) {
-					SchemaElement element2 = mSource.ApplyAnnotations(element, mAnnotationMap, string.Format(mTextMap["ElementTitle"], FormatElementName(element, false))) as SchemaElement;
+					SchemaElement annotatedElement = mSource.ApplyAnnotations(element, mAnnotationMap, string.Format(mTextMap["ElementTitle"], FormatElementName(element, false)));
 
 					writer.WriteStartElement("section");
 					writer.WriteAttributeString("xml:id", GenerateId(mSource.Requalify(element.QualifiedName), "Elements"));
 					writer.WriteAttributeString("role", "topic");
-					writer.WriteElementString("title", element2.Title);
+					writer.WriteElementString("title", annotatedElement.Title);
 					writer.WriteElementString("titleabbrev", FormatElementName(element, false));
 					writer.WriteStartElement("info");
 					writer.WriteStartElement("keywordset");
@@ -1443,20 +1443,20 @@ namespace Jaltetor.TechWriter.Schema {
 					// An element should have a description
 
 					if (mProject.IncludeElementComments) {
-						if ((mProject.MarkMissingDescriptions == true || element2.Description != null && element2.Description.Nodes.Count > 0)) {
+						if ((mProject.MarkMissingDescriptions == true || annotatedElement.Description != null && annotatedElement.Description.Nodes.Count > 0)) {
 							writer.WriteStartElement("section");
 							writer.WriteAttributeString("role", "inline");
 							writer.WriteElementString("title", mTextMap["ElementDescriptionHeading"]);
-							if (element2.Description == null || element2.Description.Nodes.Count == 0) {
+							if (annotatedElement.Description == null || annotatedElement.Description.Nodes.Count == 0) {
 								if (mProject.MarkMissingDescriptions) {
 									writer.WriteElementString("errortext", mTextMap["ErrorMissingDescription"]);
 								}
 								else {
-									WriteDescription(writer, element2.Description);
+									WriteDescription(writer, annotatedElement.Description);
 								}
 							}
 							else {
-								WriteDescription(writer, element2.Description);
+								WriteDescription(writer, annotatedElement.Description);
 							}
 							writer.WriteEndElement();
 						}
@@ -1507,19 +1507,19 @@ namespace Jaltetor.TechWriter.Schema {
 								}
 							}
 
-							string name2 = mSource.Requalify(name);
+							string typeName = mSource.Requalify(name);
 
 							if (element.IsComplexType) {
-								if (mComplexTypeMap.ContainsKey(name2) == true && mComplexTypeMap[name2].Exclude == false) {
-									link = FormatLinkElement(FormatComplexTypeName(mComplexTypeMap[name2]), GenerateIdRef(name2, "Complex Types"));
+								if (mComplexTypeMap.ContainsKey(typeName) == true && mComplexTypeMap[typeName].Exclude == false) {
+									link = FormatLinkElement(FormatComplexTypeName(mComplexTypeMap[typeName]), GenerateIdRef(typeName, "Complex Types"));
 								}
 								else {
 									link = XmlEncode(FormatComplexTypeName(name));
 								}
 							}
 							else {
-								if (mSimpleTypeMap.ContainsKey(name2) == true && mSimpleTypeMap[name2].Exclude == false) {
-									link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[name2]), GenerateIdRef(name2, "Simple Types"));
+								if (mSimpleTypeMap.ContainsKey(typeName) == true && mSimpleTypeMap[typeName].Exclude == false) {
+									link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[typeName]), GenerateIdRef(typeName, "Simple Types"));
 								}
 								else {
 									link = XmlEncode(FormatSimpleTypeName (name));
@@ -1618,7 +1618,7 @@ namespace Jaltetor.TechWriter.Schema {
 							writer.WriteEndElement();
 
 							writer.WriteStartElement("tbody");
-							foreach (SchemaEnumeration enumeration in element2.Enumerations) {
+							foreach (SchemaEnumeration enumeration in annotatedElement.Enumerations) {
 								writer.WriteStartElement("tr");
 								if (mProject.IncludeElementComments) {
 									WritePlainCell(writer, enumeration.Name);
@@ -1690,11 +1690,11 @@ namespace Jaltetor.TechWriter.Schema {
 					// Element remarks
 
 					if (mProject.IncludeElementRemarks) {
-						if (element2.Remarks != null && element2.Remarks.Nodes.Count > 0) {
+						if (annotatedElement.Remarks != null && annotatedElement.Remarks.Nodes.Count > 0) {
 							writer.WriteStartElement("section");
 							writer.WriteAttributeString("role", "inline");
 							writer.WriteElementString("title", mTextMap["ElementRemarksHeading"]);
-							WriteDescription(writer, element2.Remarks);
+							WriteDescription(writer, annotatedElement.Remarks);
 							writer.WriteEndElement();
 						}
 					}
@@ -1702,11 +1702,11 @@ namespace Jaltetor.TechWriter.Schema {
 					//element example
 
 					if (mProject.IncludeElementExample) {
-						if (element2.Example != null && element2.Example.Nodes.Count > 0) {
+						if (annotatedElement.Example != null && annotatedElement.Example.Nodes.Count > 0) {
 							writer.WriteStartElement("section");
 							writer.WriteAttributeString("role", "inline");
 							writer.WriteElementString("title", mTextMap["ElementExampleHeading"]);
-							WriteDescription(writer, element2.Example);
+							WriteDescription(writer, annotatedElement.Example);
 							writer.WriteEndElement();
 						}
 					}
@@ -1726,10 +1726,10 @@ namespace Jaltetor.TechWriter.Schema {
 							// parent's topic is written instead. ParentType must be "Complex
 							// Types" or "Elements". The parent must be in the map, or the indexer
 							// throws.
-							string name2 = mSource.Requalify(element.ParentName);
+							string qualifiedParentName = mSource.Requalify(element.ParentName);
 							if (element.IsLocal) {
-								if ((element.ParentType == "Complex Types" && mComplexTypeMap[name2].Exclude == false) 
-									|| (element.ParentType == "Elements" && mElementMap[name2].Exclude == false)) {
+								if ((element.ParentType == "Complex Types" && mComplexTypeMap[qualifiedParentName].Exclude == false) 
+									|| (element.ParentType == "Elements" && mElementMap[qualifiedParentName].Exclude == false)) {
 									writer.WriteStartElement("section");
 									writer.WriteAttributeString("role", "inline");
 									writer.WriteElementString("title", mTextMap["ElementDefinitionHeading"]);
@@ -1739,9 +1739,9 @@ namespace Jaltetor.TechWriter.Schema {
 										parentName = FormatComplexTypeName(element.ParentName);
 									}
 									else {
-										parentName = FormatElementName(mElementMap[name2], false);
+										parentName = FormatElementName(mElementMap[qualifiedParentName], false);
 									}
-									WriteLinkElement(writer, "See " + parentName, GenerateIdRef(name2, element.ParentType));
+									WriteLinkElement(writer, "See " + parentName, GenerateIdRef(qualifiedParentName, element.ParentType));
 									writer.WriteEndElement();
 
 									writer.WriteEndElement();
@@ -1994,12 +1994,12 @@ namespace Jaltetor.TechWriter.Schema {
 				if (attribute.Exclude == false) {
 					// Unlike the other topic kinds, the title is formatted from the raw Name, not
 					// the formatted display name.
-					SchemaAttribute attribute2 = mSource.ApplyAnnotations(attribute, mAnnotationMap, string.Format(mTextMap["AttributeTitle"], attribute.Name)) as SchemaAttribute;
+					SchemaAttribute annotatedAttribute = mSource.ApplyAnnotations(attribute, mAnnotationMap, string.Format(mTextMap["AttributeTitle"], attribute.Name));
 
 					writer.WriteStartElement("section");
 					writer.WriteAttributeString("xml:id", GenerateId(mSource.Requalify(attribute.QualifiedName), "Attributes"));
 					writer.WriteAttributeString("role", "topic");
-					writer.WriteElementString("title", attribute2.Title);
+					writer.WriteElementString("title", annotatedAttribute.Title);
 					writer.WriteElementString("titleabbrev", FormatAttributeName(attribute, false));
 					writer.WriteStartElement("info");
 					writer.WriteStartElement("keywordset");
@@ -2010,20 +2010,20 @@ namespace Jaltetor.TechWriter.Schema {
 					// Description
 
 					if (mProject.IncludeAttributeComments) {
-						if ((mProject.MarkMissingDescriptions == true || attribute2.Description != null && attribute2.Description.Nodes.Count > 0)) {
+						if ((mProject.MarkMissingDescriptions == true || annotatedAttribute.Description != null && annotatedAttribute.Description.Nodes.Count > 0)) {
 							writer.WriteStartElement("section");
 							writer.WriteAttributeString("role", "inline");
 							writer.WriteElementString("title", mTextMap["AttributeDescriptionHeading"]);
-							if (attribute2.Description == null || attribute2.Description.Nodes.Count == 0) {
+							if (annotatedAttribute.Description == null || annotatedAttribute.Description.Nodes.Count == 0) {
 								if (mProject.MarkMissingDescriptions) {
 									writer.WriteElementString("errortext", mTextMap["ErrorMissingDescription"]);
 								}
 								else {
-									WriteDescription(writer, attribute2.Description);
+									WriteDescription(writer, annotatedAttribute.Description);
 								}
 							}
 							else {
-								WriteDescription(writer, attribute2.Description);
+								WriteDescription(writer, annotatedAttribute.Description);
 							}
 							writer.WriteEndElement();
 						}
@@ -2074,10 +2074,10 @@ namespace Jaltetor.TechWriter.Schema {
 								}
 							}
 
-							string name2 = mSource.Requalify(name);
+							string typeName = mSource.Requalify(name);
 
-							if (mSimpleTypeMap.ContainsKey(name2) == true && mSimpleTypeMap[name2].Exclude == false) {
-								link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[name2]), GenerateIdRef(name2, "Simple Types"));
+							if (mSimpleTypeMap.ContainsKey(typeName) == true && mSimpleTypeMap[typeName].Exclude == false) {
+								link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[typeName]), GenerateIdRef(typeName, "Simple Types"));
 							}
 							else {
 								link = XmlEncode(FormatSimpleTypeName (name));
@@ -2145,7 +2145,7 @@ namespace Jaltetor.TechWriter.Schema {
 							writer.WriteEndElement();
 
 							writer.WriteStartElement("tbody");
-							foreach (SchemaEnumeration enumeration in attribute2.Enumerations) {
+							foreach (SchemaEnumeration enumeration in annotatedAttribute.Enumerations) {
 								writer.WriteStartElement("tr");
 								if (mProject.IncludeAttributeComments) {
 									WritePlainCell(writer, enumeration.Name);
@@ -2200,10 +2200,10 @@ namespace Jaltetor.TechWriter.Schema {
 							if (mAttributesReferencedByComplexTypes.ContainsKey(attributeName) == true) {
 								Dictionary<string, string> referenceList = mAttributesReferencedByComplexTypes[attributeName];
 								foreach (string key in referenceList.Keys) {
-									SchemaComplexType complexType2 = mComplexTypeMap[key];
-									if (complexType2.Exclude == false) {
+									SchemaComplexType referrer = mComplexTypeMap[key];
+									if (referrer.Exclude == false) {
 										writer.WriteStartElement("listitem");
-										string complexTypeLink = FormatLinkElement(FormatComplexTypeName(complexType2), GenerateIdRef(mSource.Requalify(complexType2.QualifiedName), "Complex Types"));
+										string complexTypeLink = FormatLinkElement(FormatComplexTypeName(referrer), GenerateIdRef(mSource.Requalify(referrer.QualifiedName), "Complex Types"));
 										writer.WriteRaw(string.Format(XmlEncode(mTextMap["AttributeReferencedByComplexType"]), complexTypeLink));
 										writer.WriteEndElement();
 									}
@@ -2218,11 +2218,11 @@ namespace Jaltetor.TechWriter.Schema {
 					// Attribute remarks
 
 					if (mProject.IncludeAttributeRemarks) {
-						if (attribute2.Remarks != null && attribute2.Remarks.Nodes.Count > 0) {
+						if (annotatedAttribute.Remarks != null && annotatedAttribute.Remarks.Nodes.Count > 0) {
 							writer.WriteStartElement("section");
 							writer.WriteAttributeString("role", "inline");
 							writer.WriteElementString("title", mTextMap["AttributeRemarksHeading"]);
-							WriteDescription(writer, attribute2.Remarks);
+							WriteDescription(writer, annotatedAttribute.Remarks);
 							writer.WriteEndElement();
 						}
 					}
@@ -2238,10 +2238,10 @@ namespace Jaltetor.TechWriter.Schema {
 							writer.WriteEndElement();
 						}
 						else {
-							string name2 = mSource.Requalify(attribute.ParentName);
+							string qualifiedParentName = mSource.Requalify(attribute.ParentName);
 							if (attribute.IsLocal) {
-								if ((attribute.ParentType == "Complex Types" && mComplexTypeMap[name2].Exclude == false) 
-									|| (attribute.ParentType == "Elements" && mElementMap[name2].Exclude == false)) {
+								if ((attribute.ParentType == "Complex Types" && mComplexTypeMap[qualifiedParentName].Exclude == false) 
+									|| (attribute.ParentType == "Elements" && mElementMap[qualifiedParentName].Exclude == false)) {
 									writer.WriteStartElement("section");
 									writer.WriteAttributeString("role", "inline");
 									// The heading reuses the element definition heading text.
@@ -2252,9 +2252,9 @@ namespace Jaltetor.TechWriter.Schema {
 										parentName = FormatComplexTypeName(attribute.ParentName);
 									}
 									else {
-										parentName = FormatElementName(mElementMap[name2], false);
+										parentName = FormatElementName(mElementMap[qualifiedParentName], false);
 									}
-									WriteLinkElement(writer, "See " + parentName, GenerateIdRef(name2, attribute.ParentType));
+									WriteLinkElement(writer, "See " + parentName, GenerateIdRef(qualifiedParentName, attribute.ParentType));
 									writer.WriteEndElement();
 
 									writer.WriteEndElement();
