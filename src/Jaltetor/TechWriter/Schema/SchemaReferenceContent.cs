@@ -814,21 +814,21 @@ namespace Jaltetor.TechWriter.Schema {
 									throw new InvalidOperationException("Unexpected derived by type: " + complexType.DerivedBy);
 							}
 
-							string complexTypeName = mSource.Requalify(complexType.BaseType);
+							string baseTypeName = mSource.Requalify(complexType.BaseType);
 
 							// IsBaseComplex picks which map the base is looked up in. An unknown
 							// or excluded base is written as plain encoded text with no link.
 							if (complexType.IsBaseComplex) {
-								if (mComplexTypeMap.ContainsKey(complexTypeName) == true && mComplexTypeMap[complexTypeName].Exclude == false) {
-									link = FormatLinkElement(FormatComplexTypeName(mComplexTypeMap[complexTypeName]), GenerateIdRef(complexTypeName, "Complex Types"));
+								if (mComplexTypeMap.ContainsKey(baseTypeName) == true && mComplexTypeMap[baseTypeName].Exclude == false) {
+									link = FormatLinkElement(FormatComplexTypeName(mComplexTypeMap[baseTypeName]), GenerateIdRef(baseTypeName, "Complex Types"));
 								}
 								else {
 									link = XmlEncode(FormatComplexTypeName(complexType.BaseType));
 								}
 							}
 							else {
-								if (mSimpleTypeMap.ContainsKey(complexTypeName) == true && mSimpleTypeMap[complexTypeName].Exclude == false) {
-									link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[complexTypeName]), GenerateIdRef(complexTypeName, "Simple Types"));
+								if (mSimpleTypeMap.ContainsKey(baseTypeName) == true && mSimpleTypeMap[baseTypeName].Exclude == false) {
+									link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[baseTypeName]), GenerateIdRef(baseTypeName, "Simple Types"));
 								}
 								else {
 									link = XmlEncode(FormatSimpleTypeName(complexType.BaseType));
@@ -1125,10 +1125,10 @@ namespace Jaltetor.TechWriter.Schema {
 									throw new InvalidOperationException("Unexpected derived by type: " + simpleType.DerivedBy);
 							}
 
-							string simpleTypeName = mSource.Requalify(simpleType.BaseType);
+							string baseTypeName = mSource.Requalify(simpleType.BaseType);
 
-							if (mSimpleTypeMap.ContainsKey(simpleTypeName) == true && mSimpleTypeMap[simpleTypeName].Exclude == false) {
-								link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[simpleTypeName]), GenerateIdRef(simpleTypeName, "Simple Types"));
+							if (mSimpleTypeMap.ContainsKey(baseTypeName) == true && mSimpleTypeMap[baseTypeName].Exclude == false) {
+								link = FormatLinkElement(FormatSimpleTypeName(mSimpleTypeMap[baseTypeName]), GenerateIdRef(baseTypeName, "Simple Types"));
 							}
 							else {
 								link = XmlEncode(FormatSimpleTypeName(simpleType.BaseType));
@@ -1765,8 +1765,8 @@ namespace Jaltetor.TechWriter.Schema {
 		private string FormatElementName(SchemaElement element, bool omitParent) {
 			if (element.IsLocal && omitParent == false) {
 				int bracketIndex = element.Name.IndexOf('[');
-				int colonIndex = element.Name.IndexOf(']');
-				string parent = element.Name.Substring(bracketIndex + 1, colonIndex - bracketIndex - 1);
+				int closeBracketIndex = element.Name.IndexOf(']');
+				string parent = element.Name.Substring(bracketIndex + 1, closeBracketIndex - bracketIndex - 1);
 				// The prefix form is used only when prefixes are enabled and the namespace has a
 				// non-empty prefix. A namespace missing from mNamespaceMap throws
 				// KeyNotFoundException.
@@ -1790,8 +1790,8 @@ namespace Jaltetor.TechWriter.Schema {
 		private string FormatAttributeName(SchemaAttribute attribute, bool omitParent) {
 			if (attribute.IsLocal && omitParent == false) {
 				int bracketIndex = attribute.Name.IndexOf('[');
-				int colonIndex = attribute.Name.IndexOf(']');
-				string parent = attribute.Name.Substring(bracketIndex + 1, colonIndex - bracketIndex - 1);
+				int closeBracketIndex = attribute.Name.IndexOf(']');
+				string parent = attribute.Name.Substring(bracketIndex + 1, closeBracketIndex - bracketIndex - 1);
 				if (mProject.IncludePrefixOnObjects == false || attribute.Namespace == null || attribute.Namespace.Length == 0 || mNamespaceMap[attribute.Namespace].Prefix.Length == 0) {
 					return string.Format(mTextMap["AttributeLocalNameNoNamespace"], attribute.LocalName, parent);
 				}
@@ -2701,11 +2701,11 @@ namespace Jaltetor.TechWriter.Schema {
 
 			writer.WriteStartElement("tbody");
 			
-			foreach(SchemaAttribute outAttribute in attributes)  {
+			foreach(SchemaAttribute listedAttribute in attributes)  {
 				SchemaAttribute attribute;
 				// The global declaration is preferred when there is one, so type, default and
 				// description match the attribute topic.
-				mAttributeMap.TryGetValue(mSource.Requalify(outAttribute.QualifiedName), out attribute);
+				mAttributeMap.TryGetValue(mSource.Requalify(listedAttribute.QualifiedName), out attribute);
 				// When attribute topics are omitted, only attributes with a non-excluded global
 				// declaration get a row. Otherwise every attribute gets a row, and linking happens
 				// only when a topic exists.
@@ -2713,7 +2713,7 @@ namespace Jaltetor.TechWriter.Schema {
 					writer.WriteStartElement("tr");
 					if (attribute == null || attribute.Exclude || mProject.OmitAttributeTopics) {
 						if (attribute == null) {
-							attribute = outAttribute;
+							attribute = listedAttribute;
 						}
 						WritePlainCell(writer, FormatAttributeName(attribute, true));
 					} else {
