@@ -2277,10 +2277,6 @@ namespace Jaltetor.TechWriter.Schema {
 		/// </summary>
 		private void MapContents(XmlWriter writer, SchemaCompositor contentModel, SchemaContentType contentType, Dictionary<string, Annotation> annotationMap) {
 
-			// This annotation is not used below.
-			Annotation annotation = new Annotation();
-			annotation.AnnotationType = AnnotationType.Description;
-
 			int nameWidth = 25;
 			int typeWidth = 25;
 			int descriptionWidth = 50;
