@@ -98,12 +98,12 @@ namespace Jaltetor.TechWriter.Schema
 				// The whole file is read into a DOM first, so LoadDefinition can return each
 				// component's original markup. DTDs are allowed, and the null resolver means
 				// external entities are not fetched.
-				XmlDocument mDoc = new XmlDocument();
+				XmlDocument document = new XmlDocument();
 				XmlReaderSettings readerPrefs = new XmlReaderSettings();
 				readerPrefs.ProhibitDtd = false;
 				readerPrefs.XmlResolver = null;
 				xmlReader = XmlReader.Create(this.SchemaPath, readerPrefs);
-				mDoc.Load(xmlReader);
+				document.Load(xmlReader);
 				xmlReader.Close();
 				xmlReader = null;
 
@@ -112,7 +112,7 @@ namespace Jaltetor.TechWriter.Schema
 				reader = new XmlTextReader(this.SchemaPath);
 				reader.XmlResolver = null;
 				mSchemaDocs.Clear();
-				mSchemaDocs.Add(this.SchemaPath, mDoc);
+				mSchemaDocs.Add(this.SchemaPath, document);
 				Load(reader, null);
 				reader.Close();
 				reader = null;
@@ -123,36 +123,36 @@ namespace Jaltetor.TechWriter.Schema
 				// Imported schemas add their components to the same lists. Only items in no
 				// namespace or in this source's target namespace are kept. The rest belong to the
 				// sources returned by GetDependencies.
-				List<SchemaElement> temp = Elements;
+				List<SchemaElement> loadedElements = Elements;
 				Elements = new List<SchemaElement>();
-				foreach (SchemaElement element in temp)
+				foreach (SchemaElement element in loadedElements)
 				{
 					if ((element.Namespace == null || element.Namespace.Length == 0) || 
 						(TargetNamespace != null && element.Namespace == TargetNamespace.Namespace))
 						Elements.Add(element);
 				} // foreach
 
-				List<SchemaAttribute> temp2 = Attributes;
+				List<SchemaAttribute> loadedAttributes = Attributes;
 				Attributes = new List<SchemaAttribute>();
-				foreach (SchemaAttribute attribute in temp2)
+				foreach (SchemaAttribute attribute in loadedAttributes)
 				{
 					if ((attribute.Namespace == null || attribute.Namespace.Length == 0) || 
 						(TargetNamespace != null && attribute.Namespace == TargetNamespace.Namespace))
 						Attributes.Add(attribute);
 				} // foreach
 
-				List<SchemaComplexType> temp3 = ComplexTypes;
+				List<SchemaComplexType> loadedComplexTypes = ComplexTypes;
 				ComplexTypes = new List<SchemaComplexType>();
-				foreach (SchemaComplexType complex in temp3)
+				foreach (SchemaComplexType complex in loadedComplexTypes)
 				{
 					if ((complex.Namespace == null || complex.Namespace.Length == 0) || 
 						(TargetNamespace != null && complex.Namespace == TargetNamespace.Namespace))
 						ComplexTypes.Add(complex);
 				} // foreach
 
-				List<SchemaSimpleType> temp4 = SimpleTypes;
+				List<SchemaSimpleType> loadedSimpleTypes = SimpleTypes;
 				SimpleTypes = new List<SchemaSimpleType>();
-				foreach (SchemaSimpleType simple in temp4)
+				foreach (SchemaSimpleType simple in loadedSimpleTypes)
 				{
 					if ((simple.Namespace == null || simple.Namespace.Length == 0) || 
 						(TargetNamespace != null && simple.Namespace == TargetNamespace.Namespace))
@@ -313,9 +313,9 @@ namespace Jaltetor.TechWriter.Schema
 				// Each top-level annotation becomes a paragraph, separated by a newline, and all
 				// of them go into the source's own description.
 				StringBuilder globalDescription = new StringBuilder();
-				foreach (System.Xml.Schema.XmlSchemaObject temp in schema.Items)
+				foreach (System.Xml.Schema.XmlSchemaObject item in schema.Items)
 				{
-					XmlSchemaAnnotation annotation = temp as XmlSchemaAnnotation;
+					XmlSchemaAnnotation annotation = item as XmlSchemaAnnotation;
 					if (annotation != null)
 					{
 						if (globalDescription.Length > 0)
@@ -435,9 +435,9 @@ namespace Jaltetor.TechWriter.Schema
 			// Only the first top-level annotation is used here, and only when the source has no
 			// description yet, so the root description built in Load, which joins all of them,
 			// is kept.
-			foreach (System.Xml.Schema.XmlSchemaObject temp in schema.Items)
+			foreach (System.Xml.Schema.XmlSchemaObject item in schema.Items)
 			{
-				XmlSchemaAnnotation annotation = temp as XmlSchemaAnnotation;
+				XmlSchemaAnnotation annotation = item as XmlSchemaAnnotation;
 				if (annotation != null && (this.Description == null || this.Description.Nodes.Count == 0))
 				{
 					this.ParseComments(this.LoadDescription(annotation), this);
@@ -1097,14 +1097,14 @@ namespace Jaltetor.TechWriter.Schema
 				sourceUri = sourceUri.Substring(8).Replace('/', '\\');
 			if (this.mSchemaDocs.ContainsKey(sourceUri))
 			{
-				XmlNode mDoc = this.mSchemaDocs[sourceUri];
-				XmlNode node = mDoc.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
+				XmlNode document = this.mSchemaDocs[sourceUri];
+				XmlNode node = document.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
 				if (node == null && name.IndexOf(':') != -1)
 				{
 					if (name.StartsWith("http:"))
 						name = name.Substring(5);
 					name = name.Substring(name.LastIndexOf(':') + 1);
-					node = mDoc.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
+					node = document.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
 				}
 				if (node != null)
 					return node.OuterXml;
