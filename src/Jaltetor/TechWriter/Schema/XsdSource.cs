@@ -357,9 +357,9 @@ namespace Jaltetor.TechWriter.Schema
 				// URI. A schema with no target namespace gets an empty string rather than null, so
 				// FindPrefix always receives a string.
 				this.mDependencies = new Dictionary<string, SchemaNamespace>();
-				foreach (string childSchema in this.mVisitedSchema.Keys)
+				foreach (string visitedPath in this.mVisitedSchema.Keys)
 				{
-					System.Xml.Schema.XmlSchema visited = this.mVisitedSchema[childSchema];
+					System.Xml.Schema.XmlSchema visited = this.mVisitedSchema[visitedPath];
 					SchemaNamespace ns = new SchemaNamespace();
 					if (visited.TargetNamespace != null)
 						ns.Namespace = visited.TargetNamespace;
@@ -367,7 +367,7 @@ namespace Jaltetor.TechWriter.Schema
 						ns.Namespace = string.Empty;
 
 					ns.Prefix = this.FindPrefix(ns.Namespace);
-					this.mDependencies.Add(childSchema, ns);
+					this.mDependencies.Add(visitedPath, ns);
 				} // foreach
 				this.mVisitedSchema.Clear();
 				// Sorting happens after every schema is loaded, because components are appended in
@@ -557,14 +557,14 @@ namespace Jaltetor.TechWriter.Schema
 						this.LoadSchemas(import.Schema, schemaLocation, false);
 				}
 				// An include whose schema did not resolve is skipped, like such an import.
-				XmlSchemaInclude imp = include as XmlSchemaInclude;
-				if (imp != null && imp.Schema != null) 
+				XmlSchemaInclude schemaInclude = include as XmlSchemaInclude;
+				if (schemaInclude != null && schemaInclude.Schema != null) 
 				{
-					schemaLocation = this.NormalizeSchemaLocation(schemaPath, imp.SchemaLocation);
+					schemaLocation = this.NormalizeSchemaLocation(schemaPath, schemaInclude.SchemaLocation);
 					if (this.mVisitedSchema.ContainsKey(schemaLocation))
 						schemaLocation = null;
 					else
-						this.LoadSchemas(imp.Schema, schemaLocation, true);
+						this.LoadSchemas(schemaInclude.Schema, schemaLocation, true);
 				}
 				System.Xml.Schema.XmlSchemaRedefine redefine = include as System.Xml.Schema.XmlSchemaRedefine;
 				if (redefine != null && redefine.Schema != null && 
@@ -902,11 +902,11 @@ namespace Jaltetor.TechWriter.Schema
 									else
 									{
 										// Lines indented less than the first line get no leading
-										// spaces, since a negative phase is ignored.
-										int phase = segment.Length - trimmed.Length - indent;
+										// spaces, since a negative extra indent is ignored.
+										int extraIndent = segment.Length - trimmed.Length - indent;
 										description.Append("\r\n");
-										if (phase > 0)
-											description.Append(new string(' ', phase));
+										if (extraIndent > 0)
+											description.Append(new string(' ', extraIndent));
 										description.Append(trimmed);
 									}
 								}
