@@ -244,8 +244,6 @@ namespace Jaltetor.TechWriter.Schema
 
 				// Then read and discover all XSD elements
 
-				NameTable nt = new NameTable();
-
 				XmlReaderSettings settings = new XmlReaderSettings();
 				// No resolver is set, so schema inference never fetches external entities or DTDs.
 				settings.ProhibitDtd = false;

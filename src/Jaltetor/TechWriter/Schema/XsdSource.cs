@@ -202,7 +202,6 @@ namespace Jaltetor.TechWriter.Schema
 			this.Status = "Offline";
 			try
 			{
-				NameTable nameTable = new NameTable();
 				// Only the "xs" prefix is registered here; the XPath queries in LoadDefinition
 				// depend on it.
 				mNsMgr = new XmlNamespaceManager(new NameTable());
@@ -616,9 +615,8 @@ namespace Jaltetor.TechWriter.Schema
 				this.mVisitedSchema.Add(schemaPath, schema);
 				foreach (System.Xml.Schema.XmlSchemaObject include in schema.Includes) 
 				{
-					System.Xml.Schema.XmlSchemaObject schemaObject = include;
 					string schemaLocation = null;
-					XmlSchemaImport import = schemaObject as System.Xml.Schema.XmlSchemaImport;
+					XmlSchemaImport import = include as System.Xml.Schema.XmlSchemaImport;
 					if (import != null) 
 					{
 						if (import.Schema == null || import.Schema.TargetNamespace == "http://www.w3.org/XML/1998/namespace")
@@ -629,7 +627,7 @@ namespace Jaltetor.TechWriter.Schema
 						else
 							this.LoadImports(import.Schema, schemaLocation);
 					}
-					XmlSchemaRedefine redefine = schemaObject as System.Xml.Schema.XmlSchemaRedefine;
+					XmlSchemaRedefine redefine = include as System.Xml.Schema.XmlSchemaRedefine;
 					if (redefine != null)
 					{
 						if (redefine.Schema == null || 
