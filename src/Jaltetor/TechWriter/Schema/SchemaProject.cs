@@ -401,8 +401,8 @@ namespace Jaltetor.TechWriter.Schema {
                 cache.Add("Elements", objects, schemaSource);
 
                 objects = new Dictionary<string, IDescribable>();
-                foreach (SchemaAttribute element in schemaSource.Attributes)
-                    objects.Add(element.Name, element);
+                foreach (SchemaAttribute attribute in schemaSource.Attributes)
+                    objects.Add(attribute.Name, attribute);
                 cache.Add("Attributes", objects, schemaSource);
 
                 objects = new Dictionary<string, IDescribable>();
@@ -579,8 +579,7 @@ namespace Jaltetor.TechWriter.Schema {
         public static SchemaProject Open(string path) {
             // The cast returns null, rather than throwing, when the opened object is not a
             // SchemaProject.
-            SchemaProject schemaProject = Project.Open(path, typeof(SchemaProject), GetSerializationOverrides()) as SchemaProject;
-            return schemaProject;
+            return Project.Open(path, typeof(SchemaProject), GetSerializationOverrides()) as SchemaProject;
         }
 
         ///////////////////////////////////////////////////////////////////////

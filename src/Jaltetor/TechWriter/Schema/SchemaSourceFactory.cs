@@ -82,13 +82,12 @@ namespace Jaltetor.TechWriter.Schema
 		{
 			// Only public parameterless constructors are found; without one, the method returns
 			// null instead of throwing.
-			ConstructorInfo metaData = sourceType.ProviderType.GetConstructor( Type.EmptyTypes );
+			ConstructorInfo constructor = sourceType.ProviderType.GetConstructor( Type.EmptyTypes );
 
-			if (metaData != null)
+			if (constructor != null)
 			{
 				// The "as" cast yields null when the provider type does not derive from Source.
-				Source provider = metaData.Invoke(null) as Source;
-				return provider;
+				return constructor.Invoke(null) as Source;
 			}
 
 			return null;
