@@ -126,16 +126,16 @@ namespace Jaltetor.TechWriter.Schema
             }
             else
             {
-                XmlInstanceGroup tempObj = null;
-                XmlInstanceGroup obj1 = this.child;
+                XmlInstanceGroup last = null;
+                XmlInstanceGroup current = this.child;
                 // Walks to the last sibling, so appending costs time in proportion to the current
                 // number of children.
-                while (obj1 != null)
+                while (current != null)
                 {
-                    tempObj = obj1;
-                    obj1 = obj1.Sibling;
+                    last = current;
+                    current = current.Sibling;
                 }
-                tempObj.Sibling = obj;
+                last.Sibling = obj;
             }
         }
 
