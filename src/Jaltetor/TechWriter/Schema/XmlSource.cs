@@ -221,18 +221,18 @@ namespace Jaltetor.TechWriter.Schema
          {
             // For example, an element with Path "/a", LocalName "c" and ParentName "b" yields
             // "/b/a/c", and with prefix "p" this becomes "/p:b/p:a/p:c".
-            string path2 = e.Path + "/" + e.LocalName;
+            string xpath = e.Path + "/" + e.LocalName;
             if (e.Parent != null)
             {
-               path2 = "/" + SchemaSource.GetLocalName(e.ParentName) + path2;
+               xpath = "/" + SchemaSource.GetLocalName(e.ParentName) + xpath;
             }
             if (prefix != null && prefix.Length > 0)
             {
                // Every step is qualified, because XPath does not apply a default namespace to
                // unprefixed names.
-               path2 = path2.Replace("/", "/" + prefix + ":");
+               xpath = xpath.Replace("/", "/" + prefix + ":");
             }
-            XmlNode node = doc.SelectSingleNode(path2, nsmgr);
+            XmlNode node = doc.SelectSingleNode(xpath, nsmgr);
             if (node != null)
             {
                StringWriter w = new StringWriter();
