@@ -260,7 +260,7 @@ namespace Jaltetor.TechWriter.Schema {
             writer.WriteStartElement("Annotation");
             // Sections are written in the order elements, attributes, simple types, complex types.
             // Each category header comes before its items.
-            writer.WriteAttributeString("type", (ElementItems));
+            writer.WriteAttributeString("type", ElementItems);
             item = ApplyAnnotations(defaultSummary, ElementItems, annotationMap, string.Format(lang["ElementsTitle"], Name));
             writer.WriteAttributeString("title", item.Title);
             block.Summary = item.Description;
