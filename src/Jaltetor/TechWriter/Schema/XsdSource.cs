@@ -98,12 +98,12 @@ namespace Jaltetor.TechWriter.Schema
 				// The whole file is read into a DOM first, so LoadDefinition can return each
 				// component's original markup. DTDs are allowed, and the null resolver means
 				// external entities are not fetched.
-				XmlDocument mDoc = new XmlDocument();
+				XmlDocument document = new XmlDocument();
 				XmlReaderSettings readerPrefs = new XmlReaderSettings();
 				readerPrefs.ProhibitDtd = false;
 				readerPrefs.XmlResolver = null;
 				xmlReader = XmlReader.Create(this.SchemaPath, readerPrefs);
-				mDoc.Load(xmlReader);
+				document.Load(xmlReader);
 				xmlReader.Close();
 				xmlReader = null;
 
@@ -112,7 +112,7 @@ namespace Jaltetor.TechWriter.Schema
 				reader = new XmlTextReader(this.SchemaPath);
 				reader.XmlResolver = null;
 				mSchemaDocs.Clear();
-				mSchemaDocs.Add(this.SchemaPath, mDoc);
+				mSchemaDocs.Add(this.SchemaPath, document);
 				Load(reader, null);
 				reader.Close();
 				reader = null;
@@ -123,36 +123,36 @@ namespace Jaltetor.TechWriter.Schema
 				// Imported schemas add their components to the same lists. Only items in no
 				// namespace or in this source's target namespace are kept. The rest belong to the
 				// sources returned by GetDependencies.
-				List<SchemaElement> temp = Elements;
+				List<SchemaElement> loadedElements = Elements;
 				Elements = new List<SchemaElement>();
-				foreach (SchemaElement element in temp)
+				foreach (SchemaElement element in loadedElements)
 				{
 					if ((element.Namespace == null || element.Namespace.Length == 0) || 
 						(TargetNamespace != null && element.Namespace == TargetNamespace.Namespace))
 						Elements.Add(element);
 				} // foreach
 
-				List<SchemaAttribute> temp2 = Attributes;
+				List<SchemaAttribute> loadedAttributes = Attributes;
 				Attributes = new List<SchemaAttribute>();
-				foreach (SchemaAttribute attribute in temp2)
+				foreach (SchemaAttribute attribute in loadedAttributes)
 				{
 					if ((attribute.Namespace == null || attribute.Namespace.Length == 0) || 
 						(TargetNamespace != null && attribute.Namespace == TargetNamespace.Namespace))
 						Attributes.Add(attribute);
 				} // foreach
 
-				List<SchemaComplexType> temp3 = ComplexTypes;
+				List<SchemaComplexType> loadedComplexTypes = ComplexTypes;
 				ComplexTypes = new List<SchemaComplexType>();
-				foreach (SchemaComplexType complex in temp3)
+				foreach (SchemaComplexType complex in loadedComplexTypes)
 				{
 					if ((complex.Namespace == null || complex.Namespace.Length == 0) || 
 						(TargetNamespace != null && complex.Namespace == TargetNamespace.Namespace))
 						ComplexTypes.Add(complex);
 				} // foreach
 
-				List<SchemaSimpleType> temp4 = SimpleTypes;
+				List<SchemaSimpleType> loadedSimpleTypes = SimpleTypes;
 				SimpleTypes = new List<SchemaSimpleType>();
-				foreach (SchemaSimpleType simple in temp4)
+				foreach (SchemaSimpleType simple in loadedSimpleTypes)
 				{
 					if ((simple.Namespace == null || simple.Namespace.Length == 0) || 
 						(TargetNamespace != null && simple.Namespace == TargetNamespace.Namespace))
@@ -202,7 +202,6 @@ namespace Jaltetor.TechWriter.Schema
 			this.Status = "Offline";
 			try
 			{
-				NameTable nameTable = new NameTable();
 				// Only the "xs" prefix is registered here; the XPath queries in LoadDefinition
 				// depend on it.
 				mNsMgr = new XmlNamespaceManager(new NameTable());
@@ -313,9 +312,9 @@ namespace Jaltetor.TechWriter.Schema
 				// Each top-level annotation becomes a paragraph, separated by a newline, and all
 				// of them go into the source's own description.
 				StringBuilder globalDescription = new StringBuilder();
-				foreach (System.Xml.Schema.XmlSchemaObject temp in schema.Items)
+				foreach (System.Xml.Schema.XmlSchemaObject item in schema.Items)
 				{
-					XmlSchemaAnnotation annotation = temp as XmlSchemaAnnotation;
+					XmlSchemaAnnotation annotation = item as XmlSchemaAnnotation;
 					if (annotation != null)
 					{
 						if (globalDescription.Length > 0)
@@ -357,9 +356,9 @@ namespace Jaltetor.TechWriter.Schema
 				// URI. A schema with no target namespace gets an empty string rather than null, so
 				// FindPrefix always receives a string.
 				this.mDependencies = new Dictionary<string, SchemaNamespace>();
-				foreach (string childSchema in this.mVisitedSchema.Keys)
+				foreach (string visitedPath in this.mVisitedSchema.Keys)
 				{
-					System.Xml.Schema.XmlSchema visited = this.mVisitedSchema[childSchema];
+					System.Xml.Schema.XmlSchema visited = this.mVisitedSchema[visitedPath];
 					SchemaNamespace ns = new SchemaNamespace();
 					if (visited.TargetNamespace != null)
 						ns.Namespace = visited.TargetNamespace;
@@ -367,7 +366,7 @@ namespace Jaltetor.TechWriter.Schema
 						ns.Namespace = string.Empty;
 
 					ns.Prefix = this.FindPrefix(ns.Namespace);
-					this.mDependencies.Add(childSchema, ns);
+					this.mDependencies.Add(visitedPath, ns);
 				} // foreach
 				this.mVisitedSchema.Clear();
 				// Sorting happens after every schema is loaded, because components are appended in
@@ -435,9 +434,9 @@ namespace Jaltetor.TechWriter.Schema
 			// Only the first top-level annotation is used here, and only when the source has no
 			// description yet, so the root description built in Load, which joins all of them,
 			// is kept.
-			foreach (System.Xml.Schema.XmlSchemaObject temp in schema.Items)
+			foreach (System.Xml.Schema.XmlSchemaObject item in schema.Items)
 			{
-				XmlSchemaAnnotation annotation = temp as XmlSchemaAnnotation;
+				XmlSchemaAnnotation annotation = item as XmlSchemaAnnotation;
 				if (annotation != null && (this.Description == null || this.Description.Nodes.Count == 0))
 				{
 					this.ParseComments(this.LoadDescription(annotation), this);
@@ -557,14 +556,14 @@ namespace Jaltetor.TechWriter.Schema
 						this.LoadSchemas(import.Schema, schemaLocation, false);
 				}
 				// An include whose schema did not resolve is skipped, like such an import.
-				XmlSchemaInclude imp = include as XmlSchemaInclude;
-				if (imp != null && imp.Schema != null) 
+				XmlSchemaInclude schemaInclude = include as XmlSchemaInclude;
+				if (schemaInclude != null && schemaInclude.Schema != null) 
 				{
-					schemaLocation = this.NormalizeSchemaLocation(schemaPath, imp.SchemaLocation);
+					schemaLocation = this.NormalizeSchemaLocation(schemaPath, schemaInclude.SchemaLocation);
 					if (this.mVisitedSchema.ContainsKey(schemaLocation))
 						schemaLocation = null;
 					else
-						this.LoadSchemas(imp.Schema, schemaLocation, true);
+						this.LoadSchemas(schemaInclude.Schema, schemaLocation, true);
 				}
 				System.Xml.Schema.XmlSchemaRedefine redefine = include as System.Xml.Schema.XmlSchemaRedefine;
 				if (redefine != null && redefine.Schema != null && 
@@ -616,9 +615,8 @@ namespace Jaltetor.TechWriter.Schema
 				this.mVisitedSchema.Add(schemaPath, schema);
 				foreach (System.Xml.Schema.XmlSchemaObject include in schema.Includes) 
 				{
-					System.Xml.Schema.XmlSchemaObject schemaObject = include;
 					string schemaLocation = null;
-					XmlSchemaImport import = schemaObject as System.Xml.Schema.XmlSchemaImport;
+					XmlSchemaImport import = include as System.Xml.Schema.XmlSchemaImport;
 					if (import != null) 
 					{
 						if (import.Schema == null || import.Schema.TargetNamespace == "http://www.w3.org/XML/1998/namespace")
@@ -629,7 +627,7 @@ namespace Jaltetor.TechWriter.Schema
 						else
 							this.LoadImports(import.Schema, schemaLocation);
 					}
-					XmlSchemaRedefine redefine = schemaObject as System.Xml.Schema.XmlSchemaRedefine;
+					XmlSchemaRedefine redefine = include as System.Xml.Schema.XmlSchemaRedefine;
 					if (redefine != null)
 					{
 						if (redefine.Schema == null || 
@@ -902,11 +900,11 @@ namespace Jaltetor.TechWriter.Schema
 									else
 									{
 										// Lines indented less than the first line get no leading
-										// spaces, since a negative phase is ignored.
-										int phase = segment.Length - trimmed.Length - indent;
+										// spaces, since a negative extra indent is ignored.
+										int extraIndent = segment.Length - trimmed.Length - indent;
 										description.Append("\r\n");
-										if (phase > 0)
-											description.Append(new string(' ', phase));
+										if (extraIndent > 0)
+											description.Append(new string(' ', extraIndent));
 										description.Append(trimmed);
 									}
 								}
@@ -1097,14 +1095,14 @@ namespace Jaltetor.TechWriter.Schema
 				sourceUri = sourceUri.Substring(8).Replace('/', '\\');
 			if (this.mSchemaDocs.ContainsKey(sourceUri))
 			{
-				XmlNode mDoc = this.mSchemaDocs[sourceUri];
-				XmlNode node = mDoc.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
+				XmlNode document = this.mSchemaDocs[sourceUri];
+				XmlNode node = document.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
 				if (node == null && name.IndexOf(':') != -1)
 				{
 					if (name.StartsWith("http:"))
 						name = name.Substring(5);
 					name = name.Substring(name.LastIndexOf(':') + 1);
-					node = mDoc.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
+					node = document.SelectSingleNode("/xs:schema/xs:" + type + "[@name = '" + name + "']", this.mNsMgr);
 				}
 				if (node != null)
 					return node.OuterXml;
