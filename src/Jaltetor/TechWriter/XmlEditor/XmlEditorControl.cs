@@ -153,12 +153,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           // Process shortcut combinations
           if (kBTN == Keys.Tab || kBTN == Keys.Delete)
           {
-            MSG tMSG = new MSG();
-            tMSG.hwnd = m.HWnd;
-            tMSG.message = m.Msg;
-            tMSG.wParam = m.WParam;
-            tMSG.lParam = m.LParam;
-            site.TranslateAccelarator(tMSG);
+            MSG msg = new MSG();
+            msg.hwnd = m.HWnd;
+            msg.message = m.Msg;
+            msg.wParam = m.WParam;
+            msg.lParam = m.LParam;
+            site.TranslateAccelerator(msg);
           }
           
           else if (kBTN == Keys.Escape || kBTN == Keys.F1 || kBTN == Keys.F2 
@@ -249,95 +249,95 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 //ctrl-c copy
                 if (kBTN == Keys.C)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-v paste
                 if (kBTN == Keys.V)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-x cut
                 if (kBTN == Keys.X)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-y redo
                 if (kBTN == Keys.Y)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-z undo
                 if (kBTN == Keys.Z)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-a select all
                 if (kBTN == Keys.A)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-f find/replace
                 if (kBTN == Keys.F)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
                 
                 if (kBTN == Keys.P)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
               }

@@ -68,7 +68,7 @@ namespace Jaltetor.TechWriter.XmlEditor
 		/// The engine's accelerators (clipboard, undo, select all, delete, tab) are the keys the
 		/// focused block handles itself, and it has already had them; nothing is left to do.
 		/// </summary>
-		public void TranslateAccelarator(MSG msg)
+		public void TranslateAccelerator(MSG msg)
 		{
 		}
 
