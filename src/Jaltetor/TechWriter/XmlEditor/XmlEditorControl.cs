@@ -1830,18 +1830,18 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       List<IHTMLElement> elList = new List<IHTMLElement>();
 
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      if (rAnge != null)
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      if (range != null)
       {
-        IHTMLTxtRange r1 = rAnge.duplicate();
+        IHTMLTxtRange r1 = range.duplicate();
         r1.collapse(true);
         // A collapsed selection is widened to its parent element, so a bare caret still picks the
         // block it is in.
-        if (rAnge.compareEndPoints("EndToEnd",r1) == 0)
+        if (range.compareEndPoints("EndToEnd",r1) == 0)
         {
-          rAnge.moveToElementText(rAnge.parentElement());
+          range.moveToElementText(range.parentElement());
         }
-        IHTMLElement el = rAnge.parentElement();
+        IHTMLElement el = range.parentElement();
         // Starts one level above the selection's parent, so the parent itself is never tested.
         el = el.parentElement;
         while (el != null)
@@ -1849,7 +1849,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           IHTMLTxtRange rText = (Document.body as IHTMLBodyElement).createTextRange();
           rText.moveToElementText(el);
           // Only ancestors whose text fully contains the selection are considered.
-          if (rText.inRange(rAnge))
+          if (rText.inRange(range))
           {
             string cname = el.className;
             string tname = el.tagName.ToLower();
@@ -1864,7 +1864,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               {
                 IHTMLTxtRange txR = (Document.body as IHTMLBodyElement).createTextRange();
                 txR.moveToElementText(cel);
-                if (rAnge.inRange(txR))
+                if (range.inRange(txR))
                 {
                   elList.Add(cel);
                 }
@@ -1886,12 +1886,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       {
         // A control selection, such as a selected image, has no text range, so the same search
         // starts from the selected element.
-        IHTMLControlRange rAngeC = (Document.selection.createRange()) as IHTMLControlRange;
-        if (rAngeC != null)
+        IHTMLControlRange controlRange = (Document.selection.createRange()) as IHTMLControlRange;
+        if (controlRange != null)
         {
-          IHTMLElement el = rAngeC.commonParentElement();
-          rAnge = (Document.body as IHTMLBodyElement).createTextRange();
-          rAnge.moveToElementText(el);
+          IHTMLElement el = controlRange.commonParentElement();
+          range = (Document.body as IHTMLBodyElement).createTextRange();
+          range.moveToElementText(el);
           
           while (el != null)
           {
@@ -1909,7 +1909,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 IHTMLTxtRange txR = (Document.body as IHTMLBodyElement).createTextRange();
                 txR.moveToElementText(cel);
                 // The text range here covers the selected element.
-                if (rAnge.inRange(txR))
+                if (range.inRange(txR))
                 {
                   elList.Add(cel);
                 }
@@ -1950,11 +1950,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     private IHTMLElement FindCurrentTable()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
 
-      if (rAnge != null)
+      if (range != null)
       {
-        mshtml.IHTMLElement el = rAnge.parentElement();
+        mshtml.IHTMLElement el = range.parentElement();
         while (el != null)
         {
           if (el.tagName.ToLower() == "table")
@@ -1970,11 +1970,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     private IHTMLElement FindCurrentOrderedList()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
 
-      if (rAnge != null)
+      if (range != null)
       {
-        IHTMLElement el = rAnge.parentElement();
+        IHTMLElement el = range.parentElement();
         while (el != null)
         {
           if (el.tagName.ToLower() == "ol")
@@ -1994,8 +1994,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private int FindCurrentColumn()
     {
       // Throws when the selection is a control range because the cast yields null.
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLElement element = rAnge.parentElement();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLElement element = range.parentElement();
       while (element != null)
       {
         if (element.tagName.ToLower() == "td" || element.tagName.ToLower() == "th")
@@ -2024,8 +2024,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     private IHTMLElement FindCurrentRow()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLElement element = rAnge.parentElement();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLElement element = range.parentElement();
       while (element != null)
       {
         if (element.tagName.ToLower() == "tr")
@@ -2042,10 +2042,10 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       try
       {
-        IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-        if (rAnge != null)
+        IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+        if (range != null)
         {
-          IHTMLElement element = rAnge.parentElement();
+          IHTMLElement element = range.parentElement();
           while (element != null)
           {
             if (element.tagName.ToLower() == "td" || element.tagName.ToLower() == "th")
@@ -2069,8 +2069,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private int FindStartColumn()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(true);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2104,8 +2104,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private int FindEndColumn()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(false);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2139,8 +2139,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private IHTMLElement FindStartRow()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(true);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2160,8 +2160,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private IHTMLElement FindEndRow()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(false);
       IHTMLElement element = r1.parentElement();
       while (element != null)
