@@ -1855,8 +1855,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             string tname = el.tagName.ToLower();
             if (tname == "div" && cname=="othertitle" || ((tname=="p" || tname=="pre" || tname=="h1" || tname=="h2" || tname=="h3" || tname=="h4" || tname =="h5")))
             {
-              IHTMLElement l_el1 = el;
-              return new IHTMLElement[]{l_el1};
+              return new IHTMLElement[]{el};
             }
             else if (tname == "div" | tname == "td" | tname == "th" | tname == "tr" | tname == "span")
             {
@@ -1869,14 +1868,14 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                   elList.Add(cel);
                 }
               }
-              IHTMLElement[] elarr = new IHTMLElement[elList.Count];
+              IHTMLElement[] blocks = new IHTMLElement[elList.Count];
               int ix = 0;
               foreach (IHTMLElement tel in elList)
               {
-                elarr[ix] = elList[ix];
+                blocks[ix] = elList[ix];
                 ix++;
               }
-              return elarr;
+              return blocks;
             }
           }
           el = el.parentElement;
@@ -1899,8 +1898,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             string cname = el.className;
             if (tname == "div" && cname=="othertitle" || ((tname=="p" || tname=="pre" || tname=="h1" || tname=="h2" || tname=="h3" || tname=="h4"||tname=="h5")))
             {
-              IHTMLElement l_el1 = el;
-              return new IHTMLElement[]{l_el1};
+              return new IHTMLElement[]{el};
             }
             else if (tname == "div" || tname == "td")
             {
@@ -1914,14 +1912,14 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                   elList.Add(cel);
                 }
               }
-              IHTMLElement[] elarr = new IHTMLElement[elList.Count];
+              IHTMLElement[] blocks = new IHTMLElement[elList.Count];
               int ix = 0;
               foreach (IHTMLElement tel in elList)
               {
-                elarr[ix] = elList[ix];
+                blocks[ix] = elList[ix];
                 ix++;
               }
-              return elarr;
+              return blocks;
             }
             el = el.parentElement;
           }
