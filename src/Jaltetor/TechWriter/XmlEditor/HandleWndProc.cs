@@ -10,7 +10,7 @@ namespace Jaltetor.TechWriter.XmlEditor
 	/// </summary>
 	internal class HandleWndProc : NativeWindow
 	{
-		private const int WM_KEYDOWN = 0x0100;
+		internal const int WM_KEYDOWN = 0x0100;
 		private const int WM_LBUTTONDOWN = 0x0201;
 		private const int WM_LBUTTONDBLCLK = 0x0203;
 		private const int WM_RBUTTONDOWN = 0x0204;

@@ -11,7 +11,7 @@ namespace Jaltetor.TechWriter.XmlEditor
 	{
 		public const int S_OK = 0;
 
-		private const int WM_SETFOCUS = 0x0007;
+		public const int WM_SETFOCUS = 0x0007;
 
 		/// <summary>
 		/// Handle of the control with the keyboard focus in the active form, or zero.

@@ -135,9 +135,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             IntPtr hWndFocus = NativeMethods.GetFocus();
 							
             mDocumentHandle = site.DocumentHandle;
-            if (!this.Focused & hWndFocus != this.Handle & (IntPtr)hWndFocus != mDocumentHandle) 
+            if (!this.Focused & hWndFocus != this.Handle & hWndFocus != mDocumentHandle) 
             {
-              NativeMethods.SendMessage(this.Handle, 0x00000007, (int)(IntPtr)hWndFocus, 0);
+              NativeMethods.SendMessage(this.Handle, NativeMethods.WM_SETFOCUS, (int)hWndFocus, 0);
             }
 				  }
 				  break;
@@ -145,13 +145,13 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 				  
 
         #region Process WM_KEYDOWN
-				case 0x00000100:
+				case HandleWndProc.WM_KEYDOWN:
           // Process special keys for shortcuts processing
-          Keys kBTN = (System.Windows.Forms.Keys)((IntPtr)m.WParam).ToInt32();
+          Keys key = (Keys)m.WParam.ToInt32();
           
           
           // Process shortcut combinations
-          if (kBTN == Keys.Tab || kBTN == Keys.Delete)
+          if (key == Keys.Tab || key == Keys.Delete)
           {
             MSG msg = new MSG();
             msg.hwnd = m.HWnd;
@@ -161,11 +161,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             site.TranslateAccelerator(msg);
           }
           
-          else if (kBTN == Keys.Escape || kBTN == Keys.F1 || kBTN == Keys.F2 
-            || kBTN == Keys.F3 || kBTN == Keys.F4 || kBTN == Keys.F5 
-            || kBTN == Keys.F6 || kBTN == Keys.F7 || kBTN == Keys.F8 
-            || kBTN == Keys.F9 || kBTN == Keys.F10 || kBTN == Keys.F11 
-            || kBTN == Keys.F12 || !IsSelectionEditable())
+          else if (key == Keys.Escape || key == Keys.F1 || key == Keys.F2 
+            || key == Keys.F3 || key == Keys.F4 || key == Keys.F5 
+            || key == Keys.F6 || key == Keys.F7 || key == Keys.F8 
+            || key == Keys.F9 || key == Keys.F10 || key == Keys.F11 
+            || key == Keys.F12 || !IsSelectionEditable())
           {
             return;
           }
@@ -179,14 +179,14 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               if (NativeMethods.GetKeyState((int) Keys.ShiftKey) < 0)
               {
                 // ctrl-shift-b = bulleted list
-                if (kBTN == Keys.B)
+                if (key == Keys.B)
                 {
                   this.SelectionBullets = !(this.SelectionBullets);
                   return;
                 }
 
                 // ctrl-shift-n = numbered list
-                if (kBTN == Keys.N)
+                if (key == Keys.N)
                 {
                   this.SelectionNumbering = !(this.SelectionNumbering);
                   return;
@@ -195,7 +195,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               else
               {
                 // ctrl-k = insert link
-                if (kBTN == Keys.K)
+                if (key == Keys.K)
                 {
                   if (InsertLinkEvent != null)
                   {
@@ -205,7 +205,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 // ctrl-s = save
-                if (kBTN == Keys.S)
+                if (key == Keys.S)
                 {
                   if (SaveFileEvent != null)
                   {
@@ -214,40 +214,40 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                   return;
                 }
 
-                if (kBTN == Keys.M)
+                if (key == Keys.M)
                 {
                   Indent();
                   return;
                 }
 
-                if (kBTN == Keys.J)
+                if (key == Keys.J)
                 {
                   Outdent();
                   return;
                 }
 
-                if (kBTN == Keys.D)
+                if (key == Keys.D)
                 {
                   this.ClearSelectionFormatting();
                   return;
                 }
 
                 //ctrl-b = bold
-                if (kBTN == Keys.B)
+                if (key == Keys.B)
                 {
                   this.SetSelectionBold();
                   return;
                 }
 
                 //ctrl-i = italic
-                if (kBTN == Keys.I)
+                if (key == Keys.I)
                 {
                   this.SetSelectionItalic();
                   return;
                 }
 
                 //ctrl-c copy
-                if (kBTN == Keys.C)
+                if (key == Keys.C)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -259,7 +259,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 //ctrl-v paste
-                if (kBTN == Keys.V)
+                if (key == Keys.V)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -271,7 +271,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 //ctrl-x cut
-                if (kBTN == Keys.X)
+                if (key == Keys.X)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -283,7 +283,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 //ctrl-y redo
-                if (kBTN == Keys.Y)
+                if (key == Keys.Y)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -295,7 +295,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 //ctrl-z undo
-                if (kBTN == Keys.Z)
+                if (key == Keys.Z)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -307,7 +307,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 //ctrl-a select all
-                if (kBTN == Keys.A)
+                if (key == Keys.A)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -319,7 +319,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 //ctrl-f find/replace
-                if (kBTN == Keys.F)
+                if (key == Keys.F)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
@@ -330,7 +330,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                   return;
                 }
                 
-                if (kBTN == Keys.P)
+                if (key == Keys.P)
                 {
                   MSG msg = new MSG();
                   msg.hwnd = m.HWnd;
