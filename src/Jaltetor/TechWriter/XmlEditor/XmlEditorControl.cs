@@ -742,11 +742,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
     }
 
-    public void InvokeHtmlKeyPress(ref mshtml.IHTMLEventObj eobj)
+    public void InvokeHtmlKeyPress(ref mshtml.IHTMLEventObj eventObj)
     {
       if (HtmlKeyPress != null)
       {
-        HtmlKeyPressEventArgs ev = new HtmlKeyPressEventArgs(ref eobj);
+        HtmlKeyPressEventArgs ev = new HtmlKeyPressEventArgs(ref eventObj);
         HtmlKeyPress(this,ev);
       }
     }
@@ -836,17 +836,17 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       m_htmldoc.designMode = "On";
 
-      IServiceProvider serviceProv = (IServiceProvider)m_htmldoc;
+      IServiceProvider serviceProvider = (IServiceProvider)m_htmldoc;
       Guid SID_EditServices = new Guid("3050f663-98b5-11cf-bb82-00aa00bdce0b");
       Guid SID_EditHost = new Guid(0x3050F7F9, 0x98B5, 0x11CF, 0xBB, 0x82,0x00, 0xAA, 0x00, 0xBD, 0xCE, 0x0B);
 
       IntPtr editServicesPointer = IntPtr.Zero;
       IHTMLEditDesigner editDesigner = (IHTMLEditDesigner)site;
       
-      if (serviceProv != null)
+      if (serviceProvider != null)
       {
         
-        serviceProv.QueryService(ref SID_EditHost, ref SID_EditServices, out editServicesPointer);
+        serviceProvider.QueryService(ref SID_EditHost, ref SID_EditServices, out editServicesPointer);
         
         IHTMLEditServices editServices;
         editServices = (IHTMLEditServices)Marshal.GetObjectForIUnknown(editServicesPointer);
@@ -873,11 +873,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       if (m_htmldoc != null)
       {
-        System.Runtime.InteropServices.ComTypes.IConnectionPointContainer icpc;
+        System.Runtime.InteropServices.ComTypes.IConnectionPointContainer container;
         Guid guid;
-        icpc = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
+        container = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
         guid = new Guid("{9BFBBC02-EFF1-101A-84ED-00AA00341D07}"); // IPropertyNotifySink
-        icpc.FindConnectionPoint(ref guid, out icp);
+        container.FindConnectionPoint(ref guid, out icp);
         icp.Advise(this,out cookie);
       }
     }
@@ -889,11 +889,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 		{
 		  if (m_htmldoc != null)
 		  {
-		    System.Runtime.InteropServices.ComTypes.IConnectionPointContainer icpc;
+		    System.Runtime.InteropServices.ComTypes.IConnectionPointContainer container;
 		    Guid guid;
-		    icpc = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
+		    container = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
 		    guid = typeof( HTMLDocumentEvents2 ).GUID;
-		    icpc.FindConnectionPoint(ref guid , out icp );
+		    container.FindConnectionPoint(ref guid , out icp );
 		    icp.Advise(this,out cookie);
 		  }
 		}
@@ -912,10 +912,10 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       {
         return false;
       }
-      IOleCommandTarget cmdtarg;
+      IOleCommandTarget commandTarget;
       // Get an instance of the IOleCommandTarget Interface
-      cmdtarg = (IOleCommandTarget)m_htmldoc;
-      if (cmdtarg == null)
+      commandTarget = (IOleCommandTarget)m_htmldoc;
+      if (commandTarget == null)
       {
         throw new Jaltetor.TechWriter.XmlEditor.XmlEditorException("Cannot get COM command target");
       }
@@ -942,7 +942,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
       // Invoke the command
       int hr;
-      hr = cmdtarg.Exec(ref guidCmdGroup, iCommand, intCmdExecOpt, new object[]{pvaIn}, pvaOut);
+      hr = commandTarget.Exec(ref guidCmdGroup, iCommand, intCmdExecOpt, new object[]{pvaIn}, pvaOut);
       // Only S_OK counts as success; other success codes give false.
       return hr == NativeMethods.S_OK;
     }
@@ -950,17 +950,17 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private CommandStatus GetCommandInfo(int command)
     {
       //the next few lines are setup
-      IOleCommandTarget cmdtarg;
+      IOleCommandTarget commandTarget;
 
-      cmdtarg = (IOleCommandTarget) m_htmldoc;
-      if (cmdtarg == null)
+      commandTarget = (IOleCommandTarget) m_htmldoc;
+      if (commandTarget == null)
       {
         throw new XmlEditorException("Cannot get COM command target");
       }
       Guid guidCmdGroup = new Guid("DE4BA900-59CA-11CF-9592-444553540000");
       OLECMD rgCmds = new OLECMD();
       rgCmds.cmdID = command;
-      int hr = cmdtarg.QueryStatus(ref guidCmdGroup, 1, rgCmds, 0);
+      int hr = commandTarget.QueryStatus(ref guidCmdGroup, 1, rgCmds, 0);
 
       if (hr == NativeMethods.S_OK)
       {
