@@ -578,19 +578,19 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     public void PasteAndScrub()
     {
-      string tString = XmlClipboard.FromClipboard();
+      string xml = XmlClipboard.FromClipboard();
 
-      XmlNamespaceManager xmlMngr = new XmlNamespaceManager(new NameTable());
-      xmlMngr.AddNamespace("a", "http://www.w3.org/1999/xlink");
-      xmlMngr.AddNamespace("d", "http://docbook.org/ns/docbook");
+      XmlNamespaceManager nsmgr = new XmlNamespaceManager(new NameTable());
+      nsmgr.AddNamespace("a", "http://www.w3.org/1999/xlink");
+      nsmgr.AddNamespace("d", "http://docbook.org/ns/docbook");
       XmlDocument xDoc = new XmlDocument();
       // No resolver, so DTDs or external entities in the pasted text are never fetched.
       xDoc.XmlResolver = null;
-      xDoc.LoadXml(tString);
+      xDoc.LoadXml(xml);
       string localuri = new Uri(mImageCache.CacheFolder).AbsoluteUri;
 
       // find all the images that have a fileref that starts with the correct base (this editor instance's imagecache folder)
-      XmlNodeList xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'" + localuri + "')]", xmlMngr);
+      XmlNodeList xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'" + localuri + "')]", nsmgr);
       if (xNdList != null && xNdList.Count > 0)
       {
         foreach (XmlNode xNd in xNdList) 
@@ -601,13 +601,13 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
       
       // find all the images that start with file:// which we might want to import
-      xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'file://')]", xmlMngr);
+      xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'file://')]", nsmgr);
       if (xNdList != null && xNdList.Count > 0)
       {
-        DialogResult dlgRslt = MessageBox.Show("The content you are pasting contains images.  Would you like to import those images into your project?","TechWriter", MessageBoxButtons.YesNoCancel,MessageBoxIcon.Question);
-        if (dlgRslt == DialogResult.Cancel)
+        DialogResult answer = MessageBox.Show("The content you are pasting contains images.  Would you like to import those images into your project?","TechWriter", MessageBoxButtons.YesNoCancel,MessageBoxIcon.Question);
+        if (answer == DialogResult.Cancel)
           return;
-        if (dlgRslt == DialogResult.No)
+        if (answer == DialogResult.No)
         {
           foreach (XmlNode xNd in xNdList) 
           {
@@ -624,7 +624,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             string filename = Path.GetFileName(file);
             // The source file must still exist and be readable as an image; Image.FromFile throws
             // otherwise and the whole paste stops.
-            Bitmap tBMP = Image.FromFile(file) as Bitmap;
+            Bitmap bitmap = Image.FromFile(file) as Bitmap;
             // A name already in the Imported Images group gets a fresh GUID name with the same
             // extension, so existing images are never overwritten.
             if (mImageCache.Contains(filename,"Imported Images"))
@@ -632,19 +632,19 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               Guid g = Guid.NewGuid();
               filename = g.ToString() + Path.GetExtension(filename);
             }
-            string key = mImageCache.PutImage(tBMP,filename,"Imported Images");
+            string key = mImageCache.PutImage(bitmap,filename,"Imported Images");
             // The bitmap is released once the cache holds its copy so the source file is not left
             // locked.
-            tBMP.Dispose();
+            bitmap.Dispose();
             // The reference becomes the cache's Id, the form ImportXml and ExportXml expect.
             xNd.Attributes["fileref"].Value = mImageCache.GetImageFile(key).Id;
           }
         }
       }
 
-      tString = xDoc.InnerXml;
+      xml = xDoc.InnerXml;
       XmlReaderSettings xRdrSettings = new XmlReaderSettings();      
-      XmlReader xRdr = XmlReader.Create(new StringReader(tString), xRdrSettings);
+      XmlReader xRdr = XmlReader.Create(new StringReader(xml), xRdrSettings);
       StringWriter sw = new StringWriter();
       XmlTextWriter xtw = new XmlTextWriter(sw);
       XsltArgumentList xslArgs = new XsltArgumentList();
@@ -1030,9 +1030,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private void doShortCut(Keys Key)
     {
 
-      BeforeShortcutEventArgs tBSCe = new BeforeShortcutEventArgs(Key);
-      OnBeforeShortcut(tBSCe);
-      if (tBSCe.Cancel)
+      BeforeShortcutEventArgs args = new BeforeShortcutEventArgs(Key);
+      OnBeforeShortcut(args);
+      if (args.Cancel)
       { return; }
 
       
@@ -1291,12 +1291,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 	  
       IHTMLDOMNode rootNode;
       rootNode = (IHTMLDOMNode) m_htmldoc.body;
-      StringWriter strw = new StringWriter();
+      StringWriter sw = new StringWriter();
       XmlDocument xDoc = new System.Xml.XmlDocument();
-      XmlTextWriter xtw = new XmlTextWriter(strw);
+      XmlTextWriter xtw = new XmlTextWriter(sw);
       HtmlUtility.WriteHtml(rootNode,xtw);
       xDoc.PreserveWhitespace = true;
-      xDoc.LoadXml(strw.ToString());
+      xDoc.LoadXml(sw.ToString());
       
       // MSHTML may nest li elements or leave content after an li. Nested items are lifted to be
       // siblings and following non-li nodes are pulled into the preceding item, so every list
@@ -1351,11 +1351,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           attrib.Value = iFile.Key;
         }
       }
-      StringReader strr = new System.IO.StringReader(xDoc.OuterXml);
-      XmlTextReader xtr = new XmlTextReader(strr);
+      StringReader sr = new System.IO.StringReader(xDoc.OuterXml);
+      XmlTextReader xtr = new XmlTextReader(sr);
 
-      strw = new StringWriter();
-      xtw = new XmlTextWriter(strw);
+      sw = new StringWriter();
+      xtw = new XmlTextWriter(sw);
 		
       XsltArgumentList xslArgs = new XsltArgumentList();
       xslArgs.AddParam("imageFolder","",new Uri(imageCache.CacheFolder).AbsoluteUri);
@@ -1363,12 +1363,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       mExportXmlTransform.Transform(xtr, xslArgs, xtw);
       
       xtw.Close();
-      strw.Close();
+      sw.Close();
       xtr.Close();
-      strr.Close();
+      sr.Close();
 
       // The writer has been closed, but the text it built is still returned.
-      return strw.ToString();
+      return sw.ToString();
       
     }
     
