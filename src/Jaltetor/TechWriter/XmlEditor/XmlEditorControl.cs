@@ -84,8 +84,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     internal void InvokeWndProc(ref Message msg)
     {   
-      Message message2 = Message.Create(this.Handle, msg.Msg, msg.WParam, msg.LParam);
-      WndProc(ref message2);
+      Message message = Message.Create(this.Handle, msg.Msg, msg.WParam, msg.LParam);
+      WndProc(ref message);
     }
 
 		protected override void OnHandleCreated(System.EventArgs e)
@@ -2383,9 +2383,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             r.moveToElementText(firstElement);
             if (lastElement != firstElement)
             {
-              IHTMLTxtRange l_r = r.duplicate();
-              l_r.moveToElementText(lastElement);
-              r.setEndPoint("EndToEnd", l_r);
+              IHTMLTxtRange lastRange = r.duplicate();
+              lastRange.moveToElementText(lastElement);
+              r.setEndPoint("EndToEnd", lastRange);
             }
             r.select();
           }
@@ -2540,11 +2540,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           {
             IHTMLTableRow r = elR as IHTMLTableRow;
             IHTMLElement elT = r.insertCell(column) as IHTMLElement;
-            IHTMLDOMNode iHR = elT as IHTMLDOMNode;
+            IHTMLDOMNode cell = elT as IHTMLDOMNode;
             // The neighbour is the cell that was at this index before the insertion.
-            if (iHR.nextSibling != null && iHR.nextSibling.nodeName.ToLower() == "th")
+            if (cell.nextSibling != null && cell.nextSibling.nodeName.ToLower() == "th")
             {
-              iHR.parentNode.replaceChild(NewHeader(iHR.nextSibling),iHR);
+              cell.parentNode.replaceChild(NewHeader(cell.nextSibling),cell);
             }
           }
           
@@ -2724,10 +2724,10 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           {
             IHTMLTableRow r = elR as IHTMLTableRow;
             IHTMLElement elT = r.insertCell(column+1) as IHTMLElement;
-            IHTMLDOMNode iHR = elT as IHTMLDOMNode;
-            if (iHR.previousSibling != null && iHR.previousSibling.nodeName.ToLower() == "th")
+            IHTMLDOMNode cell = elT as IHTMLDOMNode;
+            if (cell.previousSibling != null && cell.previousSibling.nodeName.ToLower() == "th")
             {
-              iHR.parentNode.replaceChild(NewHeader(iHR.previousSibling),iHR);
+              cell.parentNode.replaceChild(NewHeader(cell.previousSibling),cell);
             }
           }
 
@@ -3032,8 +3032,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           }
 
           // Size 1 to 7 maps back to points; any other value keeps 8.
-          int tSize = Convert.ToInt32(Document.queryCommandValue("FontSize"));
-          switch (tSize)
+          int htmlSize = Convert.ToInt32(Document.queryCommandValue("FontSize"));
+          switch (htmlSize)
           {
             case 1:
               size = 8;
@@ -3336,22 +3336,22 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     public void Print(bool bPreview, string sTemplatePath,bool bPromptUser) 
     {
-      object l_sTemplatePath;
+      object templatePath;
       if (sTemplatePath == String.Empty) {
-        l_sTemplatePath = null;
+        templatePath = null;
       } else if (!System.IO.File.Exists(sTemplatePath)) {
-        l_sTemplatePath = null;
+        templatePath = null;
       } else {
-        l_sTemplatePath=sTemplatePath;
+        templatePath=sTemplatePath;
       }
       
       if (bPreview)
       {
-        execCommand(2003,l_sTemplatePath,bPromptUser,true);
+        execCommand(2003,templatePath,bPromptUser,true);
       } 
       else
       {
-        execCommand(27,l_sTemplatePath,bPromptUser,true);
+        execCommand(27,templatePath,bPromptUser,true);
       }
     }
     
