@@ -862,7 +862,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private void SetDocEvents()
 		{
 			// attach event handlers for onpropchange and readystatechange event notifications
-			SetPropertyNotifyEvent();;
+			SetPropertyNotifyEvent();
 		}
 
     /// <summary>
@@ -1154,8 +1154,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       string sFont = mComposeSettings.CommandString;
 
       // The second command runs only if the first succeeds.
-      bool bToggle = execCommand(2316,true,false,false) && execCommand(2318,sFont,false,false);
-      return bToggle;
+      return execCommand(2316,true,false,false) && execCommand(2318,sFont,false,false);
     }
 
     public void ReloadMshtml() 
@@ -1516,8 +1515,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         {
           return String.Empty;
         }
-        IHTMLDocument2 m_htmldoc2 = (IHTMLDocument2)m_htmldoc;
-        return m_htmldoc2.readyState.ToLower();
+        return m_htmldoc.readyState.ToLower();
       }
     }
 
@@ -2310,7 +2308,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           {
             // "other" maps to a div; the othertitle class is what MapHtmlElementToDocBook relies
             // on to recognise it again.
-            mshtml.IHTMLElement newEl = (IHTMLElement)m_htmldoc.createElement(MapDocBookElementToHtml(styleTag));
+            mshtml.IHTMLElement newEl = m_htmldoc.createElement(MapDocBookElementToHtml(styleTag));
 
             if (styleTag == "other")
             {
@@ -2460,7 +2458,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         for (int ix = 0; ix < columns; ix ++)
         {
           sb.Append("<col width='"); 
-          sb.Append(Convert.ToInt32(100/columns).ToString());
+          sb.Append((100/columns).ToString());
           sb.Append("%'>");
         }
         // The colgroup is closed in the header branch only; without a header the tbody starts
@@ -2956,12 +2954,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           return System.Drawing.Color.Empty;
         }
 
-        object co1 = this.Document.queryCommandValue("BackColor");
+        object color = this.Document.queryCommandValue("BackColor");
         
         try
         {
-          System.Drawing.Color rval = System.Drawing.ColorTranslator.FromHtml(co1.ToString());
-          return rval;
+          return System.Drawing.ColorTranslator.FromHtml(color.ToString());
         }
         catch
         {
@@ -2985,12 +2982,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           return System.Drawing.Color.Empty;
         }
 
-        object co1 = this.Document.queryCommandValue("ForeColor");
+        object color = this.Document.queryCommandValue("ForeColor");
         
         try
         {
-          System.Drawing.Color rval = System.Drawing.ColorTranslator.FromHtml(co1.ToString());
-          return rval;
+          return System.Drawing.ColorTranslator.FromHtml(color.ToString());
         }
         catch
         {
@@ -3013,8 +3009,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         try
         {
           if (Document == null) {
-            rVal = null;
-            return rVal;
+            return null;
           }     
           FontStyle fonts = FontStyle.Regular;
           int size = 8;
@@ -3060,7 +3055,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
           string fName = Document.queryCommandValue("FontName").ToString();
 
-          rVal = new Font(fName,(float) size,fonts);
+          rVal = new Font(fName,size,fonts);
         } 
         catch  
         {
@@ -3164,7 +3159,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         else if (IsInsideTable())
         {
           // Table cells take the alignment name in lower case, as CSS expects.
-          IHTMLElement c = FindCurrentCell() as IHTMLElement;
+          IHTMLElement c = FindCurrentCell();
           ((HTMLTableCell)c).style.textAlign = value.ToString().ToLower();
         }
         else
@@ -3378,12 +3373,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       {
         ReadyStateChangeActions();
       }
-      return 0;
+      return NativeMethods.S_OK;
     }
     
     public int OnRequestEdit(int iDispID) 
     {
-      return 0;
+      return NativeMethods.S_OK;
     }
     #endregion
     #region IHTMLEditDesigner methods

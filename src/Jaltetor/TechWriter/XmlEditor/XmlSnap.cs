@@ -18,9 +18,7 @@ namespace Jaltetor.TechWriter.XmlEditor
         {
             Console.WriteLine("SnapRect called");
 
-            int result = 0;
-
-            return result;
+            return NativeMethods.S_OK;
         }
     }
 }
