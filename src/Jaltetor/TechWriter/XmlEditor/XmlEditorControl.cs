@@ -84,8 +84,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     internal void InvokeWndProc(ref Message msg)
     {   
-      Message message2 = Message.Create(this.Handle, msg.Msg, msg.WParam, msg.LParam);
-      WndProc(ref message2);
+      Message message = Message.Create(this.Handle, msg.Msg, msg.WParam, msg.LParam);
+      WndProc(ref message);
     }
 
 		protected override void OnHandleCreated(System.EventArgs e)
@@ -135,9 +135,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             IntPtr hWndFocus = NativeMethods.GetFocus();
 							
             mDocumentHandle = site.DocumentHandle;
-            if (!this.Focused & hWndFocus != this.Handle & (IntPtr)hWndFocus != mDocumentHandle) 
+            if (!this.Focused & hWndFocus != this.Handle & hWndFocus != mDocumentHandle) 
             {
-              NativeMethods.SendMessage(this.Handle, 0x00000007, (int)(IntPtr)hWndFocus, 0);
+              NativeMethods.SendMessage(this.Handle, NativeMethods.WM_SETFOCUS, (int)hWndFocus, 0);
             }
 				  }
 				  break;
@@ -145,27 +145,27 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 				  
 
         #region Process WM_KEYDOWN
-				case 0x00000100:
+				case HandleWndProc.WM_KEYDOWN:
           // Process special keys for shortcuts processing
-          Keys kBTN = (System.Windows.Forms.Keys)((IntPtr)m.WParam).ToInt32();
+          Keys key = (Keys)m.WParam.ToInt32();
           
           
           // Process shortcut combinations
-          if (kBTN == Keys.Tab || kBTN == Keys.Delete)
+          if (key == Keys.Tab || key == Keys.Delete)
           {
-            MSG tMSG = new MSG();
-            tMSG.hwnd = m.HWnd;
-            tMSG.message = m.Msg;
-            tMSG.wParam = m.WParam;
-            tMSG.lParam = m.LParam;
-            site.TranslateAccelarator(tMSG);
+            MSG msg = new MSG();
+            msg.hwnd = m.HWnd;
+            msg.message = m.Msg;
+            msg.wParam = m.WParam;
+            msg.lParam = m.LParam;
+            site.TranslateAccelerator(msg);
           }
           
-          else if (kBTN == Keys.Escape || kBTN == Keys.F1 || kBTN == Keys.F2 
-            || kBTN == Keys.F3 || kBTN == Keys.F4 || kBTN == Keys.F5 
-            || kBTN == Keys.F6 || kBTN == Keys.F7 || kBTN == Keys.F8 
-            || kBTN == Keys.F9 || kBTN == Keys.F10 || kBTN == Keys.F11 
-            || kBTN == Keys.F12 || !IsSelectionEditable())
+          else if (key == Keys.Escape || key == Keys.F1 || key == Keys.F2 
+            || key == Keys.F3 || key == Keys.F4 || key == Keys.F5 
+            || key == Keys.F6 || key == Keys.F7 || key == Keys.F8 
+            || key == Keys.F9 || key == Keys.F10 || key == Keys.F11 
+            || key == Keys.F12 || !IsSelectionEditable())
           {
             return;
           }
@@ -179,14 +179,14 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               if (NativeMethods.GetKeyState((int) Keys.ShiftKey) < 0)
               {
                 // ctrl-shift-b = bulleted list
-                if (kBTN == Keys.B)
+                if (key == Keys.B)
                 {
                   this.SelectionBullets = !(this.SelectionBullets);
                   return;
                 }
 
                 // ctrl-shift-n = numbered list
-                if (kBTN == Keys.N)
+                if (key == Keys.N)
                 {
                   this.SelectionNumbering = !(this.SelectionNumbering);
                   return;
@@ -195,7 +195,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               else
               {
                 // ctrl-k = insert link
-                if (kBTN == Keys.K)
+                if (key == Keys.K)
                 {
                   if (InsertLinkEvent != null)
                   {
@@ -205,7 +205,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 }
 
                 // ctrl-s = save
-                if (kBTN == Keys.S)
+                if (key == Keys.S)
                 {
                   if (SaveFileEvent != null)
                   {
@@ -214,130 +214,130 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                   return;
                 }
 
-                if (kBTN == Keys.M)
+                if (key == Keys.M)
                 {
                   Indent();
                   return;
                 }
 
-                if (kBTN == Keys.J)
+                if (key == Keys.J)
                 {
                   Outdent();
                   return;
                 }
 
-                if (kBTN == Keys.D)
+                if (key == Keys.D)
                 {
                   this.ClearSelectionFormatting();
                   return;
                 }
 
                 //ctrl-b = bold
-                if (kBTN == Keys.B)
+                if (key == Keys.B)
                 {
                   this.SetSelectionBold();
                   return;
                 }
 
                 //ctrl-i = italic
-                if (kBTN == Keys.I)
+                if (key == Keys.I)
                 {
                   this.SetSelectionItalic();
                   return;
                 }
 
                 //ctrl-c copy
-                if (kBTN == Keys.C)
+                if (key == Keys.C)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-v paste
-                if (kBTN == Keys.V)
+                if (key == Keys.V)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-x cut
-                if (kBTN == Keys.X)
+                if (key == Keys.X)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-y redo
-                if (kBTN == Keys.Y)
+                if (key == Keys.Y)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-z undo
-                if (kBTN == Keys.Z)
+                if (key == Keys.Z)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-a select all
-                if (kBTN == Keys.A)
+                if (key == Keys.A)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
 
                 //ctrl-f find/replace
-                if (kBTN == Keys.F)
+                if (key == Keys.F)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
                 
-                if (kBTN == Keys.P)
+                if (key == Keys.P)
                 {
-                  MSG t2MSG = new MSG();
-                  t2MSG.hwnd = m.HWnd;
-                  t2MSG.message = m.Msg;
-                  t2MSG.wParam = m.WParam;
-                  t2MSG.lParam = m.LParam;
-                  this.site.TranslateAccelarator(t2MSG);
+                  MSG msg = new MSG();
+                  msg.hwnd = m.HWnd;
+                  msg.message = m.Msg;
+                  msg.wParam = m.WParam;
+                  msg.lParam = m.LParam;
+                  this.site.TranslateAccelerator(msg);
                   return;
                 }
               }
@@ -578,19 +578,19 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     public void PasteAndScrub()
     {
-      string tString = XmlClipboard.FromClipboard();
+      string xml = XmlClipboard.FromClipboard();
 
-      XmlNamespaceManager xmlMngr = new XmlNamespaceManager(new NameTable());
-      xmlMngr.AddNamespace("a", "http://www.w3.org/1999/xlink");
-      xmlMngr.AddNamespace("d", "http://docbook.org/ns/docbook");
+      XmlNamespaceManager nsmgr = new XmlNamespaceManager(new NameTable());
+      nsmgr.AddNamespace("a", "http://www.w3.org/1999/xlink");
+      nsmgr.AddNamespace("d", "http://docbook.org/ns/docbook");
       XmlDocument xDoc = new XmlDocument();
       // No resolver, so DTDs or external entities in the pasted text are never fetched.
       xDoc.XmlResolver = null;
-      xDoc.LoadXml(tString);
+      xDoc.LoadXml(xml);
       string localuri = new Uri(mImageCache.CacheFolder).AbsoluteUri;
 
       // find all the images that have a fileref that starts with the correct base (this editor instance's imagecache folder)
-      XmlNodeList xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'" + localuri + "')]", xmlMngr);
+      XmlNodeList xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'" + localuri + "')]", nsmgr);
       if (xNdList != null && xNdList.Count > 0)
       {
         foreach (XmlNode xNd in xNdList) 
@@ -601,13 +601,13 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
       
       // find all the images that start with file:// which we might want to import
-      xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'file://')]", xmlMngr);
+      xNdList = xDoc.SelectNodes("//d:imagedata[starts-with(@fileref,'file://')]", nsmgr);
       if (xNdList != null && xNdList.Count > 0)
       {
-        DialogResult dlgRslt = MessageBox.Show("The content you are pasting contains images.  Would you like to import those images into your project?","TechWriter", MessageBoxButtons.YesNoCancel,MessageBoxIcon.Question);
-        if (dlgRslt == DialogResult.Cancel)
+        DialogResult answer = MessageBox.Show("The content you are pasting contains images.  Would you like to import those images into your project?","TechWriter", MessageBoxButtons.YesNoCancel,MessageBoxIcon.Question);
+        if (answer == DialogResult.Cancel)
           return;
-        if (dlgRslt == DialogResult.No)
+        if (answer == DialogResult.No)
         {
           foreach (XmlNode xNd in xNdList) 
           {
@@ -624,7 +624,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             string filename = Path.GetFileName(file);
             // The source file must still exist and be readable as an image; Image.FromFile throws
             // otherwise and the whole paste stops.
-            Bitmap tBMP = Image.FromFile(file) as Bitmap;
+            Bitmap bitmap = Image.FromFile(file) as Bitmap;
             // A name already in the Imported Images group gets a fresh GUID name with the same
             // extension, so existing images are never overwritten.
             if (mImageCache.Contains(filename,"Imported Images"))
@@ -632,19 +632,19 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               Guid g = Guid.NewGuid();
               filename = g.ToString() + Path.GetExtension(filename);
             }
-            string key = mImageCache.PutImage(tBMP,filename,"Imported Images");
+            string key = mImageCache.PutImage(bitmap,filename,"Imported Images");
             // The bitmap is released once the cache holds its copy so the source file is not left
             // locked.
-            tBMP.Dispose();
+            bitmap.Dispose();
             // The reference becomes the cache's Id, the form ImportXml and ExportXml expect.
             xNd.Attributes["fileref"].Value = mImageCache.GetImageFile(key).Id;
           }
         }
       }
 
-      tString = xDoc.InnerXml;
+      xml = xDoc.InnerXml;
       XmlReaderSettings xRdrSettings = new XmlReaderSettings();      
-      XmlReader xRdr = XmlReader.Create(new StringReader(tString), xRdrSettings);
+      XmlReader xRdr = XmlReader.Create(new StringReader(xml), xRdrSettings);
       StringWriter sw = new StringWriter();
       XmlTextWriter xtw = new XmlTextWriter(sw);
       XsltArgumentList xslArgs = new XsltArgumentList();
@@ -742,11 +742,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       }
     }
 
-    public void InvokeHtmlKeyPress(ref mshtml.IHTMLEventObj eobj)
+    public void InvokeHtmlKeyPress(ref mshtml.IHTMLEventObj eventObj)
     {
       if (HtmlKeyPress != null)
       {
-        HtmlKeyPressEventArgs ev = new HtmlKeyPressEventArgs(ref eobj);
+        HtmlKeyPressEventArgs ev = new HtmlKeyPressEventArgs(ref eventObj);
         HtmlKeyPress(this,ev);
       }
     }
@@ -836,17 +836,17 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       m_htmldoc.designMode = "On";
 
-      IServiceProvider serviceProv = (IServiceProvider)m_htmldoc;
+      IServiceProvider serviceProvider = (IServiceProvider)m_htmldoc;
       Guid SID_EditServices = new Guid("3050f663-98b5-11cf-bb82-00aa00bdce0b");
       Guid SID_EditHost = new Guid(0x3050F7F9, 0x98B5, 0x11CF, 0xBB, 0x82,0x00, 0xAA, 0x00, 0xBD, 0xCE, 0x0B);
 
       IntPtr editServicesPointer = IntPtr.Zero;
       IHTMLEditDesigner editDesigner = (IHTMLEditDesigner)site;
       
-      if (serviceProv != null)
+      if (serviceProvider != null)
       {
         
-        serviceProv.QueryService(ref SID_EditHost, ref SID_EditServices, out editServicesPointer);
+        serviceProvider.QueryService(ref SID_EditHost, ref SID_EditServices, out editServicesPointer);
         
         IHTMLEditServices editServices;
         editServices = (IHTMLEditServices)Marshal.GetObjectForIUnknown(editServicesPointer);
@@ -862,7 +862,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private void SetDocEvents()
 		{
 			// attach event handlers for onpropchange and readystatechange event notifications
-			SetPropertyNotifyEvent();;
+			SetPropertyNotifyEvent();
 		}
 
     /// <summary>
@@ -873,11 +873,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       if (m_htmldoc != null)
       {
-        System.Runtime.InteropServices.ComTypes.IConnectionPointContainer icpc;
+        System.Runtime.InteropServices.ComTypes.IConnectionPointContainer container;
         Guid guid;
-        icpc = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
+        container = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
         guid = new Guid("{9BFBBC02-EFF1-101A-84ED-00AA00341D07}"); // IPropertyNotifySink
-        icpc.FindConnectionPoint(ref guid, out icp);
+        container.FindConnectionPoint(ref guid, out icp);
         icp.Advise(this,out cookie);
       }
     }
@@ -889,11 +889,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 		{
 		  if (m_htmldoc != null)
 		  {
-		    System.Runtime.InteropServices.ComTypes.IConnectionPointContainer icpc;
+		    System.Runtime.InteropServices.ComTypes.IConnectionPointContainer container;
 		    Guid guid;
-		    icpc = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
+		    container = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)m_htmldoc;
 		    guid = typeof( HTMLDocumentEvents2 ).GUID;
-		    icpc.FindConnectionPoint(ref guid , out icp );
+		    container.FindConnectionPoint(ref guid , out icp );
 		    icp.Advise(this,out cookie);
 		  }
 		}
@@ -912,10 +912,10 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       {
         return false;
       }
-      IOleCommandTarget cmdtarg;
+      IOleCommandTarget commandTarget;
       // Get an instance of the IOleCommandTarget Interface
-      cmdtarg = (IOleCommandTarget)m_htmldoc;
-      if (cmdtarg == null)
+      commandTarget = (IOleCommandTarget)m_htmldoc;
+      if (commandTarget == null)
       {
         throw new Jaltetor.TechWriter.XmlEditor.XmlEditorException("Cannot get COM command target");
       }
@@ -942,7 +942,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
       // Invoke the command
       int hr;
-      hr = cmdtarg.Exec(ref guidCmdGroup, iCommand, intCmdExecOpt, new object[]{pvaIn}, pvaOut);
+      hr = commandTarget.Exec(ref guidCmdGroup, iCommand, intCmdExecOpt, new object[]{pvaIn}, pvaOut);
       // Only S_OK counts as success; other success codes give false.
       return hr == NativeMethods.S_OK;
     }
@@ -950,17 +950,17 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private CommandStatus GetCommandInfo(int command)
     {
       //the next few lines are setup
-      IOleCommandTarget cmdtarg;
+      IOleCommandTarget commandTarget;
 
-      cmdtarg = (IOleCommandTarget) m_htmldoc;
-      if (cmdtarg == null)
+      commandTarget = (IOleCommandTarget) m_htmldoc;
+      if (commandTarget == null)
       {
         throw new XmlEditorException("Cannot get COM command target");
       }
       Guid guidCmdGroup = new Guid("DE4BA900-59CA-11CF-9592-444553540000");
       OLECMD rgCmds = new OLECMD();
       rgCmds.cmdID = command;
-      int hr = cmdtarg.QueryStatus(ref guidCmdGroup, 1, rgCmds, 0);
+      int hr = commandTarget.QueryStatus(ref guidCmdGroup, 1, rgCmds, 0);
 
       if (hr == NativeMethods.S_OK)
       {
@@ -1030,9 +1030,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private void doShortCut(Keys Key)
     {
 
-      BeforeShortcutEventArgs tBSCe = new BeforeShortcutEventArgs(Key);
-      OnBeforeShortcut(tBSCe);
-      if (tBSCe.Cancel)
+      BeforeShortcutEventArgs args = new BeforeShortcutEventArgs(Key);
+      OnBeforeShortcut(args);
+      if (args.Cancel)
       { return; }
 
       
@@ -1154,8 +1154,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       string sFont = mComposeSettings.CommandString;
 
       // The second command runs only if the first succeeds.
-      bool bToggle = execCommand(2316,true,false,false) && execCommand(2318,sFont,false,false);
-      return bToggle;
+      return execCommand(2316,true,false,false) && execCommand(2318,sFont,false,false);
     }
 
     public void ReloadMshtml() 
@@ -1291,12 +1290,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 	  
       IHTMLDOMNode rootNode;
       rootNode = (IHTMLDOMNode) m_htmldoc.body;
-      StringWriter strw = new StringWriter();
+      StringWriter sw = new StringWriter();
       XmlDocument xDoc = new System.Xml.XmlDocument();
-      XmlTextWriter xtw = new XmlTextWriter(strw);
+      XmlTextWriter xtw = new XmlTextWriter(sw);
       HtmlUtility.WriteHtml(rootNode,xtw);
       xDoc.PreserveWhitespace = true;
-      xDoc.LoadXml(strw.ToString());
+      xDoc.LoadXml(sw.ToString());
       
       // MSHTML may nest li elements or leave content after an li. Nested items are lifted to be
       // siblings and following non-li nodes are pulled into the preceding item, so every list
@@ -1351,11 +1350,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           attrib.Value = iFile.Key;
         }
       }
-      StringReader strr = new System.IO.StringReader(xDoc.OuterXml);
-      XmlTextReader xtr = new XmlTextReader(strr);
+      StringReader sr = new System.IO.StringReader(xDoc.OuterXml);
+      XmlTextReader xtr = new XmlTextReader(sr);
 
-      strw = new StringWriter();
-      xtw = new XmlTextWriter(strw);
+      sw = new StringWriter();
+      xtw = new XmlTextWriter(sw);
 		
       XsltArgumentList xslArgs = new XsltArgumentList();
       xslArgs.AddParam("imageFolder","",new Uri(imageCache.CacheFolder).AbsoluteUri);
@@ -1363,12 +1362,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       mExportXmlTransform.Transform(xtr, xslArgs, xtw);
       
       xtw.Close();
-      strw.Close();
+      sw.Close();
       xtr.Close();
-      strr.Close();
+      sr.Close();
 
       // The writer has been closed, but the text it built is still returned.
-      return strw.ToString();
+      return sw.ToString();
       
     }
     
@@ -1516,8 +1515,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         {
           return String.Empty;
         }
-        IHTMLDocument2 m_htmldoc2 = (IHTMLDocument2)m_htmldoc;
-        return m_htmldoc2.readyState.ToLower();
+        return m_htmldoc.readyState.ToLower();
       }
     }
 
@@ -1830,18 +1828,18 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       List<IHTMLElement> elList = new List<IHTMLElement>();
 
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      if (rAnge != null)
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      if (range != null)
       {
-        IHTMLTxtRange r1 = rAnge.duplicate();
+        IHTMLTxtRange r1 = range.duplicate();
         r1.collapse(true);
         // A collapsed selection is widened to its parent element, so a bare caret still picks the
         // block it is in.
-        if (rAnge.compareEndPoints("EndToEnd",r1) == 0)
+        if (range.compareEndPoints("EndToEnd",r1) == 0)
         {
-          rAnge.moveToElementText(rAnge.parentElement());
+          range.moveToElementText(range.parentElement());
         }
-        IHTMLElement el = rAnge.parentElement();
+        IHTMLElement el = range.parentElement();
         // Starts one level above the selection's parent, so the parent itself is never tested.
         el = el.parentElement;
         while (el != null)
@@ -1849,14 +1847,13 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           IHTMLTxtRange rText = (Document.body as IHTMLBodyElement).createTextRange();
           rText.moveToElementText(el);
           // Only ancestors whose text fully contains the selection are considered.
-          if (rText.inRange(rAnge))
+          if (rText.inRange(range))
           {
             string cname = el.className;
             string tname = el.tagName.ToLower();
             if (tname == "div" && cname=="othertitle" || ((tname=="p" || tname=="pre" || tname=="h1" || tname=="h2" || tname=="h3" || tname=="h4" || tname =="h5")))
             {
-              IHTMLElement l_el1 = el;
-              return new IHTMLElement[]{l_el1};
+              return new IHTMLElement[]{el};
             }
             else if (tname == "div" | tname == "td" | tname == "th" | tname == "tr" | tname == "span")
             {
@@ -1864,19 +1861,19 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
               {
                 IHTMLTxtRange txR = (Document.body as IHTMLBodyElement).createTextRange();
                 txR.moveToElementText(cel);
-                if (rAnge.inRange(txR))
+                if (range.inRange(txR))
                 {
                   elList.Add(cel);
                 }
               }
-              IHTMLElement[] elarr = new IHTMLElement[elList.Count];
+              IHTMLElement[] blocks = new IHTMLElement[elList.Count];
               int ix = 0;
               foreach (IHTMLElement tel in elList)
               {
-                elarr[ix] = elList[ix];
+                blocks[ix] = elList[ix];
                 ix++;
               }
-              return elarr;
+              return blocks;
             }
           }
           el = el.parentElement;
@@ -1886,12 +1883,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       {
         // A control selection, such as a selected image, has no text range, so the same search
         // starts from the selected element.
-        IHTMLControlRange rAngeC = (Document.selection.createRange()) as IHTMLControlRange;
-        if (rAngeC != null)
+        IHTMLControlRange controlRange = (Document.selection.createRange()) as IHTMLControlRange;
+        if (controlRange != null)
         {
-          IHTMLElement el = rAngeC.commonParentElement();
-          rAnge = (Document.body as IHTMLBodyElement).createTextRange();
-          rAnge.moveToElementText(el);
+          IHTMLElement el = controlRange.commonParentElement();
+          range = (Document.body as IHTMLBodyElement).createTextRange();
+          range.moveToElementText(el);
           
           while (el != null)
           {
@@ -1899,8 +1896,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             string cname = el.className;
             if (tname == "div" && cname=="othertitle" || ((tname=="p" || tname=="pre" || tname=="h1" || tname=="h2" || tname=="h3" || tname=="h4"||tname=="h5")))
             {
-              IHTMLElement l_el1 = el;
-              return new IHTMLElement[]{l_el1};
+              return new IHTMLElement[]{el};
             }
             else if (tname == "div" || tname == "td")
             {
@@ -1909,19 +1905,19 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
                 IHTMLTxtRange txR = (Document.body as IHTMLBodyElement).createTextRange();
                 txR.moveToElementText(cel);
                 // The text range here covers the selected element.
-                if (rAnge.inRange(txR))
+                if (range.inRange(txR))
                 {
                   elList.Add(cel);
                 }
               }
-              IHTMLElement[] elarr = new IHTMLElement[elList.Count];
+              IHTMLElement[] blocks = new IHTMLElement[elList.Count];
               int ix = 0;
               foreach (IHTMLElement tel in elList)
               {
-                elarr[ix] = elList[ix];
+                blocks[ix] = elList[ix];
                 ix++;
               }
-              return elarr;
+              return blocks;
             }
             el = el.parentElement;
           }
@@ -1950,11 +1946,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     private IHTMLElement FindCurrentTable()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
 
-      if (rAnge != null)
+      if (range != null)
       {
-        mshtml.IHTMLElement el = rAnge.parentElement();
+        mshtml.IHTMLElement el = range.parentElement();
         while (el != null)
         {
           if (el.tagName.ToLower() == "table")
@@ -1970,11 +1966,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     private IHTMLElement FindCurrentOrderedList()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
 
-      if (rAnge != null)
+      if (range != null)
       {
-        IHTMLElement el = rAnge.parentElement();
+        IHTMLElement el = range.parentElement();
         while (el != null)
         {
           if (el.tagName.ToLower() == "ol")
@@ -1994,8 +1990,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     private int FindCurrentColumn()
     {
       // Throws when the selection is a control range because the cast yields null.
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLElement element = rAnge.parentElement();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLElement element = range.parentElement();
       while (element != null)
       {
         if (element.tagName.ToLower() == "td" || element.tagName.ToLower() == "th")
@@ -2024,8 +2020,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
     private IHTMLElement FindCurrentRow()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLElement element = rAnge.parentElement();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLElement element = range.parentElement();
       while (element != null)
       {
         if (element.tagName.ToLower() == "tr")
@@ -2042,10 +2038,10 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     {
       try
       {
-        IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-        if (rAnge != null)
+        IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+        if (range != null)
         {
-          IHTMLElement element = rAnge.parentElement();
+          IHTMLElement element = range.parentElement();
           while (element != null)
           {
             if (element.tagName.ToLower() == "td" || element.tagName.ToLower() == "th")
@@ -2069,8 +2065,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private int FindStartColumn()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(true);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2104,8 +2100,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private int FindEndColumn()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(false);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2139,8 +2135,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private IHTMLElement FindStartRow()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(true);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2160,8 +2156,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     private IHTMLElement FindEndRow()
     {
-      IHTMLTxtRange rAnge = (Document.selection.createRange() as IHTMLTxtRange);
-      IHTMLTxtRange r1 = rAnge.duplicate();
+      IHTMLTxtRange range = (Document.selection.createRange() as IHTMLTxtRange);
+      IHTMLTxtRange r1 = range.duplicate();
       r1.collapse(false);
       IHTMLElement element = r1.parentElement();
       while (element != null)
@@ -2312,7 +2308,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           {
             // "other" maps to a div; the othertitle class is what MapHtmlElementToDocBook relies
             // on to recognise it again.
-            mshtml.IHTMLElement newEl = (IHTMLElement)m_htmldoc.createElement(MapDocBookElementToHtml(styleTag));
+            mshtml.IHTMLElement newEl = m_htmldoc.createElement(MapDocBookElementToHtml(styleTag));
 
             if (styleTag == "other")
             {
@@ -2385,9 +2381,9 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
             r.moveToElementText(firstElement);
             if (lastElement != firstElement)
             {
-              IHTMLTxtRange l_r = r.duplicate();
-              l_r.moveToElementText(lastElement);
-              r.setEndPoint("EndToEnd", l_r);
+              IHTMLTxtRange lastRange = r.duplicate();
+              lastRange.moveToElementText(lastElement);
+              r.setEndPoint("EndToEnd", lastRange);
             }
             r.select();
           }
@@ -2462,7 +2458,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         for (int ix = 0; ix < columns; ix ++)
         {
           sb.Append("<col width='"); 
-          sb.Append(Convert.ToInt32(100/columns).ToString());
+          sb.Append((100/columns).ToString());
           sb.Append("%'>");
         }
         // The colgroup is closed in the header branch only; without a header the tbody starts
@@ -2542,11 +2538,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           {
             IHTMLTableRow r = elR as IHTMLTableRow;
             IHTMLElement elT = r.insertCell(column) as IHTMLElement;
-            IHTMLDOMNode iHR = elT as IHTMLDOMNode;
+            IHTMLDOMNode cell = elT as IHTMLDOMNode;
             // The neighbour is the cell that was at this index before the insertion.
-            if (iHR.nextSibling != null && iHR.nextSibling.nodeName.ToLower() == "th")
+            if (cell.nextSibling != null && cell.nextSibling.nodeName.ToLower() == "th")
             {
-              iHR.parentNode.replaceChild(NewHeader(iHR.nextSibling),iHR);
+              cell.parentNode.replaceChild(NewHeader(cell.nextSibling),cell);
             }
           }
           
@@ -2726,10 +2722,10 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           {
             IHTMLTableRow r = elR as IHTMLTableRow;
             IHTMLElement elT = r.insertCell(column+1) as IHTMLElement;
-            IHTMLDOMNode iHR = elT as IHTMLDOMNode;
-            if (iHR.previousSibling != null && iHR.previousSibling.nodeName.ToLower() == "th")
+            IHTMLDOMNode cell = elT as IHTMLDOMNode;
+            if (cell.previousSibling != null && cell.previousSibling.nodeName.ToLower() == "th")
             {
-              iHR.parentNode.replaceChild(NewHeader(iHR.previousSibling),iHR);
+              cell.parentNode.replaceChild(NewHeader(cell.previousSibling),cell);
             }
           }
 
@@ -2958,12 +2954,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           return System.Drawing.Color.Empty;
         }
 
-        object co1 = this.Document.queryCommandValue("BackColor");
+        object color = this.Document.queryCommandValue("BackColor");
         
         try
         {
-          System.Drawing.Color rval = System.Drawing.ColorTranslator.FromHtml(co1.ToString());
-          return rval;
+          return System.Drawing.ColorTranslator.FromHtml(color.ToString());
         }
         catch
         {
@@ -2987,12 +2982,11 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           return System.Drawing.Color.Empty;
         }
 
-        object co1 = this.Document.queryCommandValue("ForeColor");
+        object color = this.Document.queryCommandValue("ForeColor");
         
         try
         {
-          System.Drawing.Color rval = System.Drawing.ColorTranslator.FromHtml(co1.ToString());
-          return rval;
+          return System.Drawing.ColorTranslator.FromHtml(color.ToString());
         }
         catch
         {
@@ -3015,8 +3009,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         try
         {
           if (Document == null) {
-            rVal = null;
-            return rVal;
+            return null;
           }     
           FontStyle fonts = FontStyle.Regular;
           int size = 8;
@@ -3034,8 +3027,8 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
           }
 
           // Size 1 to 7 maps back to points; any other value keeps 8.
-          int tSize = Convert.ToInt32(Document.queryCommandValue("FontSize"));
-          switch (tSize)
+          int htmlSize = Convert.ToInt32(Document.queryCommandValue("FontSize"));
+          switch (htmlSize)
           {
             case 1:
               size = 8;
@@ -3062,7 +3055,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
 
           string fName = Document.queryCommandValue("FontName").ToString();
 
-          rVal = new Font(fName,(float) size,fonts);
+          rVal = new Font(fName,size,fonts);
         } 
         catch  
         {
@@ -3166,7 +3159,7 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
         else if (IsInsideTable())
         {
           // Table cells take the alignment name in lower case, as CSS expects.
-          IHTMLElement c = FindCurrentCell() as IHTMLElement;
+          IHTMLElement c = FindCurrentCell();
           ((HTMLTableCell)c).style.textAlign = value.ToString().ToLower();
         }
         else
@@ -3338,22 +3331,22 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
     /// </summary>
     public void Print(bool bPreview, string sTemplatePath,bool bPromptUser) 
     {
-      object l_sTemplatePath;
+      object templatePath;
       if (sTemplatePath == String.Empty) {
-        l_sTemplatePath = null;
+        templatePath = null;
       } else if (!System.IO.File.Exists(sTemplatePath)) {
-        l_sTemplatePath = null;
+        templatePath = null;
       } else {
-        l_sTemplatePath=sTemplatePath;
+        templatePath=sTemplatePath;
       }
       
       if (bPreview)
       {
-        execCommand(2003,l_sTemplatePath,bPromptUser,true);
+        execCommand(2003,templatePath,bPromptUser,true);
       } 
       else
       {
-        execCommand(27,l_sTemplatePath,bPromptUser,true);
+        execCommand(27,templatePath,bPromptUser,true);
       }
     }
     
@@ -3380,12 +3373,12 @@ public partial class XmlEditorControl : Control , IPropertyNotifySink
       {
         ReadyStateChangeActions();
       }
-      return 0;
+      return NativeMethods.S_OK;
     }
     
     public int OnRequestEdit(int iDispID) 
     {
-      return 0;
+      return NativeMethods.S_OK;
     }
     #endregion
     #region IHTMLEditDesigner methods
