@@ -12,7 +12,7 @@ namespace Jaltetor.TechWriter {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.GroupBox mAnnotationsBox;
         private XmlEditorControl mXmlEditor;
-        private System.Windows.Forms.GroupBox mContextBox;
+        private System.Windows.Forms.GroupBox mContentsBox;
         private System.Windows.Forms.TreeView mContentsTree;
         private System.Windows.Forms.ImageList mImageList;
         private System.Windows.Forms.Label mContentsLabel;
@@ -72,7 +72,7 @@ namespace Jaltetor.TechWriter {
             this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripSeparator();
             this.tablePropertiesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.imagePropertiesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.mContextBox = new System.Windows.Forms.GroupBox();
+            this.mContentsBox = new System.Windows.Forms.GroupBox();
             this.mContentsTree = new System.Windows.Forms.TreeView();
             this.mImageList = new System.Windows.Forms.ImageList(this.components);
             this.mContentsLabel = new System.Windows.Forms.Label();
@@ -80,7 +80,7 @@ namespace Jaltetor.TechWriter {
             this.mXmlEditor = new XmlEditorControl();
             this.mAnnotationsBox.SuspendLayout();
             this.mEditorContextMenu.SuspendLayout();
-            this.mContextBox.SuspendLayout();
+            this.mContentsBox.SuspendLayout();
             this.mAnnotationSplitContainer.Panel1.SuspendLayout();
             this.mAnnotationSplitContainer.Panel2.SuspendLayout();
             this.mAnnotationSplitContainer.SuspendLayout();
@@ -238,18 +238,18 @@ namespace Jaltetor.TechWriter {
             this.imagePropertiesToolStripMenuItem.Text = "Image Properties...";
             this.imagePropertiesToolStripMenuItem.Click += new System.EventHandler(this.imagePropertiesToolStripMenuItem_Click);
             // 
-            // mContextBox
+            // mContentsBox
             // 
-            this.mContextBox.Controls.Add(this.mContentsTree);
-            this.mContextBox.Controls.Add(this.mContentsLabel);
-            this.mContextBox.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.mContextBox.Location = new System.Drawing.Point(0, 0);
-            this.mContextBox.Name = "mContextBox";
-            this.mContextBox.Padding = new System.Windows.Forms.Padding(6, 3, 6, 6);
-            this.mContextBox.Size = new System.Drawing.Size(240, 400);
-            this.mContextBox.TabIndex = 23;
-            this.mContextBox.TabStop = false;
-            this.mContextBox.Text = "Annotation View";
+            this.mContentsBox.Controls.Add(this.mContentsTree);
+            this.mContentsBox.Controls.Add(this.mContentsLabel);
+            this.mContentsBox.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.mContentsBox.Location = new System.Drawing.Point(0, 0);
+            this.mContentsBox.Name = "mContentsBox";
+            this.mContentsBox.Padding = new System.Windows.Forms.Padding(6, 3, 6, 6);
+            this.mContentsBox.Size = new System.Drawing.Size(240, 400);
+            this.mContentsBox.TabIndex = 23;
+            this.mContentsBox.TabStop = false;
+            this.mContentsBox.Text = "Annotation View";
             // 
             // mContentsTree
             // 
@@ -295,7 +295,7 @@ namespace Jaltetor.TechWriter {
             // 
             // mAnnotationSplitContainer.Panel1
             // 
-            this.mAnnotationSplitContainer.Panel1.Controls.Add(this.mContextBox);
+            this.mAnnotationSplitContainer.Panel1.Controls.Add(this.mContentsBox);
             // 
             // mAnnotationSplitContainer.Panel2
             // 
@@ -340,8 +340,8 @@ namespace Jaltetor.TechWriter {
             this.Resize += new System.EventHandler(this.AnnotateTab_Resize);
             this.mAnnotationsBox.ResumeLayout(false);
             this.mEditorContextMenu.ResumeLayout(false);
-            this.mContextBox.ResumeLayout(false);
-            this.mContextBox.PerformLayout();
+            this.mContentsBox.ResumeLayout(false);
+            this.mContentsBox.PerformLayout();
             this.mAnnotationSplitContainer.Panel1.ResumeLayout(false);
             this.mAnnotationSplitContainer.Panel2.ResumeLayout(false);
             this.mAnnotationSplitContainer.ResumeLayout(false);

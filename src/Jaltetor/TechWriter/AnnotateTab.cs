@@ -30,8 +30,8 @@ namespace Jaltetor.TechWriter
 
 		int mOriginalTabHeight;
 		int mOriginalTabWidth;
-		int mOriginalContentOptionsBoxHeight;
-		int mOriginalContentOptionsBoxWidth;
+		int mOriginalAnnotationsBoxHeight;
+		int mOriginalAnnotationsBoxWidth;
 		int mOriginalContentsTreeHeight;
 		int mOriginalContentsBoxHeight;
 
@@ -933,15 +933,15 @@ namespace Jaltetor.TechWriter
 				mOriginalTabHeight = this.Height;
 				mOriginalTabWidth = this.Width;
 
-				// Get the original annotation options box and annotation content box heights.
-				mOriginalContentOptionsBoxHeight = this.mAnnotationsBox.Height;
-				mOriginalContentOptionsBoxWidth = this.mAnnotationsBox.Width;
+				// Get the original annotations box size.
+				mOriginalAnnotationsBoxHeight = this.mAnnotationsBox.Height;
+				mOriginalAnnotationsBoxWidth = this.mAnnotationsBox.Width;
 
 				// Get the original contents tree height.
 				mOriginalContentsTreeHeight = mContentsTree.Height;
 
 				// Get the original contents box height.
-				mOriginalContentsBoxHeight = mContextBox.Height;
+				mOriginalContentsBoxHeight = mContentsBox.Height;
 			}
 		}
 
