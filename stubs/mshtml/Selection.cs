@@ -99,8 +99,7 @@ namespace mshtml
 
 		public IHTMLTxtRange duplicate()
 		{
-			TxtRange copy = (TxtRange)MemberwiseClone();
-			return copy;
+			return (TxtRange)MemberwiseClone();
 		}
 
 		public bool inRange(IHTMLTxtRange range)
