@@ -447,7 +447,7 @@ namespace mshtml
 			if (pguidCmdGroup == CGID_MSHTML && nCmdID == 27)
 			{
 				Print(nCmdexecopt != 2);
-				return 0;
+				return NativeMethods.S_OK;
 			}
 			if (pguidCmdGroup != CGID_MSHTML || Array.IndexOf(SupportedCommands, nCmdID) < 0)
 			{
@@ -499,14 +499,14 @@ namespace mshtml
 					ToggleFormat(block, "sup", "sup");
 					break;
 			}
-			return 0;
+			return NativeMethods.S_OK;
 		}
 
 		public int QueryStatus(ref Guid pguidCmdGroup, int cCmds, OLECMD prgCmds, int pCmdText)
 		{
 			bool supported = pguidCmdGroup == CGID_MSHTML && Array.IndexOf(SupportedCommands, prgCmds.cmdID) >= 0;
 			prgCmds.cmdf = supported ? (EditableBlock != null ? 3 : 1) : 0;
-			return 0;
+			return NativeMethods.S_OK;
 		}
 
 		/// <summary>
