@@ -380,7 +380,7 @@ namespace Jaltetor.TechWriter.Common
 
         #endregion FromHtml
 
-        #region FromJavaEcondedDoc
+        #region FromJavaDocEncoded
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CommentBlock"/> from the specified Java comments.
@@ -397,7 +397,7 @@ namespace Jaltetor.TechWriter.Common
                 .Replace("&amp;", "&"));
         }
 
-        #endregion FromJavaEcondedDoc
+        #endregion FromJavaDocEncoded
 
         #region FromJavaDoc
 
